@@ -1,0 +1,21 @@
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using Response;
+using CodeStage.AntiCheat.Storage;
+
+/// <summary>
+/// Read-only values, set once in the constructor.
+/// </summary>
+public class DeadData
+{
+    public double HeroDamage { get; private set; }
+    public float GoldModifier { get; private set; }
+    public float CriticalDamageModifier { get; private set; }
+
+    public DeadData(double heroDamage, float goldModifier, float criticalDamageModifier)
+    {
+        this.HeroDamage = heroDamage;
+        this.GoldModifier = goldModifier;
+        this.CriticalDamageModifier = criticalDamageModifier;
+    }
+}

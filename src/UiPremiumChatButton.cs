@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Visibility and the attention effects are controlled separately: Show/Hide only toggle the
+/// object, SetActive only toggles the effects.
+/// </summary>
+public class UiPremiumChatButton : MonoBehaviour
+{
+    [SerializeField] private Scale scale = default;
+    [SerializeField] GameObject shineGO = default;
+
+    public void Show()
+    {
+        gameObject.SetActive(true);
+    }
+
+    public void Hide()
+    {
+        gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// Does not change the object's own active state, despite the name.
+    /// </summary>
+    public void SetActive(bool value)
+    {
+        scale.SetEnabled(value);
+        shineGO.SetActive(value);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Tab with no behaviour beyond the base content.
+/// </summary>
+public class UiSettingsTabContent : UiTabContent
+{
+}

@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using MyBox;
 using System;
 using UnityEngine;
 

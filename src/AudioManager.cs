@@ -98,7 +98,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager> {
         return audioSources[(int)E_AudioChanel.Voice].isPlaying;
     }
 
-    public void PlayMusic(string path, bool loop, float offset = 0f) {
+    public void PlayMusic(string path, bool loop = true, float offset = 0f) {
         var audioClip = SingletonMonoBehaviour<BundleManager>.Instance.GetAsset<AudioClip>(SingletonScriptableObject<GameConfig>.Instance.bundleSounds, path);
         PlayMusic(audioClip, loop, offset);
     }

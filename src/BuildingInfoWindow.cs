@@ -123,7 +123,7 @@ public class BuildingInfoWindow : Window
             joinText.text = Localization.Instance.Get($"building_siege_none");
             joinButton.gameObject.SetActive(false);
         }
-        else if (siege.Status == Response.Siege.E_Status.BEFORE_START)
+        else if (siege.Status == E_SiegeStatus.Wait)
         {
             // A siege with no building yet means the player's clan has not chosen a target, so
             // joining may be possible.

@@ -74,7 +74,7 @@ public class ClanController : SingletonMonoBehaviour<ClanController>
 				SingletonMonoBehaviour<ClanManager>.Instance.IsCoowner = false;
 				SingletonMonoBehaviour<ClanManager>.Instance.SetClanMember(null);
 			}
-		});
+		}, null);
 		while (!request.isDone)
 		{
 			yield return null;
@@ -122,7 +122,7 @@ public class ClanController : SingletonMonoBehaviour<ClanController>
 				{
 					SingletonMonoBehaviour<ClanManager>.Instance.SetClanPretender(null);
 				}
-			});
+			}, null);
 			while (!request.isDone)
 			{
 				yield return null;
@@ -189,7 +189,7 @@ public class ClanController : SingletonMonoBehaviour<ClanController>
 					{
 						SingletonMonoBehaviour<AllianceManager>.Instance.SetAllianceInvites(value);
 					}
-				});
+				}, null);
 				while (!request.isDone)
 				{
 					yield return null;
@@ -214,7 +214,7 @@ public class ClanController : SingletonMonoBehaviour<ClanController>
 				{
 					SingletonResources<DataCenter>.Instance.SiegeManager.SetSiege(null);
 				}
-			});
+			}, null);
 			while (!request.isDone)
 			{
 				yield return null;

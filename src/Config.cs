@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using CodeStage.AntiCheat.Storage;
 
 public class Config
 {

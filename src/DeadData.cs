@@ -1,7 +1,6 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using Response;
-using CodeStage.AntiCheat.Storage;
+using static Response;
 
 /// <summary>
 /// Read-only values, set once in the constructor.

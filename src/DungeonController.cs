@@ -1,6 +1,5 @@
 using System.Collections;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Doozy.Engine.UI;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

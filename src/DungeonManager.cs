@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using Doozy.Engine.UI;
 using UnityEngine;
 using static Wallet;
 

@@ -2,15 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Stores.DataStore;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
-using Response;
-using Stores;
+using static Response;
 
 /// <summary>
 /// Runs the startup sequence in Start as one coroutine. Each stage starts a request and then polls
@@ -540,7 +537,7 @@ public class LoadingControlller : MonoBehaviour
 
     private IEnumerator QuerySetUserInfo()
     {
-        var request = NetworkController.Instance.SetUserInfo();
+        var request = NetworkController.Instance.SetUserInfo(null, null);
         while (!request.isDone)
         {
             yield return null;
@@ -555,7 +552,7 @@ public class LoadingControlller : MonoBehaviour
         var request = NetworkController.Instance.SetInviteCode(DataCenter.Instance.InviteCode, () =>
         {
             DataCenter.Instance.InviteCode = null;
-        });
+        }, null);
         while (!request.isDone)
         {
             yield return null;

@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 using UnityEngine;
 using UnityEngine.Networking;
 
-using Response;
+using static Response;
 
 public class NetworkController : SingletonMonoBehaviour<NetworkController>
 {
@@ -1377,7 +1377,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 	#endregion
 
 	#region Dungeon
-	public UnityWebRequest GetCurrentClanDungeon( Action<ClanDungeon> success, Action<int, string> fail )
+	public UnityWebRequest GetCurrentClanDungeon( Action<Response.ClanDungeon> success, Action<int, string> fail )
 	{
 		UnityWebRequest request = UnityWebRequest.Get( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "clans/members/dungeon/getCurrent?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey
 			+ "&session_key=" + User.SessionKey
@@ -1546,7 +1546,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 
 	#region Events
 
-	public UnityWebRequest GetEvents( Action<Event[]> success, Action<int, string> fail )
+	public UnityWebRequest GetEvents( Action<Response.Event[]> success, Action<int, string> fail )
 	{
 		UnityWebRequest request = UnityWebRequest.Get( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "events/get?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey
 			+ "&session_key=" + User.SessionKey
@@ -1574,7 +1574,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 
 		return request;
 	}
-	public UnityWebRequest GetCurrentEvent( Action<Event> success, Action<int, string> fail )
+	public UnityWebRequest GetCurrentEvent( Action<Response.Event> success, Action<int, string> fail )
 	{
 		UnityWebRequest request = UnityWebRequest.Get( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "events/getCurrent?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey
 			+ "&session_key=" + User.SessionKey
@@ -1774,7 +1774,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 	#endregion
 
 	#region Gifts
-	public UnityWebRequest GetGifts( Action<Gift[]> success, Action<int, string> fail )
+	public UnityWebRequest GetGifts( Action<Response.Gift[]> success, Action<int, string> fail )
 	{
 		UnityWebRequest request = UnityWebRequest.Get( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "gifts/get?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey
 			+ "&session_key=" + User.SessionKey
@@ -2036,7 +2036,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 	#endregion
 
 	#region ClansBuildings
-	public UnityWebRequest ClansBuildingsGetList( Action<Building[]> success, Action<int, string> fail )
+	public UnityWebRequest ClansBuildingsGetList( Action<Response.Building[]> success, Action<int, string> fail )
 	{
 		UnityWebRequest request = UnityWebRequest.Get( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "clans/buildings/getList?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey
 			+ "&session_key=" + User.SessionKey
@@ -2123,7 +2123,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 
 		return request;
 	}
-	public UnityWebRequest ClansMembersSiegeGetCurrent( Action<Siege> success, Action<int, string> fail )
+	public UnityWebRequest ClansMembersSiegeGetCurrent( Action<Response.Siege> success, Action<int, string> fail )
 	{
 		UnityWebRequest request = UnityWebRequest.Get( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "clans/members/siege/getCurrent?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey
 			+ "&session_key=" + User.SessionKey

@@ -1,6 +1,5 @@
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Response = Sieges.Response;
 using static SystemExtensions;
 
 /// <summary>

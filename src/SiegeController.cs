@@ -243,6 +243,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                 onSiegeAttackComplete();
             }
 
+            MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
             // Ок
             void OnClickOkButton()
             {
@@ -250,7 +251,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                 SceneController.Instance.LoadScene("Scenes/GameScene", true, false, false);
             }
 
-            MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
             messageWindow.onClickOkButton = OnClickOkButton;
             // The clan total shown adds this attack's damage to TotalClanDamage as held locally.
             messageWindow.Show(string.Format(Localization.Instance.Get("msg_siege_end_attack_rework"), GameConfig.Instance.siegeAttakLimit - DataCenter.Instance.SiegeManager.Siege.RemainsAttack, value.ToDecimalDisplay(), (DataCenter.Instance.SiegeManager.Siege.TotalClanDamage + value).ToDecimalDisplay()));
@@ -264,6 +264,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
             // Ошибка окном
             if (code == 470)
             {
+                MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
                 // Повторить
                 void OnClickOkButton()
                 {
@@ -278,7 +279,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                     SceneController.Instance.LoadScene("Scenes/GameScene", true, false, false);
                 }
 
-                MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
                 messageWindow.onClickOkButton = OnClickOkButton;
                 messageWindow.onClickCancelButton = OnClickCancelButton;
                 messageWindow.Show(Localization.Instance.Get("error_" + code));
@@ -286,6 +286,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
             // Остальные ошибки
             else
             {
+                MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
                 // Повторить
                 void OnClickOkButton()
                 {
@@ -303,7 +304,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                     }
                 }
 
-                MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
                 messageWindow.onClickOkButton = OnClickOkButton;
                 messageWindow.Show(Localization.Instance.Get("error_" + code));
             }
@@ -329,6 +329,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                 onAllianceHelp();
             }
 
+            MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
             // Ок
             void OnClickOkButton()
             {
@@ -336,7 +337,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                 SceneController.Instance.LoadScene("Scenes/GameScene", true, false, false);
             }
 
-            MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
             messageWindow.onClickOkButton = OnClickOkButton;
             messageWindow.Show(string.Format(Localization.Instance.Get("msg_siege_end_attack_alliance_rework"), DataCenter.Instance.SiegeManager.Siege.AllianceSiege[DataCenter.Instance.SiegeManager.Siege.AllianceClanIndex].clan_name, value.ToDecimalDisplay()));
         }
@@ -349,6 +349,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
             // Ошибка окном
             if (code == 470)
             {
+                MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
                 // Повторить
                 void OnClickOkButton()
                 {
@@ -363,7 +364,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                     SceneController.Instance.LoadScene("Scenes/GameScene", true, false, false);
                 }
 
-                MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
                 messageWindow.onClickOkButton = OnClickOkButton;
                 messageWindow.onClickCancelButton = OnClickCancelButton;
                 messageWindow.Show(Localization.Instance.Get("error_" + code));
@@ -371,6 +371,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
             // Остальные ошибки
             else
             {
+                MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
                 // Повторить
                 void OnClickOkButton()
                 {
@@ -388,7 +389,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                     }
                 }
 
-                MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
                 messageWindow.onClickOkButton = OnClickOkButton;
                 messageWindow.Show(Localization.Instance.Get("error_" + code));
             }
@@ -528,6 +528,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
     {
         AudioManager.Instance.PlaySound("Click");
 
+        MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
         // Окно сообщения
         void OnClickOkButton()
         {
@@ -542,7 +543,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
             messageWindow.Hide(true);
         }
 
-        MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
         messageWindow.onClickOkButton = OnClickOkButton;
         messageWindow.onClickCancelButton = OnClickCancelButton;
         messageWindow.Show(Localization.Instance.Get("msg_siege_abort"));

@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using Response;
+using static Response;
 
 /// <summary>
 /// Shows the current siege target, its timers and attack button state, and a three-tab leaderboard

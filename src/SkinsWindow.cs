@@ -51,7 +51,7 @@ public class SkinsWindow : Window
         levelText.text = string.Format(Localization.Instance.Get("hero_level"), DataCenter.Instance.Hero.Level);
         damageText.text = string.Format(Localization.Instance.Get("hero_damage"), DataCenter.Instance.Hero.Damage.ToDecimalDisplay());
 
-        foreach (UiTabContent uiTabContent in uiTabs.GetTabContents())
+        foreach (UiTabContent uiTabContent in uiTabs.TabContents)
         {
             (uiTabContent as UiSkinsTabContent).onClickSelectButton = OnClickSkinSelectButton;
             (uiTabContent as UiSkinsTabContent).onClickButton = OnClickSkinButton;
@@ -122,14 +122,14 @@ public class SkinsWindow : Window
         {
             GameController.Instance.DressSkin(skin);
 
-            uiTabs.GetActiveTabContent().UpdateContent();
+            uiTabs.ActiveTabContent.UpdateContent();
             UpdateContent();
         }
-        else if (GameController.Instance.BuySkin(skin.id))
+        else
         {
-            GameController.Instance.DressSkin(skin);
+            GameController.Instance.BuySkin(skin.id);
 
-            uiTabs.GetActiveTabContent().UpdateContent();
+            uiTabs.ActiveTabContent.UpdateContent();
             UpdateContent();
         }
 

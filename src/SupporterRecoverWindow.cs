@@ -1,6 +1,4 @@
 using System;
-using DifferentMethods;
-using DifferentMethods.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,3 @@
-using DifferentMethods;
-using DifferentMethods.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -32,7 +32,7 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager>
 
 	public static event Action<float> onFarmeUpdate;
 	public static event Action onEverySecondUpdate;
-	public static event Action onTimeHightUpdate;
+	public static Action onTimeHightUpdate;
 	public static event Action onTimeMidleUpdate;
 
 	public static event Action onReturnFromPause;

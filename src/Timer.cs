@@ -61,7 +61,7 @@ public class Timer
         }
     }
 
-    public Timer(float duration, Action onComplete, Action<float, float> onUpdate = null, Action onEverySecondUpdate = null, bool isLooped = false)
+    public Timer(float duration, Action onComplete = null, Action<float, float> onUpdate = null, Action onEverySecondUpdate = null, bool isLooped = false)
     {
         totalTime = duration;
         this.onComplete = onComplete;

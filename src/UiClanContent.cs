@@ -333,7 +333,7 @@ public class UiClanContent : UiContent
         var request = SingletonMonoBehaviour<NetworkController>.Instance.ClansMembersGetList((value)=>
         {
             clanMembers = new List<Response.ClanMember>(value);
-        });
+        }, null);
         // The loop waits frame by frame until the members request finishes. The success callback
         // has replaced clanMembers by then, and stays empty on failure.
         while (!request.isDone)
@@ -348,7 +348,7 @@ public class UiClanContent : UiContent
             request = SingletonMonoBehaviour<NetworkController>.Instance.ClansOwnerPretendersGetList((value) =>
             {
                 pretenders = new List<Response.ClanMember>(value);
-            });
+            }, null);
             while (!request.isDone)
                 yield return null;
         }
@@ -1259,7 +1259,7 @@ public class UiClanContent : UiContent
                 loadingWindow.Hide(false);
                 // After a successful upgrade the local totals are lowered by the skill's costs, in
                 // rubies and clan points, and the skill level is raised. No refetch is done.
-                SingletonMonoBehaviour<ClanManager>.Instance.ClanMember.total_rubies -= clanSkil.CostCrystals;
+                SingletonMonoBehaviour<ClanManager>.Instance.ClanMember.total_rubies -= (long)clanSkil.CostCrystals;
                 SingletonMonoBehaviour<ClanManager>.Instance.ClanMember.points -= clanSkil.CostClanPoints;
                 SingletonResources<DataCenter>.Instance.ClanSkillManager.UpgradeSkill(clanSkil);
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Extension;
 using System.Collections;
 
 /// <summary>

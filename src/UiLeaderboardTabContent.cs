@@ -50,7 +50,7 @@ public class UiLeaderboardTabContent : UiTabContent {
                     }
                     // Clan rows show a level derived from the clan's damage, not the raw damage
                     // that member rows show.
-                    uiDungeonLeaderboardCells[i].Init(data.clans[i].id, $"{i + 1}. {data.clans[i].name}", SingletonResources<DataCenter>.Instance.ClanDungeonManager.CalculateLevel(data.clans[i].damage));
+                    uiDungeonLeaderboardCells[i].Init(data.clans[i].id, $"{i + 1}. {data.clans[i].name}", SingletonResources<DataCenter>.Instance.ClanDungeonManager.CalculateLevel((float)data.clans[i].damage));
                     uiDungeonLeaderboardCells[i].gameObject.SetActive(true);
                 }
             }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI.Extensions;
 using Image = UnityEngine.UI.Image;
 
 public class UiProgressBar : MonoBehaviour

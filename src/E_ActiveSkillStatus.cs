@@ -1,0 +1,7 @@
+public enum E_ActiveSkillStatus
+{
+    Unavailable,
+    Available,
+    Executing,
+    Rollback
+}

@@ -1,0 +1,9 @@
+public enum E_AttackType
+{
+    Normal,
+    Critical,
+    Supporters,
+    WeakPoint,
+    Turret,
+    ActiveSkill
+}

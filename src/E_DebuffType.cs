@@ -1,0 +1,6 @@
+public enum E_DebuffType
+{
+    GoldAmount,
+    CriticalDamage,
+    SupporterDamage
+}

@@ -1,0 +1,7 @@
+public enum E_EnemyType
+{
+    Normal,
+    Boss,
+    SpecialBoss,
+    Chest
+}

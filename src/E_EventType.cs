@@ -1,0 +1,6 @@
+public enum E_EventType
+{
+    Stage,
+    Likes,
+    LevelSupporters
+}

@@ -1,0 +1,7 @@
+public enum E_GameMode
+{
+    Normal,
+    Dungeon,
+    ClanDungeon,
+    Siege
+}

@@ -1,0 +1,8 @@
+public enum E_ItemType
+{
+    Item,
+    QuestItem,
+    Letter,
+    Currency,
+    Skin
+}

@@ -1,0 +1,119 @@
+// The player: does the engine's part for the game. Starts the server stand-in, loads Scenes/MainScene, and runs
+// frames while it reads commands (wait/call/tap/pause/resume/screen/quit) from stdin or a file argument.
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			int port = 8087;
+			try
+			{
+				using var doc = JsonDocument.Parse(File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "GameConfig.json")));
+				port = new Uri(doc.RootElement.GetProperty("apiUrl").GetString()).Port;
+			}
+			catch (Exception e) { Console.Error.WriteLine("GameConfig.json: " + e.Message); }
+			var server = GameServer.Server.Start(port);
+			EngineLoop.Reset();
+			Scenes.Register();
+			SceneManager.LoadScene("Scenes/MainScene");
+			EngineLoop.Frame();
+			var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+			string line;
+			while (!Application.quitRequested && (line = input.ReadLine()) != null)
+			{
+				try { Command(line.Trim()); }
+				catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+			}
+			if (!Application.quitRequested) EngineLoop.Quit();
+			server.Stop();
+			return 0;
+		}
+
+		static void Command(string line)
+		{
+			if (line.Length == 0 || line.StartsWith("#")) return;
+			var w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			switch (w[0])
+			{
+				case "wait": EngineLoop.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
+				case "call": Call(Find(w[1]), w[2], w.Skip(3).ToArray()); break;
+				case "tap": Tap(w.Length > 1 ? Find(w[1]) : null); break;
+				case "pause": EngineLoop.Pause(true); break;
+				case "resume": EngineLoop.Pause(false); break;
+				case "screen": Screen(); break;
+				case "quit": EngineLoop.Quit(); break;
+				default: Console.WriteLine("error: unknown command " + w[0]); break;
+			}
+		}
+
+		// "Type" or "Type#n": the n-th (1-based, default first) live component of that type.
+		static Component Find(string spec)
+		{
+			var parts = spec.Split('#');
+			var type = EngineLoop.FindType(parts[0]) ?? throw new Exception("no type " + parts[0]);
+			int n = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+			var all = Object.FindObjectsOfType(type);
+			if (n < 1 || n > all.Length) throw new Exception("no live " + spec);
+			return (Component)all[n - 1];
+		}
+
+		// Calls the method as a button wired in the scene would; arguments are converted to its parameter types.
+		static void Call(Component target, string method, string[] args)
+		{
+			var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)
+				.FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => !p.HasDefaultValue) <= args.Length && x.GetParameters().Length >= args.Length)
+				?? throw new Exception("no method " + target.GetType().Name + "." + method + " with " + args.Length + " arguments");
+			var ps = m.GetParameters();
+			var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+			object result;
+			try { result = m.Invoke(target, values); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
+			if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+			else if (m.ReturnType != typeof(void)) Console.WriteLine(result);
+		}
+
+		static object Convert(string s, Type t)
+		{
+			if (t == typeof(string)) return s;
+			if (t.IsEnum) return Enum.Parse(t, s, true);
+			return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+		}
+
+		// Presses and releases the mouse button over the object (world and screen map one to one), one frame each.
+		static void Tap(Component target)
+		{
+			Input.Press(target ? target.transform.position : new Vector3(-100000, -100000, 0));
+			EngineLoop.Frame();
+			Input.Release();
+			EngineLoop.Frame();
+		}
+
+		// Open windows, then the texts of active Text and InputField components, with object paths.
+		static void Screen()
+		{
+			foreach (var c in Object.FindObjectsOfType<Component>())
+			{
+				string path = PathOf(c.transform);
+				if (c.GetType().Name.EndsWith("Window")) Console.WriteLine("window " + c.GetType().Name + " " + path);
+				else if (c.GetType().FullName is "UnityEngine.UI.Text" or "UnityEngine.UI.InputField"
+					&& c.GetType().GetProperty("text")?.GetValue(c) is string text && text.Length > 0)
+					Console.WriteLine((c.GetType().Name == "Text" ? "text " : "input ") + path + ": " + text.Replace("\n", "\\n"));
+			}
+			Console.WriteLine("--");
+		}
+
+		static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+	}
+}

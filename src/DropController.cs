@@ -8,6 +8,13 @@ public class DropController : SingletonMonoBehaviour<DropController>
 {
     [SerializeField] private Drop dropPrefab;
 
+    protected override void Awake()
+    {
+        base.Awake();
+        // The template stays off; ObjectPool turns its copies on.
+        dropPrefab.gameObject.SetActive(false);
+    }
+
     public void Drop(E_Currency currency, double value, int count, Vector3 position, double remain = 0, bool isDigitShow = true)
     {
         for (int i = 0; i < count; i++)

@@ -1,4 +1,5 @@
-// Stand-in for CodeStage Anti-Cheat Toolkit (ObscuredPrefs): typed values kept in UnityEngine.PlayerPrefs, keys and values XOR-encoded with CryptoKey.
+// Stand-in for CodeStage Anti-Cheat Toolkit (ObscuredPrefs): typed values kept in UnityEngine.PlayerPrefs, values XOR-encoded with CryptoKey, key names in a fixed encoding (so a value
+// written under another key is found and reads as garbage, not as missing).
 using System;
 using System.Globalization;
 using System.Text;
@@ -18,6 +19,8 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return Convert.ToBase64String(b);
 		}
 
+		static string Name(string key) => Convert.ToBase64String(Encoding.UTF8.GetBytes(key));
+
 		static string Decode(string s)
 		{
 			var b = Convert.FromBase64String(s);
@@ -26,11 +29,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return Encoding.UTF8.GetString(b);
 		}
 
-		static void Set(string key, IConvertible v) => PlayerPrefs.SetString(Code(key), Code(Convert.ToString(v, CultureInfo.InvariantCulture)));
+		static void Set(string key, IConvertible v) => PlayerPrefs.SetString(Name(key), Code(Convert.ToString(v, CultureInfo.InvariantCulture)));
 
 		static T Get<T>(string key, T def)
 		{
-			string s = PlayerPrefs.GetString(Code(key), null);
+			string s = PlayerPrefs.GetString(Name(key), null);
 			if (s == null) return def;
 			try { return (T)Convert.ChangeType(Decode(s), typeof(T), CultureInfo.InvariantCulture); }
 			catch (FormatException) { return def; }

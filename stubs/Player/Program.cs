@@ -1,5 +1,5 @@
-// The player: does the engine's part for the game. Starts the server stand-in, loads Scenes/MainScene, and runs
-// frames while it reads commands (wait/call/tap/pause/resume/screen/quit) from stdin or a file argument.
+// Stand-in for the Unity player (the engine's start and frame loop): starts the server stand-in, loads Scenes/MainScene and
+// runs frames while it reads commands (wait/call/tap/pause/resume/screen/quit) from stdin or a file argument.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -24,11 +24,7 @@ namespace Player
 				port = new Uri(doc.RootElement.GetProperty("apiUrl").GetString()).Port;
 			}
 			catch (Exception e) { Console.Error.WriteLine("GameConfig.json: " + e.Message); }
-			var server = GameServer.Server.Start(port);
-			EngineLoop.Reset();
-			Scenes.Register();
-			SceneManager.LoadScene("Scenes/MainScene");
-			EngineLoop.Frame();
+			var server = Boot(port);
 			var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 			string line;
 			while (!Application.quitRequested && (line = input.ReadLine()) != null)
@@ -36,12 +32,26 @@ namespace Player
 				try { Command(line.Trim()); }
 				catch (Exception e) { Console.WriteLine("error: " + e.Message); }
 			}
-			if (!Application.quitRequested) EngineLoop.Quit();
+			EngineLoop.Quit();
 			server.Stop();
 			return 0;
 		}
 
-		static void Command(string line)
+		// Starts the server stand-in on the port (or takes the one given), points GameConfig's addresses at it, loads the boot scene.
+		public static GameServer.Server Boot(int port, GameServer.Server server = null)
+		{
+			server ??= GameServer.Server.Start(port);
+			EngineLoop.Reset();
+			var config = SingletonScriptableObject<GameConfig>.Instance;
+			config.apiUrl = new UriBuilder(config.apiUrl) { Port = port }.ToString();
+			config.bundleUrl = new UriBuilder(config.bundleUrl) { Port = port }.ToString();
+			Scenes.Register();
+			SceneManager.LoadScene("Scenes/MainScene");
+			EngineLoop.Frame();
+			return server;
+		}
+
+		public static void Command(string line)
 		{
 			if (line.Length == 0 || line.StartsWith("#")) return;
 			var w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -72,16 +82,22 @@ namespace Player
 		// Calls the method as a button wired in the scene would; arguments are converted to its parameter types.
 		static void Call(Component target, string method, string[] args)
 		{
-			var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)
-				.FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => !p.HasDefaultValue) <= args.Length && x.GetParameters().Length >= args.Length)
-				?? throw new Exception("no method " + target.GetType().Name + "." + method + " with " + args.Length + " arguments");
-			var ps = m.GetParameters();
-			var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-			object result;
-			try { result = m.Invoke(target, values); }
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
-			if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
-			else if (m.ReturnType != typeof(void)) Console.WriteLine(result);
+			foreach (var m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)
+				.Where(x => x.Name == method).OrderBy(x => x.GetParameters().Length != args.Length))
+			{
+				var ps = m.GetParameters();
+				object[] values;
+				if (ps.Length < args.Length || ps.Count(p => !p.HasDefaultValue) > args.Length) continue;
+				try { values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray(); }
+				catch (Exception) { continue; }
+				object result;
+				try { result = m.Invoke(target, values); }
+				catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
+				if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+				else if (m.ReturnType != typeof(void)) Console.WriteLine(result);
+				return;
+			}
+			throw new Exception("no method " + target.GetType().Name + "." + method + " taking " + string.Join(" ", args));
 		}
 
 		static object Convert(string s, Type t)

@@ -1,7 +1,7 @@
-// The player's scene table: what each scene of the game holds (JOBS.md "(b) Scenes"), built by type name so that
-// classes still out of the build are skipped. Null saved references of these objects get blanks from the engine.
+// Stand-in for the Unity player's scenes: what each scene of the game holds (JOBS.md "(b) Scenes"), built by type name
+// so that classes still out of the build are skipped. Null saved references of these objects get blanks from the engine.
 using System;
-using System.Linq;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -9,6 +9,57 @@ namespace Player
 {
 	public static class Scenes
 	{
+		// Tab groups the scenes' objects hold: "Type.field" -> tabs type, then one page type per tab ("Chat": a page
+		// holding chat tabs; chat pages get the chat types World, Clan, Private, Alliance in order).
+		static readonly Dictionary<string, string[]> tabs = new Dictionary<string, string[]>
+		{
+			["InterfaceController.menuTabs"] = new[] { "UiMenuTabs", "UiHeroTabContent", "UiSupportersTabContent", "UiArtifactsTabContent", "Chat", "UiStoreTabContent" },
+			["DungeonMenuController.pageUiTabs"] = new[] { "UiTabs", "UiDungeonTabContent", "UiClanDungeonTabContent" },
+			["DungeonMenuController.chatUiTabs"] = Chat("UiChatTabs"),
+			["DungeonController.uiChatTabs"] = Chat("UiChatTabs"),
+			["ClanDungeonController.uiChatTabs"] = Chat("UiChatTabs"),
+			["SiegeController.uiChatTabs"] = Chat("UiChatTabs"),
+			["ClanController.pageUiTabs"] = new[] { "UiTabs", "UiClanTabContent", "UiTopClanTabContent", "UiMapTabContent", "UiAllianceTabContent" },
+			["ClanController.chatUiTabs"] = Chat("UiClanChatTabs"),
+			["DailyWindow.uiTabs"] = new[] { "UiTabs", "UiDailyRewardTabContent", "UiActivityBonusTabContent" },
+			["SettingsWindow.uiTabs"] = new[] { "UiTabs", "UiSettingsTabContent", "UiPowerModeSettingsTabContent" },
+			["StoreWindow.uiTabs"] = new[] { "UiTabs", "UiStoreRealTabContent", "UiStoreVirtualTabContent" },
+			["StoreWindow.skinsUiTabs"] = new[] { "UiTabs", "UiSkinsTabContent" },
+			["UiStoreTabContent.uiTabs"] = new[] { "UiTabs", "UiStoreRealTabContent", "UiStoreVirtualTabContent" },
+			["UiStoreTabContent.skinsUiTabs"] = new[] { "UiTabs", "UiSkinsTabContent" },
+			["ClanDonationsWindow.uiTabs"] = new[] { "UiTabs", "UiClanDonationsTabContent", "UiClanDonationsTabContent" },
+			["SiegeInfoWindow.rightUiTabs"] = new[] { "UiTabs", "UiSiegeTableTabContent", "UiSiegeTableTabContent", "UiAllianceAttackTabContent" },
+			["BuildingInfoWindow.rightUiTabs"] = new[] { "UiTabs", "UiTextTableTabContnent", "UiTextTableTabContnent" },
+			["UiClanDungeonTabContent.leaderboardTabs"] = new[] { "UiTabs", "UiLeaderboardTabContent", "UiLeaderboardTabContent" },
+		};
+
+		// Values the scenes' objects hold in place of a field's default: "Type.field" -> value; for an array of objects,
+		// its length or the name of the enum that indexes it (a blank element each).
+		static readonly Dictionary<string, object> values = new Dictionary<string, object>
+		{
+			["UiPreloader.speed"] = 1f,
+			["NoticeController.noticIcons"] = "E_NoticeType",
+			["UiMultiButton.buyButtons"] = 2,
+			["UiMultiButton.buyButtonTexts"] = 2,
+		};
+
+		// Prefab references the scenes' objects hold: "Type.field" -> the component the prefab carries.
+		static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
+		{
+			["InterfaceController.digitFlyPrefab"] = "TextFly",
+			["InterfaceController.textFlyPrefab"] = "TextFly",
+			["DungeonController.digitFlyPrefab"] = "TextFly",
+			["ClanDungeonController.digitFlyPrefab"] = "TextFly",
+			["SiegeController.digitFlyPrefab"] = "TextFly",
+			["GameController.bulletPrefab"] = "Bullet",
+			["UiChatTabContent.uiChatCellPrefab"] = "UiChatCell",
+		};
+
+		// Saved references to objects that start hidden in their scene: "Type.field".
+		static readonly string[] hidden = { "InterfaceController.uiSiegeButton" };
+
+		static string[] Chat(string type) => new[] { type, "UiChatTabContent", "UiChatTabContent", "UiChatTabContent", "UiChatTabContent" };
+
 		static readonly string[] gameWindows =
 		{
 			"AchievementsWindow", "ArtifactWindow", "CaptchaWindow", "GachaWindow", "GainPointWindow", "GiftChestWindow", "GiftWindow",
@@ -21,6 +72,20 @@ namespace Player
 		public static void Register()
 		{
 			try { Assembly.Load("Game"); } catch (Exception) { }
+			var saved = new Dictionary<string, Action<Component>>();
+			void On(string key, Action<Component, string> apply)
+			{
+				string type = key.Substring(0, key.IndexOf('.')), field = key.Substring(type.Length + 1);
+				Action<Component> a = c => apply(c, field);
+				saved[type] = saved.TryGetValue(type, out var b) ? b + a : a;
+			}
+			foreach (var e in tabs) On(e.Key, (c, f) => Tabs(c, f, e.Value));
+			foreach (var e in values) On(e.Key, (c, f) => Set(c, f, e.Value));
+			foreach (var h in hidden) On(h, Hidden);
+			foreach (var e in prefabs)
+				On(e.Key, (c, f) => Set(c, f, EngineLoop.FindType(e.Value) is Type t ? EngineLoop.Prefab(f, t) : null));
+			On("UiScrollTable.", (c, f) => c.gameObject.AddComponent(EngineLoop.FindType("UnityEngine.UI.ScrollRect")));
+			foreach (var e in saved) EngineLoop.Saved[e.Key] = e.Value;
 			Scene("MainScene", () =>
 			{
 				var cam = Add("Camera", null, "Main Camera");
@@ -36,42 +101,33 @@ namespace Player
 			Scene("ComicsScene", () => Add("ComicsController"));
 			Scene("GameScene", () =>
 			{
-				Add("GameController");
-				var ic = Add("InterfaceController");
-				Tabs(ic, "menuTabs", "UiMenuTabs", "UiHeroTabContent", "UiSupportersTabContent", "UiArtifactsTabContent", "UiTabContent", "UiStoreTabContent");
-				Add("NoticeController"); Add("CameraController"); Add("DropController"); Add("TutorialController");
+				Add("GameController"); Add("InterfaceController"); Add("NoticeController");
+				Add("CameraController"); Add("DropController"); Add("TutorialController");
 				Windows(gameWindows);
 			});
 			Scene("DungeonMenuScene", () =>
 			{
-				var c = Add("DungeonMenuController");
-				Tabs(c, "pageUiTabs", "UiTabs", "UiDungeonTabContent", "UiClanDungeonTabContent");
-				Chat(c, "chatUiTabs", "UiChatTabs");
+				Add("DungeonMenuController");
 				Windows("MessageWindow", "LoadingWindow", "ProfileWindow");
 			});
 			Scene("DungeonScene", () =>
 			{
-				Chat(Add("DungeonController"), "uiChatTabs", "UiChatTabs");
-				Add("CameraController");
+				Add("DungeonController"); Add("CameraController");
 				Windows("MessageWindow", "DungeonRewardWindow");
 			});
 			Scene("ClanDungeonScene", () =>
 			{
-				Chat(Add("ClanDungeonController"), "uiChatTabs", "UiChatTabs");
-				Add("CameraController");
+				Add("ClanDungeonController"); Add("CameraController");
 				Windows("MessageWindow", "LoadingWindow", "ClanDungeonRewardWindow");
 			});
 			Scene("SiegeScene", () =>
 			{
-				Chat(Add("SiegeController"), "uiChatTabs", "UiChatTabs");
-				Add("CameraController");
+				Add("SiegeController"); Add("CameraController");
 				Windows("MessageWindow", "LoadingWindow");
 			});
 			Scene("ClanScene", () =>
 			{
-				var c = Add("ClanController");
-				Tabs(c, "pageUiTabs", "UiTabs", "UiClanTabContent", "UiTopClanTabContent", "UiMapTabContent", "UiAllianceTabContent");
-				Chat(c, "chatUiTabs", "UiClanChatTabs");
+				Add("ClanController");
 				Windows("CreateClanWindow", "ClanInfoWindow", "ClanColorsWindow", "ContributionClanWindow", "ClanDonationsWindow",
 					"CreateAllianceWindow", "BuildingInfoWindow", "InputWindow", "LoadingWindow", "MessageWindow", "ProfileWindow");
 			});
@@ -100,40 +156,30 @@ namespace Player
 			if (EngineLoop.FindType("UnityEngine.Canvas") is Type ct) canvas.AddComponent(ct);
 			foreach (var w in types) Add(w, canvas.transform);
 			Add("WindowManager");
+			Add("UnityEngine.EventSystems.EventSystem", null, "EventSystem");
 		}
 
-		// A tab group for owner's field: one UiTabButton and one content of each given type per tab.
-		static Component Tabs(Component owner, string field, string tabsType, params string[] contents)
+		// A tab group for owner's field: one UiTabButton and one page per tab.
+		static void Tabs(Component owner, string field, string[] spec)
 		{
-			if (!owner) return null;
-			var tabs = Add(tabsType, owner.transform, field);
+			var group = Add(spec[0], owner.transform, field);
 			var button = EngineLoop.FindType("UiTabButton");
-			if (!tabs || button == null) return null;
-			var buttons = Array.CreateInstance(button, contents.Length);
-			var pages = Array.CreateInstance(EngineLoop.FindType("UiTabContent"), contents.Length);
-			for (int i = 0; i < contents.Length; i++)
+			var page = EngineLoop.FindType("UiTabContent");
+			if (!group || button == null || page == null) return;
+			int n = spec.Length - 1;
+			Array buttons = Array.CreateInstance(button, n), pages = Array.CreateInstance(page, n);
+			for (int i = 0; i < n; i++)
 			{
-				buttons.SetValue(Add("UiTabButton", tabs.transform, "button" + i), i);
-				pages.SetValue(Add(contents[i], tabs.transform) ?? Add("UiTabContent", tabs.transform, contents[i]), i);
+				buttons.SetValue(Add("UiTabButton", group.transform, "button" + i), i);
+				var p = spec[i + 1] == "Chat" ? Add("UiTabContent", group.transform, "Chat") : Add(spec[i + 1], group.transform) ?? Add("UiTabContent", group.transform, spec[i + 1]);
+				if (spec[i + 1] == "Chat") Tabs(p, "subUiTabs", Chat("UiChatTabs"));
+				var chatType = Field(p.GetType(), "chatType");
+				chatType?.SetValue(p, Enum.ToObject(chatType.FieldType, i));
+				pages.SetValue(p, i);
 			}
-			Set(tabs, "uiTabButtons", buttons);
-			Set(tabs, "uiTabContents", pages);
-			Set(owner, field, tabs);
-			return tabs;
-		}
-
-		// Chat tabs: World, Clan and Private pages.
-		static void Chat(Component owner, string field, string tabsType)
-		{
-			var tabs = Tabs(owner, field, tabsType, "UiChatTabContent", "UiChatTabContent", "UiChatTabContent");
-			if (!tabs) return;
-			var pages = (Array)Field(tabs.GetType(), "uiTabContents").GetValue(tabs);
-			for (int i = 0; i < pages.Length; i++)
-			{
-				var page = pages.GetValue(i);
-				var f = Field(page.GetType(), "chatType");
-				f?.SetValue(page, Enum.ToObject(f.FieldType, i));
-			}
+			Set(group, "uiTabButtons", buttons);
+			Set(group, "uiTabContents", pages);
+			Set(owner, field, group);
 		}
 
 		static FieldInfo Field(Type t, string name)
@@ -143,6 +189,32 @@ namespace Player
 			return null;
 		}
 
-		static void Set(Component c, string field, object value) => Field(c.GetType(), field)?.SetValue(c, value);
+		static void Set(Component c, string field, object value)
+		{
+			var f = Field(c.GetType(), field);
+			if (f != null && f.FieldType.IsArray && !(value is Array))
+			{
+				int n = value is int count ? count : Enum.GetValues(EngineLoop.FindType((string)value)).Length;
+				var et = f.FieldType.GetElementType();
+				var a = Array.CreateInstance(et, n);
+				for (int i = 0; i < n; i++)
+				{
+					var go = new GameObject(field + i);
+					go.transform.SetParent(c.transform, false);
+					a.SetValue(et == typeof(GameObject) ? go : go.AddComponent(et), i);
+				}
+				value = a;
+			}
+			f?.SetValue(c, value);
+		}
+
+		// A child object of the field's type that starts hidden.
+		static void Hidden(Component c, string field)
+		{
+			var f = Field(c.GetType(), field);
+			if (f == null || !(Add(f.FieldType.Name, c.transform, field) is Component h)) return;
+			h.gameObject.SetActive(false);
+			f.SetValue(c, h);
+		}
 	}
 }

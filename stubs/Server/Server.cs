@@ -210,7 +210,7 @@ namespace GameServer
 		void AddGift(U u, int currency, int value) => u.Gifts.Add(new Gift { id = ++giftIds, currency = currency, value = value });
 
 		// ---- bundles: the engine stand-in's plain JSON format ----
-		public const int Enemies = 20, Supporters = 10, Backgrounds = 5, Ids = 20;
+		public const int Enemies = 20, Supporters = 10, Backgrounds = 5, Ids = 30;
 
 		void MakeBundles()
 		{

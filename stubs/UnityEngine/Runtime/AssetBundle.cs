@@ -1,9 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine): AssetBundle, AssetBundleManifest, AssetBundleRequest and Caching
-// over the stand-in's plain bundle format.
-// For the web side (DownloadHandlerAssetBundle): `AssetBundle.LoadFromText(string json)` makes a bundle from a
-// downloaded bundle file, and `Caching.MarkCached(string bundleName, Hash128 hash)` records a cached version.
+// Stand-in for the Unity engine (UnityEngine): AssetBundle, AssetBundleManifest and Caching over the stand-in's plain
+// bundle format. For the web side (DownloadHandlerAssetBundle): `AssetBundle.LoadFromText(string json)` makes a bundle
+// from a downloaded bundle file, and `Caching.MarkCached(string bundleName, Hash128 hash)` records a cached version.
 //   bundle:   {"name":"enemies","assets":[{"name":"Enemy_1","type":"GameObject","components":["Enemy"]},{"name":"icon","type":"Sprite"}]}
-//   manifest: {"bundles":[{"name":"enemies","hash":"<32 hex>","dependencies":[]}]}  (its asset "assetbundlemanifest")
+//   manifest: {"bundles":[{"name":"enemies","hash":"<32 hex>","dependencies":[]}]}  (its one asset, "assetbundlemanifest")
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,46 +20,44 @@ namespace UnityEngine
 		{
 			var b = new AssetBundle();
 			var root = JsonDocument.Parse(json).RootElement;
-			if (root.TryGetProperty("bundles", out _))
+			if (root.TryGetProperty("bundles", out var list))
 			{
 				b.name = "AssetBundleManifest";
-				b.manifest = new AssetBundleManifest(root) { name = "AssetBundleManifest" };
+				b.manifest = new AssetBundleManifest { name = b.name };
+				foreach (var e in list.EnumerateArray())
+					b.manifest.hashes[e.GetProperty("name").GetString()] = Hash128.Parse(e.TryGetProperty("hash", out var h) ? h.GetString() : "");
 			}
 			else
 			{
 				b.name = root.TryGetProperty("name", out var n) ? n.GetString() : "";
-				if (root.TryGetProperty("assets", out var list))
+				if (root.TryGetProperty("assets", out list))
 					foreach (var a in list.EnumerateArray()) b.assets[a.GetProperty("name").GetString()] = a;
 			}
 			loaded.Add(b);
 			return b;
 		}
 
-		public string[] GetAllAssetNames() => assets.Keys.ToArray();
-		public bool Contains(string name) => assets.ContainsKey(name);
-		public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
-		public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-		public Object LoadAsset(string name, Type type)
+		// A GameObject asset is a prefab template carrying the listed components; another asset is a blank of its type.
+		public T LoadAsset<T>(string name) where T : Object
 		{
-			if (manifest != null) return type.IsInstanceOfType(manifest) ? manifest : null;
+			if (manifest != null) return manifest as T;
 			if (!assets.TryGetValue(name, out var a)) return null;
 			if (!made.TryGetValue(name, out var obj) || !obj)
 			{
 				string kind = a.TryGetProperty("type", out var k) ? k.GetString() : "GameObject";
 				var t = EngineLoop.FindType(kind);
 				if (kind == "GameObject")
-					obj = EngineLoop.MakeAsset(declared =>
-					{
-						var go = new GameObject(name);
-						if (a.TryGetProperty("components", out var cs))
-							foreach (var c in cs.EnumerateArray())
-							{
-								var ct = EngineLoop.FindType(c.GetString());
-								if (ct != null && typeof(Component).IsAssignableFrom(ct)) declared.Add(go.AddComponent(ct));
-								else Debug.LogWarning("Bundle component type not found: " + c.GetString());
-							}
-						return go;
-					});
+				{
+					var types = new List<Type>();
+					if (a.TryGetProperty("components", out var cs))
+						foreach (var c in cs.EnumerateArray())
+						{
+							var ct = EngineLoop.FindType(c.GetString());
+							if (ct != null && typeof(Component).IsAssignableFrom(ct)) types.Add(ct);
+							else Debug.LogWarning("Bundle component type not found: " + c.GetString());
+						}
+					obj = EngineLoop.Prefab(name, types.ToArray());
+				}
 				else if (t != null && typeof(Object).IsAssignableFrom(t) && !t.IsAbstract)
 				{
 					try { obj = (Object)Activator.CreateInstance(t, true); }
@@ -70,13 +67,8 @@ namespace UnityEngine
 				else return null;
 				made[name] = obj;
 			}
-			if (type.IsInstanceOfType(obj)) return obj;
-			return typeof(Component).IsAssignableFrom(type) && obj is GameObject g ? g.GetComponent(type) : null;
+			return obj as T ?? (typeof(Component).IsAssignableFrom(typeof(T)) && obj is GameObject g ? g.GetComponent<T>() : null);
 		}
-		public T[] LoadAllAssets<T>() where T : Object => assets.Keys.Select(LoadAsset<T>).Where(x => x != null).ToArray();
-		public Object[] LoadAllAssets() => assets.Keys.Select(n => LoadAsset(n)).ToArray();
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => new AssetBundleRequest(LoadAsset<T>(name));
-		public AssetBundleRequest LoadAllAssetsAsync<T>() where T : Object => new AssetBundleRequest(LoadAllAssets<T>());
 
 		public void Unload(bool unloadAllLoadedObjects)
 		{
@@ -89,58 +81,52 @@ namespace UnityEngine
 		{
 			foreach (var b in loaded.ToArray()) b.Unload(unloadAllObjects);
 		}
-		public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => loaded.ToArray();
 	}
 
 	public class AssetBundleManifest : Object
 	{
-		readonly Dictionary<string, (Hash128 hash, string[] deps)> bundles = new Dictionary<string, (Hash128, string[])>();
-		internal AssetBundleManifest(JsonElement root)
-		{
-			foreach (var b in root.GetProperty("bundles").EnumerateArray())
-				bundles[b.GetProperty("name").GetString()] = (Hash128.Parse(b.TryGetProperty("hash", out var h) ? h.GetString() : ""),
-					b.TryGetProperty("dependencies", out var d) ? d.EnumerateArray().Select(x => x.GetString()).ToArray() : new string[0]);
-		}
-		public string[] GetAllAssetBundles() => bundles.Keys.ToArray();
-		public Hash128 GetAssetBundleHash(string name) => bundles.TryGetValue(name, out var b) ? b.hash : default;
-		public string[] GetAllDependencies(string name) => bundles.TryGetValue(name, out var b) ? b.deps : new string[0];
-		public string[] GetDirectDependencies(string name) => GetAllDependencies(name);
-	}
-
-	public class AssetBundleRequest : AsyncOperation
-	{
-		internal AssetBundleRequest(object result)
-		{
-			asset = result as Object;
-			allAssets = result as Object[] ?? new[] { asset };
-			isDone = true;
-		}
-		public Object asset { get; }
-		public Object[] allAssets { get; }
+		internal readonly Dictionary<string, Hash128> hashes = new Dictionary<string, Hash128>();
+		public string[] GetAllAssetBundles() => hashes.Keys.ToArray();
+		public Hash128 GetAssetBundleHash(string name) => hashes.TryGetValue(name, out var h) ? h : default;
 	}
 
 	// The download cache: which versions of each bundle are held (in memory, for this run).
+	// The engine's bundle cache lives on the device: the cached versions are kept in a file under persistentDataPath.
 	public static class Caching
 	{
-		static readonly Dictionary<string, List<Hash128>> versions = new Dictionary<string, List<Hash128>>();
-		public static bool ready => true;
+		static string path;
+		static Dictionary<string, List<string>> versions;
+		static Dictionary<string, List<string>> Versions
+		{
+			get
+			{
+				string p = System.IO.Path.Combine(Application.persistentDataPath, "Caching.json");
+				if (versions == null || path != p)
+				{
+					path = p;
+					versions = System.IO.File.Exists(p) ? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, List<string>>>(System.IO.File.ReadAllText(p)) : new Dictionary<string, List<string>>();
+				}
+				return versions;
+			}
+		}
+		static void Save()
+		{
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+			System.IO.File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(versions));
+		}
 		public static void MarkCached(string bundleName, Hash128 hash)
 		{
-			if (!versions.TryGetValue(bundleName, out var l)) versions[bundleName] = l = new List<Hash128>();
-			if (!l.Contains(hash)) l.Add(hash);
+			if (!Versions.TryGetValue(bundleName, out var l)) versions[bundleName] = l = new List<string>();
+			if (!l.Contains(hash.ToString())) { l.Add(hash.ToString()); Save(); }
 		}
 		public static void GetCachedVersions(string bundleName, List<Hash128> outList)
 		{
-			if (versions.TryGetValue(bundleName, out var l)) outList.AddRange(l);
+			if (Versions.TryGetValue(bundleName, out var l)) foreach (var h in l) outList.Add(Hash128.Parse(h));
 		}
-		public static bool IsVersionCached(string url, Hash128 hash) =>
-			versions.TryGetValue(url.Substring(url.LastIndexOf('/') + 1), out var l) && l.Contains(hash);
 		public static bool ClearOtherCachedVersions(string bundleName, Hash128 hash)
 		{
-			if (versions.TryGetValue(bundleName, out var l)) l.RemoveAll(h => h != hash);
+			if (Versions.TryGetValue(bundleName, out var l) && l.RemoveAll(h => h != hash.ToString()) > 0) Save();
 			return true;
 		}
-		public static bool ClearAllCachedVersions(string bundleName) => versions.Remove(bundleName);
-		public static bool ClearCache() { versions.Clear(); return true; }
 	}
 }

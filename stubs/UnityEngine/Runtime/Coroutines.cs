@@ -45,7 +45,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator root;
-		internal string method;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal float resumeAt;
@@ -74,7 +73,6 @@ namespace UnityEngine
 		}
 		public float progress { get; protected internal set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		public event Action<AsyncOperation> completed
 		{
 			add { if (finished) value(this); else onCompleted += value; }

@@ -1,11 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): EngineLoop, the driver that does the engine's player loop
 // (messages, coroutines, Invoke, time, scene loading, end-of-frame Destroy). Not a Unity API.
 using System;
-using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
 	public static class EngineLoop
@@ -15,10 +15,14 @@ namespace UnityEngine
 		// Scene name or path -> builder that creates the scene's root objects.
 		public static readonly Dictionary<string, Action> SceneTable = new Dictionary<string, Action>();
 
+		// Component type name -> what a saved object with that component holds beyond blanks (the player's scene
+		// data: field values, child objects, other components); run on each such component a loader makes, before
+		// its null fields are filled.
+		public static readonly Dictionary<string, Action<Component>> Saved = new Dictionary<string, Action<Component>>();
+
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static bool holdNew;
 		internal static List<GameObject> built;
-		internal static float levelLoadTime;
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
@@ -41,9 +45,9 @@ namespace UnityEngine
 			Resources.cache.Clear();
 			AssetBundle.loaded.Clear();
 			Input.ResetState();
-			Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0;
-			Time.frameCount = 0; Time.timeScale = 1; levelLoadTime = 0;
-			Application.quitRequested = false;
+			Time.time = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = 0;
+			Time.frameCount = 0; Time.timeScale = 1;
+			Application.quitRequested = quitSent = false;
 		}
 
 		// One frame: time, pending scene loads, Start, Update, coroutines, Invoke, LateUpdate, end of frame.
@@ -51,7 +55,7 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FixedStep;
-			Time.unscaledTime += FixedStep;
+			Time.realtimeSinceStartup += FixedStep;
 			Time.deltaTime = FixedStep * Time.timeScale;
 			Time.time += Time.deltaTime;
 			foreach (var op in operations.ToArray())
@@ -60,11 +64,13 @@ namespace UnityEngine
 				if (op.isDone) operations.Remove(op);
 			}
 			SceneManager.ProcessPending();
+			// Like the engine, finished async operations resume their coroutines early in the frame, before Update.
+			RunCoroutines(co => co.wait is AsyncOperation op && op.isDone);
 			for (var pend = Live(c => !c.started); pend.Length > 0; pend = Live(c => !c.started))
 				foreach (var c in pend)
 					if (c.live && !c.started) { c.started = true; Send(c, "Start"); }
 			foreach (var c in Live(c => c.started)) if (c.live) Send(c, "Update");
-			RunCoroutines(false);
+			RunCoroutines(co => co.wait is not WaitForEndOfFrame);
 			foreach (var inv in invokes.ToArray())
 			{
 				if (Time.time < inv.at || !invokes.Contains(inv)) continue;
@@ -73,23 +79,23 @@ namespace UnityEngine
 				Send(inv.owner, inv.method);
 			}
 			foreach (var c in Live(c => c.started)) if (c.live) Send(c, "LateUpdate");
-			RunCoroutines(true);
+			RunCoroutines(co => co.wait is WaitForEndOfFrame);
 			foreach (var d in doomed.ToArray())
 				if (d.at <= Time.time) { doomed.Remove(d); DestroyNow(d.obj); }
 		}
 
 		public static void Run(float seconds)
 		{
-			float end = Time.unscaledTime + seconds - FixedStep / 2;
-			while (Time.unscaledTime < end && !Application.quitRequested) Frame();
+			float end = Time.realtimeSinceStartup + seconds - FixedStep / 2;
+			while (Time.realtimeSinceStartup < end && !Application.quitRequested) Frame();
 		}
 
 		public static bool RunUntil(Func<bool> condition, float maxSeconds)
 		{
-			float end = Time.unscaledTime + maxSeconds;
+			float end = Time.realtimeSinceStartup + maxSeconds;
 			while (!condition())
 			{
-				if (Time.unscaledTime >= end || Application.quitRequested) return false;
+				if (Time.realtimeSinceStartup >= end || Application.quitRequested) return false;
 				Frame();
 			}
 			return true;
@@ -97,11 +103,12 @@ namespace UnityEngine
 
 		// The device sends these to every active behaviour.
 		public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
-		public static void Focus(bool focus) => Broadcast("OnApplicationFocus", focus);
+		static bool quitSent;
+		// OnApplicationQuit, once; the loop then stops (as after Application.Quit).
 		public static void Quit()
 		{
-			Broadcast("OnApplicationQuit");
-			Application.quitRequested = true;
+			if (!quitSent) Broadcast("OnApplicationQuit");
+			quitSent = Application.quitRequested = true;
 		}
 		static void Broadcast(string message, params object[] args)
 		{
@@ -115,28 +122,27 @@ namespace UnityEngine
 			objects.ToArray().Where(g => !g.destroyed && (activeOnly ? g.activeInHierarchy : g.transform.root.gameObject.sceneHandle != SceneManager.AssetHandle))
 				.SelectMany(g => g.components.Where(c => !c.destroyed));
 
-		internal static MethodInfo Method(Type type, string name)
+		static MethodInfo Method(Type type, string name, int argc)
 		{
 			if (methods.TryGetValue((type, name), out var m)) return m;
-			for (var t = type; m == null && t != null && t != typeof(MonoBehaviour) && t != typeof(Object); t = t.BaseType)
+			for (var t = type; m == null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
 				m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.FirstOrDefault(x => x.Name == name && !x.IsGenericMethodDefinition);
+					.FirstOrDefault(x => x.Name == name && !x.IsGenericMethodDefinition && x.GetParameters().Length == argc);
 			return methods[(type, name)] = m;
 		}
 
-		// Calls a message method (private ones too); an exception is logged and the frame goes on.
+		// Calls a message method of a script (private ones too); an exception is logged and the frame goes on.
 		internal static void Send(Object target, string name, params object[] args)
 		{
-			var m = Method(target.GetType(), name);
+			if (target is not MonoBehaviour && target is not ScriptableObject) return;
+			var m = Method(target.GetType(), name, args.Length);
 			if (m == null) return;
-			var ps = m.GetParameters();
-			var a = ps.Length == 0 ? null : ps.Select((p, i) => i < args.Length ? args[i] : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
 			object r = null;
-			Guard(() => r = m.Invoke(target, a));
+			Guard(() => r = m.Invoke(target, args.Length == 0 ? null : args));
 			if (r is IEnumerator e && target is MonoBehaviour mb && mb) mb.StartCoroutine(e);
 		}
 
-		static void Guard(Action action)
+		internal static void Guard(Action action)
 		{
 			try { action(); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
@@ -165,14 +171,27 @@ namespace UnityEngine
 		internal static void ActiveChanged(GameObject g, bool active)
 		{
 			if (g.destroyed || g.activeInHierarchy != active) return;
+			if (active) { Activate(new[] { g }); return; }
 			foreach (var c in g.components.ToArray())
-			{
-				if (c.destroyed) continue;
-				if (active) Wake(c);
-				else { Sleep(c); if (c is MonoBehaviour mb) StopCoroutines(mb, x => true); }
-			}
+				if (!c.destroyed) { Sleep(c); if (c is MonoBehaviour mb) StopCoroutines(mb, x => true); }
 			foreach (var ch in g.transform.children.ToArray())
-				if (ch.gameObject.activeSelf) ActiveChanged(ch.gameObject, active);
+				if (ch.gameObject.activeSelf) ActiveChanged(ch.gameObject, false);
+		}
+
+		// Objects that become active together: Awake for all of them first, then OnEnable.
+		static void Activate(IEnumerable<GameObject> roots)
+		{
+			var all = new List<Component>();
+			void Collect(GameObject g)
+			{
+				all.AddRange(g.components);
+				foreach (var ch in g.transform.children) if (ch.gameObject.activeSelf) Collect(ch.gameObject);
+			}
+			foreach (var g in roots) if (g.activeInHierarchy) Collect(g);
+			foreach (var c in all)
+				if (!c.awoken && !c.destroyed && c.gameObject.activeInHierarchy) { c.awoken = true; Send(c, "Awake"); }
+			foreach (var c in all)
+				if (!c.destroyed && c.gameObject.activeInHierarchy) Wake(c);
 		}
 
 		internal static void ScheduleDestroy(Object obj, float t)
@@ -220,12 +239,12 @@ namespace UnityEngine
 			try
 			{
 				Guard(builder);
-				Blanks.Fill(list.SelectMany(g => g.components).ToList());
+				// A scene's root objects are what other objects' saved references may point at.
+				Blanks.Fill(list.SelectMany(g => g.components).ToList(), list.Where(g => g.transform.parent == null).SelectMany(g => g.components).ToList());
 			}
 			finally { holdNew = false; built = null; }
 			foreach (var g in list) g.held = false;
-			foreach (var g in list.ToArray())
-				if (g.transform.parent == null && g.activeInHierarchy) ActiveChanged(g, true);
+			Activate(list.Where(g => g.transform.parent == null).ToArray());
 		}
 
 		// Creates an asset (a prefab template): held inactive for good, in no scene, its saved references filled.
@@ -238,11 +257,19 @@ namespace UnityEngine
 				var declared = new List<Component>();
 				var go = create(declared);
 				go.sceneHandle = SceneManager.AssetHandle;
-				Blanks.Fill(declared);
+				Blanks.Fill(declared, declared);
 				return go;
 			}
 			finally { holdNew = hold; built = list; }
 		}
+
+		// A prefab template (an asset, never active) carrying the given components, its saved references filled.
+		public static GameObject Prefab(string name, params Type[] components) => MakeAsset(declared =>
+		{
+			var go = new GameObject(name);
+			foreach (var t in components) declared.Add(go.AddComponent(t));
+			return go;
+		});
 
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 		// A type by simple name from the loaded assemblies, the global namespace first.
@@ -274,14 +301,14 @@ namespace UnityEngine
 				if (co.owner == (object)owner && which(co)) { co.done = true; coroutines.Remove(co); }
 		}
 
-		static void RunCoroutines(bool endOfFrame)
+		static void RunCoroutines(Func<Coroutine, bool> phase)
 		{
 			foreach (var co in coroutines.ToArray())
 			{
-				if (co.done) continue;
+				if (co.done || !phase(co)) continue;
 				if (!co.owner) { co.done = true; continue; }
 				bool eof = co.wait is WaitForEndOfFrame;
-				if (eof != endOfFrame || (!eof && co.steppedFrame == Time.frameCount)) continue;
+				if (!eof && co.steppedFrame == Time.frameCount) continue;
 				bool ready = co.wait switch
 				{
 					WaitForSeconds w => Time.time >= co.resumeAt,
@@ -300,7 +327,13 @@ namespace UnityEngine
 			co.steppedFrame = Time.frameCount;
 			while (!co.done)
 			{
-				if (co.stack.Count == 0) { co.done = true; break; }
+				if (co.stack.Count == 0)
+				{
+					// A coroutine that waits on this one resumes at once, as in the engine.
+					co.done = true;
+					foreach (var p in coroutines.ToArray()) if (p.wait == co && !p.done) Step(p);
+					break;
+				}
 				var e = co.stack.Peek();
 				bool more;
 				try { more = e.MoveNext(); }

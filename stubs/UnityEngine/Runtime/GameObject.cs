@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): GameObject, a named, activatable holder of components.
 using System;
-using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
 	public sealed class GameObject : Object
@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal bool held;
 		internal int sceneHandle;
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
@@ -34,7 +33,6 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public bool activeSelf => selfActive;
 		public bool activeInHierarchy => selfActive && !held && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-		public Scene scene => new Scene(transform.root.gameObject.sceneHandle);
 		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
@@ -58,17 +56,13 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
-		public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
-		public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => InTree(includeInactive).OfType<T>().ToArray();
 		public T GetComponentInParent<T>()
 		{
 			for (var t = transform; t != null; t = t.parent)
 				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c && c != null) return c;
 			return default;
 		}
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => InTree(includeInactive).OfType<T>().ToArray();
 
 		internal IEnumerable<Component> InTree(bool includeInactive)
 		{
@@ -77,9 +71,5 @@ namespace UnityEngine
 			foreach (var ch in transform.children.ToArray())
 				foreach (var c in ch.gameObject.InTree(includeInactive)) yield return c;
 		}
-
-		public static GameObject Find(string name) =>
-			EngineLoop.objects.FirstOrDefault(g => g.activeInHierarchy && (g.name == name || g.transform.Path() == name.TrimStart('/')));
-		public static GameObject FindWithTag(string tag) => EngineLoop.objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
 	}
 }

@@ -1,13 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): Object, the base of every engine object (null when destroyed).
 using System;
-using UnityEngine.SceneManagement;
-using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int nextId;
@@ -15,8 +11,6 @@ namespace UnityEngine
 		internal int id = ++nextId;
 		string objName;
 		public virtual string name { get => objName; set => objName = value; }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() => id;
 		internal Object Copy()
 		{
 			var o = (Object)MemberwiseClone();
@@ -40,7 +34,6 @@ namespace UnityEngine
 		{
 			if (obj) EngineLoop.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { if (obj) EngineLoop.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			var go = target as GameObject ?? (target as Component)?.gameObject;

@@ -35,10 +35,13 @@ namespace UnityEngine
 					string json = File.ReadAllText(file + ".json");
 					if (typeof(ScriptableObject).IsAssignableFrom(type))
 					{
-						var so = ScriptableObject.CreateInstance(type);
+						// As the engine loads an asset: its saved state first, then Awake and OnEnable.
+						var so = (ScriptableObject)Activator.CreateInstance(type, true);
 						so.name = Path.GetFileName(path);
 						JsonUtility.FromJsonOverwrite(json, so);
 						Blanks.FillAssets(so, new HashSet<object>(), 0);
+						EngineLoop.Send(so, "Awake");
+						EngineLoop.Send(so, "OnEnable");
 						asset = so;
 					}
 					else if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
@@ -54,14 +57,6 @@ namespace UnityEngine
 			return typeof(Component).IsAssignableFrom(type) && asset is GameObject g ? g.GetComponent(type) : null;
 		}
 
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			string dir = Path.Combine(Root, path);
-			if (!Directory.Exists(dir)) return new T[0];
-			return Directory.GetFiles(dir).Select(f => Path.GetFileNameWithoutExtension(f)).Distinct()
-				.Select(n => Load<T>(Path.Combine(path, n))).Where(a => a != null).ToArray();
-		}
-
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
 		public static Object[] FindObjectsOfTypeAll(Type type) =>
 			EngineLoop.AllComponents(false).Where(type.IsInstanceOfType).Concat(cache.Values.Where(type.IsInstanceOfType)).Distinct().ToArray<Object>();
@@ -72,7 +67,6 @@ namespace UnityEngine
 			op.isDone = true;
 			return op;
 		}
-		public static void UnloadAsset(Object asset) { }
 
 		// A prefab template from the JSON format {"name","components":[{"type","fields"}],"children":[...]}.
 		internal static GameObject Prefab(JsonElement e) => EngineLoop.MakeAsset(declared => Node(e, null, declared));
@@ -88,7 +82,9 @@ namespace UnityEngine
 					var t = EngineLoop.FindType(tn);
 					if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogWarning("Prefab component type not found: " + tn); continue; }
 					var comp = go.AddComponent(t);
-					if (c.ValueKind == JsonValueKind.Object && c.TryGetProperty("fields", out var f)) JsonUtility.FromJsonOverwrite(f.GetRawText(), comp);
+					if (c.ValueKind == JsonValueKind.Object && c.TryGetProperty("fields", out var f))
+						try { JsonUtility.FromJsonOverwrite(f.GetRawText(), comp); }
+						catch (Exception x) { Debug.LogException(x); }
 					declared.Add(comp);
 				}
 			if (e.TryGetProperty("children", out var ch))
@@ -103,13 +99,13 @@ namespace UnityEngine
 		const int MaxDepth = 3;
 		static readonly string[] assetTypes = { "Sprite", "Texture", "Texture2D", "AudioClip", "Material" };
 
-		internal static IEnumerable<FieldInfo> Serialized(Type type)
+		// Saved fields: public or [SerializeField]; for copying, an engine component keeps all its state (a Text's text).
+		internal static IEnumerable<FieldInfo> Serialized(Type type, bool copy = false)
 		{
 			for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component)
 				&& t != typeof(ScriptableObject) && t != typeof(Object) && t != typeof(object) && !typeof(Transform).IsAssignableFrom(t); t = t.BaseType)
 			{
-				// The engine's own components keep all their state (a Text's text); game code keeps what Unity saves.
-				bool engine = t.Namespace?.StartsWith("UnityEngine") == true;
+				bool engine = copy && t.Namespace?.StartsWith("UnityEngine") == true;
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if ((engine || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized) && !f.IsInitOnly && Saved(f.FieldType))
 						yield return f;
@@ -138,10 +134,11 @@ namespace UnityEngine
 			return a;
 		}
 
-		internal static void Fill(List<Component> declared)
+		// Fills the targets' fields; a Component field is first bound to a component of its type among `declared`.
+		internal static void Fill(List<Component> targets, List<Component> declared)
 		{
 			var seen = new HashSet<object>();
-			foreach (var c in declared.ToArray()) Fill(c, declared, 0, seen);
+			foreach (var c in targets.ToArray()) Fill(c, declared, 0, seen);
 		}
 
 		static Transform Child(Component c, string name)
@@ -153,11 +150,20 @@ namespace UnityEngine
 
 		static void Fill(Component c, List<Component> declared, int depth, HashSet<object> seen)
 		{
+			if (!seen.Add(c)) return;
+			for (var t = c.GetType(); t != typeof(Component); t = t.BaseType)
+				if (EngineLoop.Saved.TryGetValue(t.Name, out var saved)) EngineLoop.Guard(() => saved(c));
+			foreach (var x in c.gameObject.InTree(true).ToArray()) Fill(x, declared, depth, seen);
 			foreach (var f in Serialized(c.GetType()))
 			{
 				var ft = f.FieldType;
 				var v = f.GetValue(c);
-				if (!typeof(Object).IsAssignableFrom(ft)) { FillAssets(v, seen, 0); continue; }
+				if (!typeof(Object).IsAssignableFrom(ft))
+				{
+					if (v == null && (v = NewDefault(ft)) != null) f.SetValue(c, v);
+					FillAssets(v, seen, 0);
+					continue;
+				}
 				if (v != null) continue;
 				if (ft == typeof(GameObject)) v = depth < MaxDepth ? Child(c, f.Name).gameObject : null;
 				else if (typeof(Transform).IsAssignableFrom(ft)) v = depth < MaxDepth ? Child(c, f.Name) : null;
@@ -176,17 +182,29 @@ namespace UnityEngine
 			}
 		}
 
-		// Blank Sprite/Texture/AudioClip/Material for null fields of ScriptableObjects and serializable classes.
+		// As the engine loads saved state: a null string, array, list or serializable class is made empty.
+		static object NewDefault(Type t)
+		{
+			if (t == typeof(string)) return "";
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			if (t.IsValueType || t.IsAbstract || t.IsGenericType || !t.IsSerializable || typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return null;
+			try { return Activator.CreateInstance(t, true); }
+			catch { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
+		}
+
+		// Blank Sprite/Texture/AudioClip/Material for null fields of ScriptableObjects and serializable classes;
+		// other null saved fields made empty.
 		internal static void FillAssets(object o, HashSet<object> seen, int depth)
 		{
-			if (o == null || depth > 8 || o is string || o.GetType().IsValueType || (o is Object && o is not ScriptableObject) || !seen.Add(o)) return;
+			if (o == null || depth > 6 || o is string || o.GetType().IsValueType || (o is Object && o is not ScriptableObject) || !seen.Add(o)) return;
 			if (o is IList list) { foreach (var x in list) FillAssets(x, seen, depth + 1); return; }
 			if (o is not ScriptableObject && !o.GetType().IsSerializable) return;
 			foreach (var f in Serialized(o.GetType()))
 			{
 				var v = f.GetValue(o);
-				if (v == null && IsAsset(f.FieldType)) f.SetValue(o, BlankAsset(f.FieldType, f.Name));
-				else FillAssets(v, seen, depth + 1);
+				if (v == null && (v = IsAsset(f.FieldType) ? BlankAsset(f.FieldType, f.Name) : depth < 6 ? NewDefault(f.FieldType) : null) != null) f.SetValue(o, v);
+				FillAssets(v, seen, depth + 1);
 			}
 		}
 	}
@@ -222,13 +240,13 @@ namespace UnityEngine
 
 		static GameObject CopyTree(GameObject g, Dictionary<Object, Object> map)
 		{
-			var copy = new GameObject(g.name) { tag = g.tag, layer = g.layer, held = true };
+			var copy = new GameObject(g.name) { tag = g.tag, held = true };
 			copy.selfActive = g.selfActive;
 			map[g] = copy;
 			RectTransform a = (RectTransform)g.transform, b = (RectTransform)copy.transform;
 			b.localPosition = a.localPosition; b.localRotation = a.localRotation; b.localScale = a.localScale;
 			b.anchorMin = a.anchorMin; b.anchorMax = a.anchorMax; b.pivot = a.pivot; b.sizeDelta = a.sizeDelta;
-			b.offsetMin = a.offsetMin; b.offsetMax = a.offsetMax;
+			b.offsetMax = a.offsetMax;
 			map[a] = b;
 			foreach (var c in g.components.Skip(1))
 			{
@@ -245,7 +263,7 @@ namespace UnityEngine
 
 		static void CopyFields(object from, object to, Dictionary<Object, Object> map)
 		{
-			foreach (var f in Blanks.Serialized(from.GetType())) f.SetValue(to, Value(f.GetValue(from), map, 0));
+			foreach (var f in Blanks.Serialized(from.GetType(), true)) f.SetValue(to, Value(f.GetValue(from), map, 0));
 		}
 
 		static object Value(object v, Dictionary<Object, Object> map, int depth)
@@ -272,7 +290,7 @@ namespace UnityEngine
 			object copy;
 			try { copy = Activator.CreateInstance(t, true); }
 			catch { return v; }
-			foreach (var f in Blanks.Serialized(t)) f.SetValue(copy, Value(f.GetValue(v), map, depth + 1));
+			foreach (var f in Blanks.Serialized(t, true)) f.SetValue(copy, Value(f.GetValue(v), map, depth + 1));
 			return copy;
 		}
 	}

@@ -4,15 +4,12 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; internal set; }
-		public static float unscaledTime { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float fixedTime => time;
-		public static float smoothDeltaTime => deltaTime;
 		public static int frameCount { get; internal set; }
-		public static float realtimeSinceStartup => unscaledTime;
-		public static float timeSinceLevelLoad => time - EngineLoop.levelLoadTime;
+		public static float realtimeSinceStartup { get; internal set; }
 	}
 }

@@ -22,7 +22,7 @@ namespace UnityEngine
 		public static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrEmpty(json)) return null;
-			object o = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true);
+			object o = New(type);
 			using var doc = Parse(json);
 			return Fill(o, doc.RootElement, 0);
 		}
@@ -100,6 +100,10 @@ namespace UnityEngine
 			return target;
 		}
 
+		// Like the engine, a class without a parameterless constructor is made without running one.
+		static object New(Type t) => t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+			? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+
 		// What Unity's serializer leaves in place of null: "", empty arrays/lists, default instances.
 		static object Blank(Type t, int depth)
 		{
@@ -108,8 +112,8 @@ namespace UnityEngine
 			if (plain != null && !t.IsValueType) return Convert(Blank(plain, depth) ?? Activator.CreateInstance(plain), plain, t);
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-			if (depth < MaxDepth && IsCustom(t) && !t.IsValueType && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-				return Fill(Activator.CreateInstance(t, true), default, depth);
+			if (depth < MaxDepth && IsCustom(t) && !t.IsValueType)
+				return Fill(New(t), default, depth);
 			return null;
 		}
 
@@ -162,7 +166,7 @@ namespace UnityEngine
 				return list;
 			}
 			if (IsCustom(t) && depth < MaxDepth)
-				return Fill(cur ?? Activator.CreateInstance(t, true), v, depth);
+				return Fill(cur ?? New(t), v, depth);
 			return cur;
 		}
 

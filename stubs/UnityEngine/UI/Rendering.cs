@@ -134,10 +134,11 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public bool isPlaying { get; private set; }
 		public AudioClip lastOneShot { get; private set; }
-		public void Play() => isPlaying = clip;
+		// A blank clip has no length: a looping one keeps playing, any other ends at once.
+		public void Play() => isPlaying = clip && loop;
 		public void Stop() { isPlaying = false; time = 0; }
 		public void Pause() => isPlaying = false;
-		public void UnPause() => isPlaying = clip;
+		public void UnPause() => isPlaying = clip && loop;
 		public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
 		public void PlayOneShot(AudioClip clip, float volumeScale) => lastOneShot = clip;
 	}

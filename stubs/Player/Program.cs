@@ -42,6 +42,9 @@ namespace Player
 		{
 			server ??= GameServer.Server.Start(port);
 			EngineLoop.Reset();
+			// The server's clock runs with the game's time (which the loop advances in fixed steps), from now.
+			var origin = DateTimeOffset.UtcNow;
+			GameServer.Server.Clock = () => origin.AddSeconds(Time.realtimeSinceStartup);
 			var config = SingletonScriptableObject<GameConfig>.Instance;
 			config.apiUrl = new UriBuilder(config.apiUrl) { Port = port }.ToString();
 			config.bundleUrl = new UriBuilder(config.bundleUrl) { Port = port }.ToString();

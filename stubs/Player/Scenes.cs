@@ -10,7 +10,8 @@ namespace Player
 	public static class Scenes
 	{
 		// Tab groups the scenes' objects hold: "Type.field" -> tabs type, then one page type per tab ("Chat": a page
-		// holding chat tabs; chat pages get the chat types World, Clan, Private, Alliance in order).
+		// holding chat tabs; chat pages get the chat types World, Clan, Private, Alliance in order; "Skins": a page holding
+		// the owner's skinsUiTabs, one skins page per skin type in order).
 		static readonly Dictionary<string, string[]> tabs = new Dictionary<string, string[]>
 		{
 			["InterfaceController.menuTabs"] = new[] { "UiMenuTabs", "UiHeroTabContent", "UiSupportersTabContent", "UiArtifactsTabContent", "Chat", "UiStoreTabContent" },
@@ -22,11 +23,9 @@ namespace Player
 			["ClanController.pageUiTabs"] = new[] { "UiTabs", "UiClanTabContent", "UiTopClanTabContent", "UiMapTabContent", "UiAllianceTabContent" },
 			["ClanController.chatUiTabs"] = Chat("UiClanChatTabs"),
 			["DailyWindow.uiTabs"] = new[] { "UiTabs", "UiDailyRewardTabContent", "UiActivityBonusTabContent" },
-			["SettingsWindow.uiTabs"] = new[] { "UiTabs", "UiSettingsTabContent", "UiPowerModeSettingsTabContent" },
-			["StoreWindow.uiTabs"] = new[] { "UiTabs", "UiStoreRealTabContent", "UiStoreVirtualTabContent" },
-			["StoreWindow.skinsUiTabs"] = new[] { "UiTabs", "UiSkinsTabContent" },
-			["UiStoreTabContent.uiTabs"] = new[] { "UiTabs", "UiStoreRealTabContent", "UiStoreVirtualTabContent" },
-			["UiStoreTabContent.skinsUiTabs"] = new[] { "UiTabs", "UiSkinsTabContent" },
+			["SettingsWindow.uiTabs"] = new[] { "UiTabs", "UiSettingsTabContent", "UiPowerModeSettingsTabContent", "UiNewsTabContent" },
+			["StoreWindow.uiTabs"] = new[] { "UiTabs", "UiStoreRealTabContent", "UiStoreVirtualTabContent", "Skins" },
+			["UiStoreTabContent.uiTabs"] = new[] { "UiTabs", "UiStoreRealTabContent", "UiStoreVirtualTabContent", "Skins" },
 			["ClanDonationsWindow.uiTabs"] = new[] { "UiTabs", "UiClanDonationsTabContent", "UiClanDonationsTabContent" },
 			["SiegeInfoWindow.rightUiTabs"] = new[] { "UiTabs", "UiSiegeTableTabContent", "UiSiegeTableTabContent", "UiAllianceAttackTabContent" },
 			["BuildingInfoWindow.rightUiTabs"] = new[] { "UiTabs", "UiTextTableTabContnent", "UiTextTableTabContnent" },
@@ -41,9 +40,25 @@ namespace Player
 			["NoticeController.noticIcons"] = "E_NoticeType",
 			["UiMultiButton.buyButtons"] = 2,
 			["UiMultiButton.buyButtonTexts"] = 2,
+			["UiTopClanTabContent.uiClanCellMax"] = 10,
+			["ClanColorsWindow.uiClanColorButtons"] = 8,
+			["UiClanDungeonTabContent.enemies"] = 2,
+			["UiMapTabContent.uiMapItems"] = 6,
+			["UiSupporterCell.passiveSkillImages"] = 7,
+			["SupporterWindow.passiveSkillIcons"] = 8,
+			["SupporterWindow.passiveSkillNameTexts"] = 8,
+			["SupporterWindow.passiveSkillDescTexts"] = 8,
+			["SupporterWindow.passiveSkillLevelTexts"] = 8,
+			["GachaWindow.uiChests"] = 3,
+			["UiScrollTable.isNeedNextCellUpdate"] = true,
+			["InterfaceController.activeSkillViews"] = 6,
+			["UiDailyRewardTabContent.uiDailyRewardViews"] = 7,
+			["UiActivityBonusTabContent.uiActivityBonusViews"] = 4,
+			["UiAchievementCell.starImages"] = 5,
+			["RateAppWindow.starImages"] = 5,
 		};
 
-		// Prefab references the scenes' objects hold: "Type.field" -> the component the prefab carries.
+		// Prefab references the scenes' objects hold: "Type.field" -> the components the prefab carries (tagged as the first).
 		static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
 		{
 			["InterfaceController.digitFlyPrefab"] = "TextFly",
@@ -53,6 +68,7 @@ namespace Player
 			["SiegeController.digitFlyPrefab"] = "TextFly",
 			["GameController.bulletPrefab"] = "Bullet",
 			["UiChatTabContent.uiChatCellPrefab"] = "UiChatCell",
+			["DropController.dropPrefab"] = "Drop CircleCollider2D",
 		};
 
 		// Saved references to objects that start hidden in their scene: "Type.field".
@@ -66,7 +82,7 @@ namespace Player
 			"GotGiftWindow", "InputWindow", "LeagueWindow", "LoadingWindow", "OfflineBonusWindow", "PremiumWindow", "QuestsWindow",
 			"RateAppWindow", "SettingsWindow", "SiegeInfoWindow", "SiegeVictoryWindow", "StoreWindow", "SupporterRecoverWindow",
 			"SupporterWindow", "DailyWindow", "EventWindow", "EventRewardWindow", "TimeTravelWindow", "InventoryWindow",
-			"InviteFriendsWindow", "PremiumChatWindow", "WordsCollectWindow", "ProfileWindow", "MessageWindow"
+			"InviteFriendsWindow", "PremiumChatWindow", "WordsCollectWindow", "ProfileWindow", "RewardWindow", "MessageWindow"
 		};
 
 		public static void Register()
@@ -83,7 +99,7 @@ namespace Player
 			foreach (var e in values) On(e.Key, (c, f) => Set(c, f, e.Value));
 			foreach (var h in hidden) On(h, Hidden);
 			foreach (var e in prefabs)
-				On(e.Key, (c, f) => Set(c, f, EngineLoop.FindType(e.Value) is Type t ? EngineLoop.Prefab(f, t) : null));
+				On(e.Key, (c, f) => Set(c, f, Prefab(f, e.Value.Split(' '))));
 			On("UiScrollTable.", (c, f) => c.gameObject.AddComponent(EngineLoop.FindType("UnityEngine.UI.ScrollRect")));
 			foreach (var e in saved) EngineLoop.Saved[e.Key] = e.Value;
 			Scene("MainScene", () =>
@@ -160,26 +176,42 @@ namespace Player
 		}
 
 		// A tab group for owner's field: one UiTabButton and one page per tab.
-		static void Tabs(Component owner, string field, string[] spec)
+		static Component Tabs(Component owner, string field, string[] spec)
 		{
 			var group = Add(spec[0], owner.transform, field);
 			var button = EngineLoop.FindType("UiTabButton");
 			var page = EngineLoop.FindType("UiTabContent");
-			if (!group || button == null || page == null) return;
+			if (!group || button == null || page == null) return group;
 			int n = spec.Length - 1;
 			Array buttons = Array.CreateInstance(button, n), pages = Array.CreateInstance(page, n);
 			for (int i = 0; i < n; i++)
 			{
 				buttons.SetValue(Add("UiTabButton", group.transform, "button" + i), i);
-				var p = spec[i + 1] == "Chat" ? Add("UiTabContent", group.transform, "Chat") : Add(spec[i + 1], group.transform) ?? Add("UiTabContent", group.transform, spec[i + 1]);
+				var p = spec[i + 1] is "Chat" or "Skins" ? Add("UiTabContent", group.transform, spec[i + 1]) : Add(spec[i + 1], group.transform) ?? Add("UiTabContent", group.transform, spec[i + 1]);
 				if (spec[i + 1] == "Chat") Tabs(p, "subUiTabs", Chat("UiChatTabs"));
-				var chatType = Field(p.GetType(), "chatType");
+				if (spec[i + 1] == "Skins") Set(owner, "skinsUiTabs", Tabs(p, "subUiTabs", new[] { "UiTabs", "UiSkinsTabContent", "UiSkinsTabContent", "UiSkinsTabContent" }));
+				var chatType = Field(p.GetType(), "chatType") ?? Field(p.GetType(), "skinType");
 				chatType?.SetValue(p, Enum.ToObject(chatType.FieldType, i));
 				pages.SetValue(p, i);
 			}
 			Set(group, "uiTabButtons", buttons);
 			Set(group, "uiTabContents", pages);
+			// A page's saved reference to another page of the group points at that page.
+			foreach (Component p in pages)
+				foreach (Component q in pages)
+					foreach (var f in p.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+						if (f.FieldType == q.GetType() && p != q) f.SetValue(p, q);
 			Set(owner, field, group);
+			return group;
+		}
+
+		static GameObject Prefab(string name, string[] types)
+		{
+			var ts = Array.ConvertAll(types, EngineLoop.FindType);
+			if (Array.IndexOf(ts, null) >= 0) return null;
+			var go = EngineLoop.Prefab(name, ts);
+			go.tag = types[0];
+			return go;
 		}
 
 		static FieldInfo Field(Type t, string name)
@@ -205,6 +237,7 @@ namespace Player
 				}
 				value = a;
 			}
+			if (value is GameObject g && f != null && typeof(Component).IsAssignableFrom(f.FieldType)) value = g.GetComponent(f.FieldType);
 			f?.SetValue(c, value);
 		}
 

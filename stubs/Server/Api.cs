@@ -18,10 +18,11 @@ namespace GameServer
 		object UserJ(U u) => new { session_key = u.Key, user_id = u.Id, user_name = u.Name, user_social_name = u.SocialName };
 		object MemberJ(U u) => new { id = u.Id, name = u.Name, total_rubies = u.ClanRubies, total_clan_points = u.ClanPoints, online_last_time = (int)u.Online, stage_high = u.Stage };
 		object ShortJ(Clan c, double damage = 0) => new { c.id, c.name, c.level, c.color_id, c.alliance_id, damage };
+		// rating: the clan's 1-based place in clans/getList, as the client reads it (list row "4. name", the page of a pretender's clan).
 		object ClanJ(Clan c) => new
 		{
 			c.id, c.alliance_id, c.name, c.short_name, c.description, c.message, c.color_id, c.level, level_up_cost = 1000 * c.level,
-			rating = Members(c).Sum(u => u.Stage), members_count = Members(c).Count(), place_max = PlaceMax(c),
+			rating = clans.Keys.Count(id => id < c.id) + 1, members_count = Members(c).Count(), place_max = PlaceMax(c),
 			owner = users.TryGetValue(c.owner, out var o) ? o.Name : "", c.is_open, c.total_rubies, c.building_id, c.pretender_min_stage, c.points, c.co_owner,
 			skills = c.skills.Select((level, i) => new { id = i + 1, level })
 		};
@@ -171,7 +172,7 @@ namespace GameServer
 					var sizes = bundles.Select(b => new { bundle = b.Key, size = (long)b.Value.Length }).ToArray();
 					return new { size = new { android = sizes, ios = sizes } };
 				},
-				["services/getNews"] = r => new { news = "" },
+				["services/getNews"] = r => new { news = "Welcome! The new event has begun." },
 				["services/getTime"] = r => new { time = Time(Now) },
 
 				// users, sessions, social links
@@ -182,6 +183,7 @@ namespace GameServer
 					return UserJ(u);
 				},
 				["users/getSecret"] = r => { var u = r.U; return new { secret = (long)Random.Shared.Next(1, 1000000) }; },
+				["users/getUserInfo"] = r => users.TryGetValue(r.I("user_id"), out var u) ? new { name = u.Name, highest_stage = u.Stage, block_pm = u.BlockPm, clan_name = Find(u.Clan).name } : throw new Fail(400),
 				["users/get"] = r => new { name = r.U.Name, social_name = r.U.SocialName, is_cheat = r.U.Cheat, block_pm = r.U.BlockPm, last_premium_account_time = (int)r.U.Premium, last_time_update = (int)Now, block_chat = r.U.BlockChat },
 				["users/setName"] = r => r.U.Name = r.S("name"),
 				["users/setInfo"] = r => r.U.Platform = r.S("platform"),
@@ -417,21 +419,20 @@ namespace GameServer
 					return null;
 				},
 				["clans/owner/setColor"] = r => Mine(r.U).colors.Contains(r.I("color_id")) ? Mine(r.U).color_id = r.I("color_id") : throw new Fail(400),
-				["clans/owner/skill/list"] = r => new { skills = Mine(r.U).skills.Select((level, i) => new { id = i + 1, level, level_max = 10, cost = new { rubies = 100, clan_points = 100 } }) },
+				["clans/owner/skill/list"] = r => new { skills = Mine(r.U).skills.Select((level, i) => new { id = i + 1, level, level_max = 10, cost = new { rubies = 100, clan_points = 10 } }) },
 				["clans/owner/skill/upgrade"] = r =>
 				{
 					var c = Mine(r.U);
 					int i = r.I("skill_id") - 1;
 					if (i < 0 || i >= c.skills.Length || c.skills[i] >= 10) throw new Fail(400);
-					Spend(c, 100 * (c.skills[i] + 1), 100 * (c.skills[i] + 1));
+					Spend(c, 100 * (c.skills[i] + 1), 10 * (c.skills[i] + 1));
 					return ++c.skills[i];
 				},
-				// An open clan with room takes the player at once; otherwise the application waits for the owner.
+				// An open clan takes applications; each waits for the owner or co-owner (the client only lets pretenders apply to open clans).
 				["clans/pretenders/create"] = r =>
 				{
 					var c = clans.TryGetValue(r.I("clan_id"), out var x) && r.U.Clan == 0 ? x : throw new Fail(400);
-					if (c.is_open && Members(c).Count() < PlaceMax(c)) { r.U.Clan = c.id; r.U.Applied = 0; }
-					else r.U.Applied = c.id;
+					r.U.Applied = c.is_open ? c.id : throw new Fail(400);
 					return null;
 				},
 				["clans/pretenders/get"] = r => ClanJ(Find(r.U.Applied)),
@@ -461,6 +462,8 @@ namespace GameServer
 				{
 					var c = Mine(r.U);
 					if (c.alliance_id != 0) throw new Fail(400);
+					// The clan pays the client's allianceCreatePrice in rubies.
+					Spend(c, 1000);
 					var a = new Alliance { id = ++allianceIds, name = r.S("name"), owner_id = r.U.Id };
 					alliances[a.id] = a;
 					return c.alliance_id = a.id;
@@ -493,7 +496,8 @@ namespace GameServer
 				{
 					var c = Mine(r.U);
 					int id = r.I("alliance_id");
-					if (c.alliance_id != 0 || !invites.Contains((id, c.id))) throw new Fail(400);
+					// The member clans' levels add up to at most the client's allianceMembersCount (5).
+					if (c.alliance_id != 0 || !invites.Contains((id, c.id)) || AllianceClans(id).Sum(x => x.level) + c.level > 5) throw new Fail(400);
 					c.alliance_id = id;
 					invites.RemoveAll(i => i.clan == c.id);
 					return null;
@@ -573,7 +577,8 @@ namespace GameServer
 					var d = DungeonOf(c);
 					d.dmg[r.U.Id] = d.dmg.GetValueOrDefault(r.U.Id) + r.D("damage");
 					d.count[r.U.Id] = d.count.GetValueOrDefault(r.U.Id) + 1;
-					d.next[r.U.Id] = Now + 60;
+					// Longer than the client's clanDungeonAttackTimeLimit (3600 s), so an ad may cut it.
+					d.next[r.U.Id] = Now + 4 * 3600;
 					// Each clan dungeon attack earns the clan and the member 10 clan points.
 					c.points += 10; r.U.ClanPoints += 10;
 					c.donations.Add(new Donation { id = r.U.Id, name = r.U.Name, value = 10, date = (int)Now, donation_type = 2 });
@@ -588,9 +593,17 @@ namespace GameServer
 				["clans/members/dungeon/gotReward"] = r => { r.U.DungeonResultId = 0; return r.U.DungeonResult = 0; },
 			};
 			// Endpoints the client never calls: a plain success (an empty friends list for getSocialFriends).
-			foreach (var path in new[] { "users/getUserInfo", "users/getSocialFriends", "users/addInviteFriend", "users/updateCurrencies", "users/changeScrolls",
+			foreach (var path in new[] { "users/getSocialFriends", "users/addInviteFriend", "users/updateCurrencies", "users/changeScrolls",
 				"users/getDailyRewardTime", "users/setDailyRewardTime" })
 				d[path] = r => new { friends = None };
+			// Clan owner actions are refused (403) to plain members; handing over the clan or dismissing it, also to the co-owner.
+			// Every member reads the skill list.
+			var ownerOnly = new[] { "clans/owner/change", "clans/owner/setCoOwner", "clans/owner/cancelCoOwner", "clans/owner/dismiss" };
+			foreach (var path in d.Keys.Where(k => k.StartsWith("clans/owner/") && k != "clans/owner/skill/list").ToList())
+			{
+				var h = d[path];
+				d[path] = r => Find(r.U.Clan).owner == r.U.Id || Find(r.U.Clan).co_owner == r.U.Id && !ownerOnly.Contains(path) ? h(r) : throw new Fail(403);
+			}
 			return d;
 		}
 	}

@@ -19,6 +19,8 @@ namespace GameServer
 		public string AppVersion { get; set; } = "1.0";
 		// Unix seconds of the current siege and event; a test may move them.
 		public long SiegeStart, SiegeEnd, EventStart, EventEnd;
+		// The server's clock (the Date header and every time it answers); the player sets it to run with the game's time.
+		public static Func<DateTimeOffset> Clock = () => DateTimeOffset.UtcNow;
 
 		static readonly JsonSerializerOptions Opts = new JsonSerializerOptions { IncludeFields = true, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull };
 		HttpListener listener;
@@ -99,7 +101,7 @@ namespace GameServer
 			}
 			var res = ctx.Response;
 			res.StatusCode = status;
-			res.Headers["Date"] = DateTime.UtcNow.ToString("r");
+			res.Headers["Date"] = Clock().ToString("r");
 			res.ContentType = "application/json";
 			res.ContentLength64 = body.Length;
 			res.OutputStream.Write(body);
@@ -118,7 +120,7 @@ namespace GameServer
 		}
 
 		static string Json(object o) => JsonSerializer.Serialize(o, Opts);
-		static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		static long Now => Clock().ToUnixTimeSeconds();
 		static long Today => Now / 86400;
 
 		class Fail : Exception
@@ -183,7 +185,7 @@ namespace GameServer
 		readonly HashSet<string> transactions = new HashSet<string>();
 		readonly Dictionary<int, Dungeon> dungeons = new Dictionary<int, Dungeon>();
 		// Siege: joined building per clan, attacks, building owners and past owners (index = building id).
-		const int Buildings = 5;
+		const int Buildings = 6;
 		int siegeId = 1, clanIds, allianceIds, dungeonIds, giftIds;
 		readonly Dictionary<int, int> joined = new Dictionary<int, int>();
 		readonly List<Hit> hits = new List<Hit>();

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): AssetBundle, AssetBundleManifest and Caching over the stand-in's plain
 // bundle format. For the web side (DownloadHandlerAssetBundle): `AssetBundle.LoadFromText(string json)` makes a bundle
 // from a downloaded bundle file, and `Caching.MarkCached(string bundleName, Hash128 hash)` records a cached version.
-//   bundle:   {"name":"enemies","assets":[{"name":"Enemy_1","type":"GameObject","components":["Enemy"]},{"name":"icon","type":"Sprite"}]}
+//   bundle:   {"name":"enemies","assets":[{"name":"Enemy_1","type":"GameObject","components":["Enemy"]},{"name":"Robot","tag":"Robot",...},{"name":"icon","type":"Sprite"}]}
 //   manifest: {"bundles":[{"name":"enemies","hash":"<32 hex>","dependencies":[]}]}  (its one asset, "assetbundlemanifest")
 using System;
 using System.Collections.Generic;
@@ -57,6 +57,7 @@ namespace UnityEngine
 							else Debug.LogWarning("Bundle component type not found: " + c.GetString());
 						}
 					obj = EngineLoop.Prefab(name, types.ToArray());
+					if (a.TryGetProperty("tag", out var tag)) ((GameObject)obj).tag = tag.GetString();
 				}
 				else if (t != null && typeof(Object).IsAssignableFrom(t) && !t.IsAbstract)
 				{

@@ -68,12 +68,13 @@ namespace UnityEngine
 			return op;
 		}
 
-		// A prefab template from the JSON format {"name","components":[{"type","fields"}],"children":[...]}.
+		// A prefab template from the JSON format {"name","tag"?,"components":[{"type","fields"}],"children":[...]}.
 		internal static GameObject Prefab(JsonElement e) => EngineLoop.MakeAsset(declared => Node(e, null, declared));
 
 		static GameObject Node(JsonElement e, Transform parent, List<Component> declared)
 		{
 			var go = new GameObject(e.TryGetProperty("name", out var n) ? n.GetString() : "GameObject");
+			if (e.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
 			go.transform.SetParent(parent, false);
 			if (e.TryGetProperty("components", out var cs))
 				foreach (var c in cs.EnumerateArray())

@@ -24,7 +24,9 @@ namespace UnityEngine.Networking
 		public string error { get; private set; }
 		public bool isNetworkError { get; private set; }
 		public bool isHttpError => responseCode >= 400;
-		public bool isDone { get; private set; }
+		// Seen from the frame after the request was sent, as the header says.
+		public bool isDone { get => done && sentFrame != Time.frameCount; private set => done = value; }
+		bool done;
 		public float downloadProgress => isDone ? 1 : 0;
 		public float uploadProgress => isDone ? 1 : 0;
 		Dictionary<string, string> headers;
@@ -55,7 +57,7 @@ namespace UnityEngine.Networking
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			var op = new UnityWebRequestAsyncOperation { webRequest = this };
-			if (!isDone)
+			if (!done)
 			{
 				sentFrame = Time.frameCount;
 				Exchange();

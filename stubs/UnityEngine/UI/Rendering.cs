@@ -77,17 +77,54 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object { }
 
-	// Keeps the last state played, triggers set and parameter values.
+	// Keeps the last state played, triggers set and parameter values. The clips' animation events: a state played
+	// "<Name>[n]Animation" runs ClipLength seconds of animator time (while enabled, at speed) and sends On<Name>Animation
+	// halfway, then OnEnd<Name>Animation and On<Name>EndAnimation, to the behaviours of its object (of its parent's for
+	// a blank placeholder object that holds only the animator).
 	public class Animator : Behaviour
 	{
+		public const float ClipLength = 0.5f;
+		static readonly Dictionary<int, string> names = new Dictionary<int, string>();
 		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+		MonoBehaviour owner;
+		Coroutine clip;
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1;
 		public int lastState { get; private set; }
 		public string lastTrigger { get; private set; }
-		public static int StringToHash(string name) => name == null ? 0 : name.GetHashCode(StringComparison.Ordinal);
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0) => lastState = StringToHash(stateName);
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) => lastState = stateNameHash;
+		public static int StringToHash(string name)
+		{
+			if (name == null) return 0;
+			int h = name.GetHashCode(StringComparison.Ordinal);
+			names[h] = name;
+			return h;
+		}
+		public void Play(string stateName, int layer = -1, float normalizedTime = 0) => Play(StringToHash(stateName), layer, normalizedTime);
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0)
+		{
+			lastState = stateNameHash;
+			if (owner && clip != null) owner.StopCoroutine(clip);
+			var target = GetComponent<MonoBehaviour>() ? gameObject : transform.parent ? transform.parent.gameObject : null;
+			owner = target ? target.GetComponent<MonoBehaviour>() : null;
+			clip = owner && owner.isActiveAndEnabled && names.TryGetValue(stateNameHash, out var state) && state.EndsWith("Animation")
+				? owner.StartCoroutine(Clip(target, state.Substring(0, state.Length - 9).TrimEnd("0123456789".ToCharArray()))) : null;
+		}
+		System.Collections.IEnumerator Clip(GameObject target, string name)
+		{
+			bool half = false;
+			for (float t = 0; t < ClipLength; t += enabled ? Time.deltaTime * speed : 0)
+			{
+				if (!half && t >= ClipLength / 2) { half = true; Send(target, "On" + name + "Animation"); }
+				yield return null;
+			}
+			clip = null;
+			Send(target, "OnEnd" + name + "Animation");
+			Send(target, "On" + name + "EndAnimation");
+		}
+		static void Send(GameObject target, string message)
+		{
+			foreach (var c in target.components.ToArray()) EngineLoop.Send(c, message);
+		}
 		public void Update(float deltaTime) { }
 		public void Rebind() { }
 		public void SetTrigger(string name) { lastTrigger = name; parameters[StringToHash(name)] = true; }

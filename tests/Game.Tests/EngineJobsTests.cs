@@ -1,0 +1,191 @@
+using System;
+using Assets.SimpleAndroidNotifications;
+using UnityEngine;
+using Xunit;
+
+// Jobs the engine runs by itself: N1 the sync loop and anti-cheat, N2 notifications on pause, N3 the tutorial.
+public class EngineJobsTests
+{
+	static DataCenter Dc => DataCenter.Instance;
+	static bool Live<T>() where T : UnityEngine.Object => Session.Find<T>() != null;
+	static float SyncTime => (float)GameConfig.Instance.networkUpdateTime;
+
+	// Plays the basic tutorial the way its hints ask, until it is complete.
+	static void PlayTutorial(Session s)
+	{
+		for (int i = 0; i < 3000 && !TutorialController.IsCompleteBasicTutorial; i++)
+		{
+			int step = TutorialController.Step;
+			// The robot's bonus may be offered for an ad: the player accepts.
+			if (Live<MessageWindow>()) s.Do("call MessageWindow OnClickOkButton");
+			if (Live<WeakPoint>()) s.Do("tap WeakPoint");
+			else if (step == 7 && Session.Find<Robot>()?.Interactable == true) s.Do("tap Robot");
+			else if (Live<Enemy>()) s.Do("tap Enemy");
+			if (Live<Drop>()) s.Do("tap Drop");
+			if (step == 2 || step == 8 && Dc.HeroData.Level < Dc.ActiveSkillManager.ActiveSkills[0].unlockLevel)
+			{
+				if (Dc.Gold >= Dc.HeroData.GetPrice(1)) s.Do("call UiMenuTabs OnClickTabButton 0", "call UiHeroCell OnClickUpgradeButton");
+			}
+			else if (step == 3 && Dc.Gold >= Dc.SupporterManager.SupporterData[0].GetPrice(1)) HireSupporter(s);
+			else if (step == 8 && Dc.Gold >= Dc.ActiveSkillManager.ActiveSkills[0].Price) s.Do("call UiMenuTabs OnClickTabButton 0", "call UiActiveSkillCell OnClickUpgradeButton");
+			else if (step == 9) s.Do("call UiActiveSkillView OnClickButton");
+			s.Do("wait 0.1");
+		}
+	}
+
+	static void HireSupporter(Session s) => s.Do("call UiMenuTabs OnClickTabButton 1", "wait 0.1", "call UiSupporterCell OnClickUpgradeButton");
+
+	// A new player past the basic tutorial, the limited-reward gifts of the first full sync taken.
+	static Session PastTutorial()
+	{
+		var s = Session.NewPlayer();
+		PlayTutorial(s);
+		Assert.True(TutorialController.IsCompleteBasicTutorial, "stopped at step " + TutorialController.Step);
+		TakeGifts(s);
+		return s;
+	}
+
+	static void TakeGifts(Session s)
+	{
+		for (int i = 0; i < 20; i++) { if (Live<GiftWindow>()) s.Do("call GiftWindow OnClickGetButton"); s.Do("wait 0.5"); }
+	}
+
+	static bool ServerSaysCheat()
+	{
+		bool? cheat = null;
+		NetworkController.Instance.GetCheatUser(v => cheat = v, null);
+		EngineLoop.RunUntil(() => cheat != null, 10);
+		return cheat == true;
+	}
+
+	[Fact]
+	public void TutorialStepsCompleteAsPlayedThenSyncGoesOn()
+	{
+		using var s = Session.NewPlayer();
+		Assert.Equal(0, TutorialController.Step);
+		Assert.False(TutorialController.IsCompleteBasicTutorial);
+		s.Do("wait 10");
+		// NetworkProcess stops after users/getCurrency: no event is asked for.
+		Assert.Null(Dc.EventManager.CurrentEvent);
+
+		PlayTutorial(s);
+		Assert.True(TutorialController.IsCompleteBasicTutorial, "stopped at step " + TutorialController.Step);
+		Assert.Equal(3, Dc.QuestManager.CurrentQuests.FindAll(q => q.isTutorial).Count);
+		TakeGifts(s);
+		Assert.NotNull(Dc.EventManager.CurrentEvent);
+
+		// The tutorial quests: done as played, rewarded in the quests window.
+		for (int i = 0; i < 2000 && Dc.QuestManager.CurrentQuests.Exists(q => q.QuestStatus == E_QuestStatus.Available); i++)
+		{
+			if (Live<GiftWindow>()) s.Do("call GiftWindow OnClickGetButton");
+			if (Live<Enemy>()) s.Do("tap Enemy");
+			if (Live<Drop>()) s.Do("tap Drop");
+			if (Dc.Gold >= Dc.SupporterManager.SupporterData[0].GetPrice(1)) HireSupporter(s);
+			s.Do("call UiActiveSkillView OnClickButton", "wait 0.1");
+		}
+		for (int i = 0; i < 5 && Dc.QuestManager.CurrentQuests.Exists(q => q.isTutorial); i++)
+			s.Do("call InterfaceController OnClickQuestButton", "wait 1", "call QuestsWindow OnClickQuest 0", "wait 1",
+				"call GiftWindow OnClickGetButton", "wait 1", "call QuestsWindow OnClickCloseButton", "wait 1");
+		Assert.True(TutorialController.IsCompleteTutorialQuests);
+		// The restarted NetworkProcess goes on to the daily quests.
+		Assert.True(s.Until(() => Dc.QuestManager.CurrentQuests.Count > 0 && !Dc.QuestManager.CurrentQuests.Exists(q => q.isTutorial), 20));
+	}
+
+	[Fact]
+	public void TutorialStepDoneEarlyEndsWhenReached()
+	{
+		using var s = Session.NewPlayer();
+		for (int i = 0; i < 1000 && Dc.Gold < Dc.SupporterManager.SupporterData[0].GetPrice(1) + Dc.HeroData.GetPrice(1); i++)
+		{
+			if (Live<Enemy>()) s.Do("tap Enemy");
+			if (Live<Drop>()) s.Do("tap Drop");
+			s.Do("wait 0.1");
+		}
+		Assert.Equal(2, TutorialController.Step);
+		// Step 3's deed (hire a supporter) before step 2's (upgrade the hero): the step waits for its own deed.
+		HireSupporter(s);
+		s.Do("wait 0.5");
+		Assert.True(Statistics.LevelUpSupporters > 0);
+		Assert.Equal(2, TutorialController.Step);
+		s.Do("call UiMenuTabs OnClickTabButton 0", "call UiHeroCell OnClickUpgradeButton", "wait 0.5");
+		Assert.True(TutorialController.Step >= 4);
+	}
+
+	[Fact]
+	public void SyncLoopSendsHighStageAndCheatAfterDetection()
+	{
+		using var s = PastTutorial();
+		Assert.True(s.Until(() => Statistics.IsSyncHighestStage, SyncTime + 10));
+		Assert.False(ServerSaysCheat());
+
+		// The detector's report reaches GameController.OnCheatDetection: the event is dropped.
+		Assert.NotNull(Dc.EventManager.CurrentEvent);
+		s.Do("call CheatController OnObscuredDetected");
+		Assert.True(CheatController.IsCheat);
+		Assert.False(CheatController.IsSync);
+		Assert.Equal(1, CheatController.ObscuredCheatCount);
+		Assert.Null(Dc.EventManager.CurrentEvent);
+		// The next round of the loop sends users/setCheat.
+		Assert.True(s.Until(() => CheatController.IsSync, SyncTime + 5));
+		Assert.True(ServerSaysCheat());
+	}
+
+	[Fact]
+	public void CrystalsAboveLimitMarkCheaterOnNextStart()
+	{
+		var first = PastTutorial();
+		long limit = GameConfig.Instance.crystalsAmount;
+		// Up to the limit exactly (the robot may have given some already).
+		first.Do("call GameController ReceivengCurrencies", "wait 1");
+		first.Do("call GameController ChangeCurrency 0 " + (limit - Dc.Crystals), "wait 2");
+		first.Quit();
+		var second = new Session(first);
+		Assert.True(second.Until(() => Session.Find<GameController>() != null));
+		second.Do("wait 10");
+		Assert.Equal(limit, Dc.Crystals);
+		Assert.False(CheatController.IsCheat);
+
+		second.Do("call GameController ChangeCurrency 0 1", "wait 2");
+		second.Quit();
+		using var third = new Session(first);
+		Assert.True(third.Until(() => CheatController.IsCheat && CheatController.IsSync, 30));
+		Assert.True(ServerSaysCheat());
+	}
+
+	[Fact]
+	public void PauseSchedulesNotificationsAndResumeClearsThem()
+	{
+		using var s = Session.NewPlayer();
+		// An event that starts in an hour: the player is told when it starts.
+		s.Server.EventStart = GameServer.Server.Clock().ToUnixTimeSeconds() + 3600;
+		s.Server.EventEnd = s.Server.EventStart + 3600;
+		PlayTutorial(s);
+		TakeGifts(s);
+		Assert.Equal(E_EventStatus.Wait, Dc.EventManager.CurrentEvent.EventStatus);
+		s.Do("pause");
+		var config = GameConfig.Instance;
+		var scheduled = NotificationManager.Scheduled;
+		Assert.Equal(config.notificationOfflineBonusTimes.Length + config.notificationComeBackTimes.Length + 1, scheduled.Count);
+		Assert.Contains(scheduled, n => n.Delay == TimeSpan.FromSeconds(config.notificationComeBackTimes[0]));
+		Assert.DoesNotContain(scheduled, n => n.Message.StartsWith("notification_"));
+		long untilStart = s.Server.EventStart - GameServer.Server.Clock().ToUnixTimeSeconds();
+		Assert.Contains(scheduled, n => Math.Abs(n.Delay.TotalSeconds - untilStart) < 5);
+		s.Do("resume");
+		Assert.Empty(scheduled);
+	}
+
+	[Fact]
+	public void NotificationsOffInSettingsScheduleNothing()
+	{
+		using var s = Session.NewPlayer();
+		s.Do("call InterfaceController OnClickSettingsButton", "wait 1", "call SettingsWindow OnClickNotificationButton");
+		Assert.False(GameSettings.Notification);
+		s.Do("wait 2", "pause");
+		Assert.Empty(NotificationManager.Scheduled);
+		// The offline time is still saved.
+		Assert.Equal(TimeManager.Instance.NetworkDateTime.Ticks, Dc.OfflineTime);
+		s.Do("resume", "call SettingsWindow OnClickNotificationButton", "pause");
+		Assert.NotEmpty(NotificationManager.Scheduled);
+		s.Do("resume");
+	}
+}

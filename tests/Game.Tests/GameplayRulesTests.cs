@@ -1,0 +1,116 @@
+using UnityEngine;
+using Xunit;
+
+// The rules the main screen's jobs rest on (JOBS.md B2, C5; issue 6): a boss that outlasts its timer fails the fight
+// and kills a supporter, the boss button, stages and locations, reviving, and the chest's weighted pick.
+public class GameplayRulesTests
+{
+	static DataCenter Dc => DataCenter.Instance;
+
+	// Kills normal enemies with a strong hero until the stage boss shows, from the supporters' page.
+	internal static void MeetTheBoss(Session s)
+	{
+		Dc.Gold = 1e7;
+		s.Do("call UiHeroCell OnClickUpgradeXButton");
+		MainScreenTests.Tab(s, 1);
+		for (int i = 0; i < 40 && Dc.CurrentEnemy.EnemyType != E_EnemyType.Boss; i++) MainScreenTests.Kill(s);
+		Assert.Equal(E_EnemyType.Boss, Dc.CurrentEnemy.EnemyType);
+	}
+
+	// The boss outlasts its timer while a supporter just hired attacks it: the fight is failed and a supporter dies.
+	static void FailTheBossWithASupporter(Session s)
+	{
+		s.Do("wait " + (Dc.BossTime - 1.5f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+		Dc.Gold = Dc.SupporterManager.SupporterData[0].BaseUpgradePrice;
+		s.Do("call UiSupporterCell OnClickUpgradeButton");
+		Assert.True(Dc.SupporterManager.SupporterData[0].IsAlive);
+		Assert.True(s.Until(() => Dc.IsFailBoss, 3));
+		Assert.False(Dc.SupporterManager.SupporterData[0].IsAlive);
+	}
+
+	[Fact]
+	public void BossButtonPausesAndResumesAndARunOutTimerFailsTheFight()
+	{
+		using var s = MainScreenTests.Veteran();
+		MeetTheBoss(s);
+		s.Do("call UiStageInfoView OnClickBossButton", "wait 1.5");
+		Assert.True(Dc.IsPauseBoss);
+		Assert.Equal(E_EnemyType.Normal, Dc.CurrentEnemy.EnemyType);
+		s.Do("call UiStageInfoView OnClickBossButton", "wait 1.5");
+		Assert.False(Dc.IsPauseBoss);
+		Assert.Equal(E_EnemyType.Boss, Dc.CurrentEnemy.EnemyType);
+		int killedBoss = Statistics.KilledBoss;
+		FailTheBossWithASupporter(s);
+		Assert.Equal(killedBoss, Statistics.KilledBoss);
+		Assert.True(Dc.IsPauseBoss);
+		s.Do("wait 0.5");
+		Assert.Equal(E_EnemyType.Normal, Dc.CurrentEnemy.EnemyType);
+		Assert.Equal(1, Dc.StageManager.CurrentStage);
+		Assert.True(Session.Find<SupporterRecoverWindow>().IsShow());
+		// Reviving costs crystals by the time left; without them nothing happens.
+		SupporterData sup = Dc.SupporterManager.SupporterData[0];
+		long price = GameConfig.Instance.GetRecoverPrice(sup.DeadTime, 0);
+		Assert.True(price > 0);
+		s.Do("call SupporterRecoverWindow OnClickOkButton", "wait 0.5");
+		Assert.False(sup.IsAlive);
+		Dc.Crystals = 1000;
+		s.Do("call UiSupporterCell OnClickUpgradeButton", "wait 1");
+		Assert.True(sup.IsAlive);
+		Assert.True(Dc.Crystals < 1000 && Dc.Crystals >= 1000 - price);
+	}
+
+	[Fact]
+	public void DeadSupporterRevivesFreeWhenItsTimerEnds()
+	{
+		using var s = MainScreenTests.Veteran();
+		MeetTheBoss(s);
+		FailTheBossWithASupporter(s);
+		SupporterData sup = Dc.SupporterManager.SupporterData[0];
+		Assert.True(sup.DeadTime > 500);
+		s.Do("call SupporterRecoverWindow OnClickCloseButton");
+		Assert.True(s.Until(() => sup.IsAlive, GameConfig.Instance.GetRecoverTime(0) + 5));
+		Assert.Equal(0, Dc.Crystals);
+		Assert.Equal(0, GameConfig.Instance.GetRecoverPrice(sup.DeadTime, 0));
+	}
+
+	[Fact]
+	public void StagesAdvanceAndTheFifthBossLeadsToTheNextLocation()
+	{
+		using var s = MainScreenTests.Veteran();
+		MeetTheBoss(s);
+		int location = Dc.StageManager.CurrentLocationId;
+		for (int i = 0; i < 100 && Dc.StageManager.CurrentStage < 6; i++) MainScreenTests.Kill(s);
+		Assert.Equal(6, Dc.StageManager.CurrentStage);
+		Assert.Equal(5, Statistics.KilledBoss);
+		Assert.NotEqual(location, Dc.StageManager.CurrentLocationId);
+		Assert.True(s.Until(() => Session.Find<Background>() != null, 5));
+		Assert.StartsWith("Background_" + Dc.StageManager.CurrentLocation.backgroundIndex, Session.Find<Background>().name);
+		Assert.True(s.Until(() => GameController.Instance.InputController.IsEnabled, 5));
+	}
+
+	// The chest picks among the artifacts not owned yet, by their weights: each comes once, then none is left.
+	[Fact]
+	public void ChestsGiveEachArtifactOnceThenNothing()
+	{
+		using var s = MainScreenTests.Veteran();
+		Dc.Fragments = 1000;
+		var ids = new System.Collections.Generic.HashSet<int>();
+		long spent = 0;
+		for (int i = 0; i < GameConfig.Instance.artifactCount; i++)
+		{
+			spent += GameConfig.Instance.GetNextArtifactPrice(i);
+			int id = GameController.Instance.BuyArtifact();
+			Assert.True(ids.Add(id));
+			Assert.Equal(1, Dc.ArtifactManager.Artifacts[id].Level);
+		}
+		Assert.Equal(1000 - spent, Dc.Fragments);
+		Assert.Empty(Dc.ArtifactManager.GetAvailableArtifactsProbabilities());
+		Assert.Equal(-1, GameController.Instance.BuyArtifact());
+		Assert.Equal(1000 - spent, Dc.Fragments);
+		// Not enough fragments: nothing is bought.
+		Dc.ArtifactManager.Artifacts[0].Level = 0;
+		Dc.Fragments = GameConfig.Instance.GetNextArtifactPrice(5) - 1;
+		Assert.Equal(-1, GameController.Instance.BuyArtifact());
+		Assert.Equal(0, Dc.ArtifactManager.Artifacts[0].Level);
+	}
+}

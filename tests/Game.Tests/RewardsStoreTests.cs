@@ -1,0 +1,322 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+// Rewards, quests, store, ads and inventory (jobs E1-E5, F1-F5), and the rules of the first commit that rest on the
+// outside stand-ins: the prefs crypto key, an unpaid purchase, the hourly ad limit.
+public class RewardsStoreTests
+{
+	static DataCenter Dc => DataCenter.Instance;
+
+	// A player past the tutorial on a later run (the network process then loads the rewards); the limited rewards
+	// shown first are collected.
+	static Session Veteran(Session first = null)
+	{
+		first ??= Session.NewPlayer();
+		TutorialController.IsCompleteBasicTutorial = TutorialController.IsCompleteTutorialQuests = true;
+		first.Quit();
+		var s = new Session(first);
+		Assert.True(s.Until(() => Session.Find<InterfaceController>() != null));
+		s.Do("wait 5");
+		while (Session.Find<GiftWindow>() != null) s.Do("call GiftWindow OnClickGetButton", "wait 2");
+		return s;
+	}
+
+	static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+
+	static UiStoreCell StoreCell(int id) => Array.Find(UnityEngine.Object.FindObjectsOfType<UiStoreCell>(), c => Field<StoreItem>(c, "storeItem").id == id);
+
+	static UiSkinCell SkinCell(int id) => Array.Find(UnityEngine.Object.FindObjectsOfType<UiSkinCell>(), c => Field<Skin>(c, "skin").skinId == id);
+
+	static void StoreTab(Session s, int tab)
+	{
+		s.Do("call InterfaceController OnClickStoreButton", "wait 0.5");
+		Session.Find<StoreWindow>().GetComponentsInChildren<UiTabs>()[0].OnClickTabButton(tab);
+		s.Do("wait 0.5");
+	}
+
+	// What the server holds, asked through the game's own request.
+	static T Ask<T>(Session s, Func<Action<T>, UnityWebRequest> request) where T : class
+	{
+		T answer = null;
+		request(a => answer = a);
+		Assert.True(s.Until(() => answer != null, 10));
+		return answer;
+	}
+
+	static long ServerCrystals(Session s) => Ask<Response.UserCurrencies>(s, ok => NetworkController.Instance.GetUserCurrencies(ok, null)).crystals;
+
+	static long AllCrystals => Dc.Crystals + Dc.CachedCrystals;
+
+	[Fact]
+	public void E1_OfflineGoldIsDoubledByAnAd()
+	{
+		using var s = Veteran();
+		s.Do("pause");
+		Dc.OfflineTime -= TimeSpan.FromHours(2).Ticks; // two hours away
+		s.Do("resume", "wait 2");
+		double bonus = DataCenter.OfflineBonusGold;
+		Assert.True(bonus > 0);
+		s.Do("call InterfaceController OnClickOfflineBonusButton", "wait 0.5", "call OfflineBonusWindow OnClickAdsButton");
+		Assert.True(s.Until(() => Dc.Gold >= 2 * bonus, 20));
+		Assert.Equal(0, DataCenter.OfflineBonusGold);
+		Assert.Equal(1, AdsController.AdsLimitCount);
+	}
+
+	[Fact]
+	public void E2_DailyLoginAndActivityRewardsOncePerStep()
+	{
+		using var s = Veteran();
+		long crystals = Dc.Crystals, server = ServerCrystals(s);
+		s.Do("call InterfaceController OnClickDailyButton", "wait 0.5", "call UiDailyRewardTabContent OnClickDailyRewardButton", "wait 2");
+		Assert.Equal(1, Dc.CollectDailyRewardCount);
+		Assert.Equal(crystals + 10, Dc.Crystals);
+		Assert.False(Dc.DailyRewardManager.CheckDailyReward()); // claimed today
+		Assert.NotNull(Session.Find<GotGiftWindow>());
+		s.Do("call GotGiftWindow OnClickCloseButton");
+		Session.Find<DailyWindow>().UiTabs.OnClickTabButton(1);
+		Assert.False(Dc.ActivityBonusManager.CheckActivityBonus()); // five minutes not played yet
+		Dc.InGameTodayTime = 300;
+		s.Do("call UiActivityBonusTabContent OnClickGetButton", "wait 2");
+		Assert.Equal(1, Dc.ActivityBonusManager.CollectActiveBonusCount);
+		Assert.Equal(crystals + 15, Dc.Crystals);
+		Assert.False(Dc.ActivityBonusManager.CheckActivityBonus());
+		Assert.Equal(server + 15, ServerCrystals(s));
+	}
+
+	[Fact]
+	public void E3_AchievementRewardIsClaimedOnce()
+	{
+		using var s = Veteran();
+		for (int i = 0; i < 100; i++) s.Do("tap Enemy");
+		var taps = Dc.AchievementManager.Achievements[8];
+		Assert.True(taps.IsReward());
+		long crystals = AllCrystals;
+		s.Do("call InterfaceController OnClickAchievementsButton", "wait 0.5");
+		var cell = Array.Find(UnityEngine.Object.FindObjectsOfType<UiAchievementCell>(), c => Field<Achievement>(c, "achievement") == taps);
+		cell.OnClickButton();
+		s.Do("wait 2");
+		Assert.Equal(crystals + 5, AllCrystals);
+		Assert.False(taps.IsReward());
+		cell.OnClickButton(); // already claimed: nothing more
+		s.Do("wait 2");
+		Assert.Equal(crystals + 5, AllCrystals);
+		Assert.Equal(1, taps.RewardLevel);
+	}
+
+	[Fact]
+	public void E4_DailyQuestProgressClaimAndSwap()
+	{
+		using var s = Veteran();
+		var quests = Dc.QuestManager.CurrentQuests;
+		Assert.Equal(3, quests.Count);
+		Dc.Gold = 1e9;
+		Session.Find<UiMenuTabs>().OnClickTabButton(1);
+		s.Do("wait 0.5");
+		var upgrade = Session.Find<UiSupporterCell>().GetComponentsInChildren<UiMultiButton>()[0];
+		for (int i = 0; i < 10; i++) upgrade.OnClickFirstButton();
+		var supporters = quests.Find(q => q.questType == E_QuestType.UpgradeSupporters);
+		Assert.Equal(E_QuestStatus.Complete, supporters.QuestStatus);
+		long crystals = Dc.Crystals, server = ServerCrystals(s);
+		s.Do("call InterfaceController OnClickQuestButton");
+		Assert.True(s.Until(() => Session.Find<GiftWindow>() != null, 10));
+		s.Do("call GiftWindow OnClickGetButton", "wait 2");
+		Assert.Equal(E_QuestStatus.Rewarded, supporters.QuestStatus);
+		Assert.Equal(crystals + 10, Dc.Crystals);
+		Assert.Equal(server + 10, ServerCrystals(s));
+		// A quest not complete gives nothing when opened.
+		var levels = quests.Find(q => q.questType == E_QuestType.CompleteLevels);
+		var cell = Array.Find(UnityEngine.Object.FindObjectsOfType<UiQuestSelectButton>(), c => Field<int>(c, "questIndex") == quests.IndexOf(levels));
+		cell.OnClickQuest();
+		s.Do("wait 2");
+		Assert.Equal(E_QuestStatus.Available, levels.QuestStatus);
+		Assert.Equal(crystals + 10, Dc.Crystals);
+		// One swap a day.
+		cell.OnClickChangeQuest();
+		s.Do("wait 0.5", "call MessageWindow OnClickOkButton", "wait 2");
+		Assert.False(Dc.QuestManager.IsChangeQuestAvailable);
+		Assert.DoesNotContain(quests, q => q.questType == E_QuestType.CompleteLevels);
+		Assert.Contains(quests, q => q.questType == E_QuestType.UseWeakPoints);
+	}
+
+	[Fact]
+	public void E5_InviteGiftPushedByServerIsCollectedOnce()
+	{
+		var ann = Veteran();
+		int annId = User.Id;
+		long server = ServerCrystals(ann);
+		ann.Quit();
+		Directory.Move(ann.DataPath, ann.DataPath + ".ann");
+		// Bob's first run opens Ann's invite link.
+		var bob = new Session(ann);
+		Firebase.DynamicLinks.DynamicLinks.RaiseReceived("https://invite.example/?invite_code=user_" + annId);
+		Assert.True(bob.Until(() => Session.Find<MessageWindow>() != null || Session.Find<LoginWindow>() != null));
+		if (Session.Find<MessageWindow>() != null) bob.Do("call MessageWindow OnClickOkButton");
+		Assert.True(bob.Until(() => Session.Find<LoginWindow>() != null));
+		bob.Do("call LoginWindow OnClickGuestButton", "wait 0.5", "call InputField set_text Bob", "call InputWindow OnClickOkButton");
+		Assert.True(bob.Until(() => Session.Find<InterfaceController>() != null));
+		bob.Quit();
+		Directory.Delete(bob.DataPath, true);
+		Directory.Move(ann.DataPath + ".ann", ann.DataPath);
+		using var back = new Session(bob);
+		Assert.True(back.Until(() => Session.Find<GiftWindow>() != null, 20));
+		long crystals = Dc.Crystals;
+		back.Do("call GiftWindow OnClickGetButton", "wait 2");
+		Assert.Equal(crystals + 50, Dc.Crystals);
+		Assert.Equal(server + 50, ServerCrystals(back));
+		back.Quit();
+		using var again = new Session(back);
+		Assert.True(again.Until(() => Session.Find<InterfaceController>() != null));
+		Assert.False(again.Until(() => Session.Find<GiftWindow>() != null, 8));
+	}
+
+	[Fact]
+	public void F1_StoreItemsForCrystalsAndForAnAd()
+	{
+		using var s = Veteran();
+		long server = ServerCrystals(s);
+		StoreTab(s, 1);
+		Assert.Equal(100, Dc.Crystals);
+		StoreCell(3).OnClickBuyButton(); // gold for 50 crystals
+		s.Do("wait 2");
+		Assert.Equal(50, Dc.Crystals);
+		Assert.Equal(server - 50, ServerCrystals(s));
+		Assert.True(Dc.Gold + Dc.CachedGold > 0);
+		// Not enough crystals: nothing is bought.
+		var damage = StoreCell(26); // 500 crystals
+		Assert.False(Field<Button>(damage, "buyButton").interactable);
+		damage.OnClickBuyButton();
+		s.Do("wait 2");
+		Assert.Equal(50, Dc.Crystals);
+		Assert.Equal(0, Dc.StoreDamageModifier);
+		// For an ad.
+		double gold = Dc.Gold + Dc.CachedGold;
+		StoreCell(0).OnClickBuyButton();
+		s.Do("wait 1");
+		Assert.True(Dc.Gold + Dc.CachedGold > gold);
+	}
+
+	[Fact]
+	public void F2_RealMoneyGoodsOnlyWhenPaid()
+	{
+		using var s = Veteran();
+		StoreTab(s, 0);
+		long crystals = Dc.Crystals;
+		StoreCell(14).OnClickBuyButton(); // billing answers unpaid
+		s.Do("wait 2");
+		Assert.Equal(crystals, Dc.Crystals);
+		Assert.False(PurchaseHandler.Instance.IsPurchaseProcess);
+		Assert.False(Session.Find<LoadingWindow>()?.IsShow() ?? false);
+		Assert.True(AdsController.IsShowAds);
+		StandardPurchasingModule.MarkPaid("crystals100");
+		StoreCell(14).OnClickBuyButton();
+		s.Do("wait 2");
+		Assert.Equal(crystals + 100, Dc.Crystals);
+		Assert.False(AdsController.IsShowAds);
+		s.Do("call MessageWindow OnClickOkButton");
+		// Premium: unpaid, then paid.
+		StoreCell(23).OnClickBuyButton();
+		s.Do("wait 0.5", "call PremiumWindow OnClickOkButton", "wait 2");
+		Assert.False(Dc.IsPremium);
+		StandardPurchasingModule.MarkPaid("premiumAccount");
+		s.Do("call PremiumWindow OnClickOkButton", "wait 2");
+		Assert.True(Dc.IsPremium);
+		Assert.True(Dc.PremiumEndingTime > DateTime.UtcNow.AddDays(29));
+		var user = Ask<Response.UserData>(s, ok => NetworkController.Instance.GetUser(ok, null));
+		Assert.True(user.last_premium_account_time.UnixTimeToDateTime() > DateTime.UtcNow.AddDays(29));
+	}
+
+	[Fact]
+	public void F3_BuyAndDressHeroSkins()
+	{
+		using var s = Veteran();
+		long server = ServerCrystals(s);
+		StoreTab(s, 2);
+		Assert.Equal(0, Dc.HeroData.HeadSkinId);
+		SkinCell(3).OnClickButton(); // 100 crystals
+		s.Do("wait 2");
+		Assert.True(Dc.SkinManager.Skins[3].IsOpen);
+		Assert.Equal(3, Dc.HeroData.HeadSkinId);
+		Assert.Equal(0, Dc.Crystals);
+		Assert.Equal(server - 100, ServerCrystals(s));
+		SkinCell(0).OnClickButton();
+		Assert.Equal(0, Dc.HeroData.HeadSkinId);
+		// A skin for event points the player lacks stays locked.
+		Session.Find<StoreWindow>().GetComponentsInChildren<UiTabs>()[1].OnClickTabButton(1);
+		s.Do("wait 0.5");
+		SkinCell(4).OnClickButton();
+		s.Do("wait 2");
+		Assert.False(Dc.SkinManager.Skins[4].IsOpen);
+		Assert.Equal(1, Dc.HeroData.BodySkinId);
+	}
+
+	[Fact]
+	public void F4_AdResetsSkillCooldownWithinTheHourlyLimit()
+	{
+		using var s = Veteran();
+		Dc.Gold = 1e9;
+		var hero = Session.Find<UiHeroCell>().GetComponentsInChildren<UiMultiButton>()[0];
+		for (int i = 0; i < 3; i++) hero.OnClickFirstButton();
+		s.Do("wait 0.5", "call UiActiveSkillCell OnClickUpgradeButton", "wait 0.5", "call UiActiveSkillView OnClickButton", "wait 40");
+		var skill = Dc.ActiveSkillManager.ActiveSkills[0];
+		Assert.Equal(E_ActiveSkillStatus.Rollback, skill.Status);
+		s.Do("call UiActiveSkillView OnClickButton", "wait 0.5", "call MessageWindow OnClickOkButton", "wait 0.5");
+		Assert.Equal(E_ActiveSkillStatus.Available, skill.Status);
+		// Config.ADS_LIMIT_MAX ads an hour: the store's ad item is then refused until an hour has passed.
+		StoreTab(s, 1);
+		for (int i = 1; i < Config.ADS_LIMIT_MAX; i++) { StoreCell(0).OnClickBuyButton(); s.Do("wait 0.1"); }
+		Assert.Equal(Config.ADS_LIMIT_MAX, AdsController.AdsLimitCount);
+		double gold = Dc.Gold + Dc.CachedGold;
+		StoreCell(0).OnClickBuyButton();
+		s.Do("wait 1");
+		Assert.False(Field<Button>(StoreCell(0), "buyButton").interactable);
+		Assert.Equal(gold, Dc.Gold + Dc.CachedGold);
+		Assert.Equal(Config.ADS_LIMIT_MAX, AdsController.AdsLimitCount);
+		AdsController.LastAdsLimit -= TimeSpan.FromSeconds(Config.ADS_LIMIT_INTERVAL).Ticks;
+		StoreCell(0).OnClickBuyButton();
+		s.Do("wait 1");
+		Assert.True(Dc.Gold + Dc.CachedGold > gold);
+		Assert.Equal(1, AdsController.AdsLimitCount);
+	}
+
+	[Fact]
+	public void F5_InventoryAndLettersSwappedForAWordReward()
+	{
+		using var s = Veteran();
+		Dc.InventoryManager.QuestItems[0].Count = 2; // collected during a quest
+		s.Do("call InterfaceController OnClickProfileButton", "wait 0.5", "call UiInventoryCell OnClickCell", "wait 0.5");
+		Assert.True(Dc.InventoryManager.QuestItems[0].IsActive);
+		s.Do("call UiInventoryTabContent OnClickPanelButton", "call InventoryWindow OnClickCloseButton");
+		foreach (var letter in Dc.InventoryManager.Letters) letter.Count = 1; // letters picked up before
+		long crystals = AllCrystals, fragments = Dc.Fragments + Dc.CachedFragments;
+		s.Do("call InterfaceController OnClickWordCollectButton", "wait 0.5");
+		var views = UnityEngine.Object.FindObjectsOfType<UiWordView>();
+		Assert.False(Field<Button>(views[1], "exchangeButton").interactable); // TREAT needs two T
+		views[0].OnClickExchangeButton(); // TAP
+		s.Do("wait 1");
+		Assert.NotNull(Session.Find<RewardWindow>());
+		Assert.Equal(0, Dc.InventoryManager.Letters[0].Count);
+		Assert.True(AllCrystals == crystals + 50 || Dc.Fragments + Dc.CachedFragments == fragments + 100);
+		Assert.False(Field<Button>(views[0], "exchangeButton").interactable);
+	}
+
+	[Fact]
+	public void PrefsCryptoKeyIsKeptAcrossRuns()
+	{
+		var first = Veteran();
+		string key = CryptoController.PrefsCryptoKey;
+		Assert.False(string.IsNullOrEmpty(key));
+		long crystals = Dc.Crystals;
+		Assert.True(crystals > 0);
+		first.Quit();
+		using var later = new Session(first);
+		Assert.True(later.Until(() => Session.Find<InterfaceController>() != null));
+		Assert.Equal(key, CryptoController.PrefsCryptoKey);
+		Assert.Equal(crystals, Dc.Crystals);
+	}
+}

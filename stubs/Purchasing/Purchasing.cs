@@ -95,7 +95,7 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		// Products owned (non-consumables, subscriptions) stay owned for the process.
+		// Products owned (non-consumables, subscriptions) stay owned on the device (its data folder) for the process.
 		static readonly Dictionary<string, Product> owned = new Dictionary<string, Product>();
 
 		class Store : IStoreController, IExtensionProvider, IAppleExtensions, IGooglePlayStoreExtensions
@@ -117,7 +117,7 @@ namespace UnityEngine.Purchasing
 				string dev = J(new() { ["is_free_trial"] = false, ["has_introductory_price_trial"] = false });
 				string json = J(new() { ["orderId"] = p.transactionID, ["productId"] = p.definition.storeSpecificId, ["purchaseTime"] = new DateTimeOffset(p.purchased).ToUnixTimeMilliseconds(), ["developerPayload"] = dev });
 				p.receipt = J(new() { ["Store"] = p.store, ["TransactionID"] = p.transactionID, ["Payload"] = J(new() { ["json"] = json, ["signature"] = "" }) });
-				if (p.definition.type != ProductType.Consumable) owned[p.definition.id] = p;
+				if (p.definition.type != ProductType.Consumable) owned[Application.persistentDataPath + "/" + p.definition.id] = p;
 				listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = p });
 			}
 		}
@@ -126,8 +126,16 @@ namespace UnityEngine.Purchasing
 
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
-			var all = builder.products.ConvertAll(p => owned.TryGetValue(p.definition.id, out var o) ? o : p).ToArray();
+			var all = builder.products.ConvertAll(p => owned.TryGetValue(Application.persistentDataPath + "/" + p.definition.id, out var o) ? o : p).ToArray();
 			var store = new Store { listener = listener, products = new ProductCollection { all = all } };
+			// The store answers on a later frame, as the device's store does.
+			if (listener is MonoBehaviour mb) mb.StartCoroutine(Answer(listener, store));
+			else listener.OnInitialized(store, store);
+		}
+
+		static IEnumerator Answer(IStoreListener listener, Store store)
+		{
+			yield return null;
 			listener.OnInitialized(store, store);
 		}
 	}

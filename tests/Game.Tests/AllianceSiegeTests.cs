@@ -5,7 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class AllianceSiegeTests
+// K1, K2: alliances, run by linked players on one server (the siege jobs are in SiegeTests.cs).
+public partial class AllianceSiegeTests
 {
 	// Linked players on one server, one device each: a player's data folder is moved into the session's folder while it plays.
 	sealed class Players : IDisposable
@@ -44,6 +45,8 @@ public class AllianceSiegeTests
 
 		public void Dispose()
 		{
+			// The siege is kept in a static, which would outlive this run in later tests.
+			DataCenter.Instance.SiegeManager.SetSiege(null);
 			S?.Dispose();
 			Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", null);
 			Environment.SetEnvironmentVariable("GAME_SOCIAL_NAME", null);
@@ -60,10 +63,12 @@ public class AllianceSiegeTests
 		s.Do("call MessageWindow OnClickOkButton", "wait 3");
 	}
 
+	static bool InClans() => Session.Find<ClanController>()?.PageUiTabs.IsInit == true;
+
 	static void ToClans(Session s)
 	{
 		if (Session.Find<ClanController>() == null) s.Do("call InterfaceController OnClickClansButton");
-		Assert.True(s.Until(() => Session.Find<ClanController>()?.PageUiTabs.IsInit == true, 20));
+		Assert.True(s.Until(() => InClans(), 20));
 		s.Do("wait 2");
 	}
 
@@ -83,7 +88,7 @@ public class AllianceSiegeTests
 		s.Do("call UiWithoutClanContent OnClickCreateClanButton", "wait 1");
 		Enter<CreateClanWindow>(clan);
 		s.Do("call CreateClanWindow OnClickCreateButton");
-		Assert.True(s.Until(() => ClanManager.Instance.IsClanMember && Session.Find<ClanController>()?.PageUiTabs.IsInit == true, 20));
+		Assert.True(s.Until(() => ClanManager.Instance.IsClanMember && InClans(), 20));
 		s.Do("wait 3");
 		if (rubies > 0) Donate(s, rubies);
 	}
@@ -110,16 +115,18 @@ public class AllianceSiegeTests
 		Enter<CreateAllianceWindow>(name);
 		s.Do("call CreateAllianceWindow OnClickCreateButton", "wait 1", "call MessageWindow OnClickOkButton");
 		Ok(s, "alliance_created");
-		Assert.True(s.Until(() => Session.Find<ClanController>()?.PageUiTabs.IsInit == true));
+		Assert.True(s.Until(() => InClans()));
 	}
 
-	static T Live<T>(Func<T, bool> which) where T : Component => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(which);
+	// The live row of that type showing the text (or a text ending with it).
+	static T Row<T>(string text) where T : Component =>
+		UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.GetComponentsInChildren<Text>().Any(t => t.text == text || t.text.EndsWith(". " + text)));
 
 	static void Invite(Session s, string clan)
 	{
 		ToAlliance(s);
 		s.Do("call UiAllianceContent OnClickSendInvite", "wait 2");
-		Live<UiClanCell>(c => c.GetComponentsInChildren<Text>().Any(t => t.text.EndsWith(". " + clan))).OnClickCreatePretenderButton();
+		Row<UiClanCell>(clan).OnClickCreatePretenderButton();
 		Ok(s, "msg_alliance_invite_sended");
 	}
 
@@ -127,27 +134,10 @@ public class AllianceSiegeTests
 	{
 		ToAlliance(s);
 		s.Do("call UiWithoutAllianceContent OnClickShowInvitesButton", "wait 1", "call UiAllianceCell " + answer, "wait 3");
-		Assert.True(s.Until(() => Session.Find<ClanController>()?.PageUiTabs.IsInit == true));
+		Assert.True(s.Until(() => InClans()));
 	}
-
-	static bool Enabled<T>(string button) where T : Component => Session.Find<T>().GetComponentsInChildren<Button>(true).First(b => b.name == button).interactable;
 
 	static bool Active(Component c, string child) => c.GetComponentsInChildren<Transform>(true).First(x => x.name == child).gameObject.activeSelf;
-
-	static void OpenBuilding(Session s, int building)
-	{
-		ClanController.Instance.PageUiTabs.OnClickTabButton(2);
-		s.Do("wait 2", "call UiMapItem#" + building + " OnClickButton", "wait 2");
-	}
-
-	// The owner enters the clan into the siege on a building.
-	static void Join(Session s, int building)
-	{
-		ToClans(s);
-		OpenBuilding(s, building);
-		s.Do("call BuildingInfoWindow OnClickJoinButton", "wait 1", "call MessageWindow OnClickOkButton");
-		Ok(s, "msg_siege_join");
-	}
 
 	static void Home(Session s, bool siege = true)
 	{
@@ -185,96 +175,8 @@ public class AllianceSiegeTests
 		Assert.Equal(2, AllianceManager.Instance.Alliance.members.Length);
 		ToAlliance(p.S);
 		p.S.Do("call UiAllianceContent OnClickLeaveButton", "call MessageWindow OnClickOkButton", "wait 3");
-		Assert.True(p.S.Until(() => Session.Find<ClanController>()?.PageUiTabs.IsInit == true));
+		Assert.True(p.S.Until(() => InClans()));
 		Assert.Null(AllianceManager.Instance.Alliance);
-	}
-
-	[Fact]
-	public void OwnerEntersTheClanIntoASiege()
-	{
-		using var p = new Players();
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
-		Join(p.S, 6);
-		Assert.True(p.S.Until(() => Session.Find<ClanController>()?.PageUiTabs.IsInit == true));
-		Assert.Equal(6, DataCenter.Instance.SiegeManager.Siege.Building.id);
-		Assert.Equal(1400, ClanManager.Instance.ClanMember.total_rubies);
-	}
-
-	static long Now => GameServer.Server.Clock().ToUnixTimeSeconds();
-
-	// The siege window's attack button, then the timed fight in SiegeScene until its result.
-	static void Fight(Session s)
-	{
-		Assert.True(Enabled<SiegeInfoWindow>("attackButton"));
-		s.Do("call SiegeInfoWindow OnClickAttackButton");
-		Assert.True(s.Until(() => Session.Find<SiegeController>() != null));
-		for (int i = 0; i < 40 && Session.Find<MessageWindow>() == null; i++) s.Do("tap Enemy", "wait 1");
-	}
-
-	[Fact]
-	public void MemberAttacksInASiege()
-	{
-		using var p = new Players();
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
-		Join(p.S, 3);
-		p.S.Server.SiegeStart = Now - 1;
-		Home(p.S);
-		p.S.Do("call InterfaceController OnClickSiegeButton", "wait 2");
-		Fight(p.S);
-		Ok(p.S, "msg_siege_end_attack_rework");
-		Assert.True(p.S.Until(() => InterfaceController.Instance != null && DataCenter.Instance.SiegeManager.Siege.RemainsAttack == 2, 20));
-		p.S.Do("call InterfaceController OnClickSiegeButton", "wait 2");
-		Assert.True(DataCenter.Instance.SiegeManager.Siege.TotalClanDamage > 0);
-	}
-
-	[Fact]
-	public void AnAttackEndingAfterTheSiegeGoesHome()
-	{
-		using var p = new Players();
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
-		Join(p.S, 3);
-		p.S.Server.SiegeStart = Now - 1;
-		Home(p.S);
-		p.S.Do("call InterfaceController OnClickSiegeButton", "wait 2");
-		p.S.Server.SiegeEnd = Now + 10;
-		Fight(p.S);
-		Ok(p.S, "error_425");
-		Assert.True(p.S.Until(() => Session.Find<InterfaceController>() != null));
-		p.S.Do("wait 3");
-		Assert.False(InterfaceController.Instance.SiegeButton.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void MemberHelpsAnAllyInASiege()
-	{
-		using var p = new Players();
-		p.Play("Bob");
-		Found(p.S, "Bears", 200);
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
-		CreateAlliance(p.S, "North");
-		Invite(p.S, "Bears");
-		p.Play("Bob");
-		AnswerInvite(p.S, "OnClickAcceptInviteButton");
-		Join(p.S, 1);
-		p.Play("Ann");
-		Join(p.S, 3);
-		p.S.Server.SiegeStart = Now - 1;
-		Home(p.S);
-		p.S.Do("call InterfaceController OnClickSiegeButton", "wait 2");
-		Session.Find<SiegeInfoWindow>().GetComponentsInChildren<UiTabs>()[0].OnClickTabButton(2);
-		p.S.Do("wait 1");
-		var ally = Live<UiAllianceAttackCell>(c => c.GetComponentsInChildren<Text>().Any(t => t.text == "Bears"));
-		ally.CellToggle.isOn = true;
-		ally.OnClickAlliance();
-		p.S.Do("wait 2");
-		Fight(p.S);
-		p.S.Do("call MessageWindow OnClickOkButton");
-		Assert.True(p.S.Until(() => InterfaceController.Instance != null && DataCenter.Instance.SiegeManager.Siege.AllianceRemainsAttack == 0, 20));
-		Assert.Equal(3, (int)DataCenter.Instance.SiegeManager.Siege.RemainsAttack);
 	}
 
 	[Fact]
@@ -301,7 +203,7 @@ public class AllianceSiegeTests
 		p.Play("Ann");
 		Invite(p.S, "Bears");
 		p.S.Do("call UiTopClanTabContent OnClickBackToAllianceButton", "call UiAllianceContent OnClickSendInvite", "wait 2");
-		var invited = Live<UiClanCell>(c => c.GetComponentsInChildren<Text>().Any(t => t.text.EndsWith(". Bears")));
+		var invited = Row<UiClanCell>("Bears");
 		Assert.True(Active(invited, "cancelPretenderButton"));
 		invited.OnClickCancelPretenderButton();
 		Ok(p.S, "msg_alliance_cancel_invite");
@@ -318,20 +220,20 @@ public class AllianceSiegeTests
 		Assert.True(Active(view, "kickButton") && Active(view, "inviteButton") && Active(view, "dismissButton"));
 		Assert.False(Active(view, "leaveButton"));
 		p.S.Do("call UiAllianceContent OnClickKickButton");
-		Live<UiAllianceMemberCell>(c => c.allianceMember.name == "Bears").OnClickDismiss();
+		Row<UiAllianceMemberCell>("Bears").OnClickDismiss();
 		p.S.Do("call MessageWindow OnClickOkButton", "wait 2");
-		Assert.Null(Live<UiAllianceMemberCell>(c => c.allianceMember.name == "Bears"));
+		Assert.Null(Row<UiAllianceMemberCell>("Bears"));
 		Home(p.S, false);
 		ToAlliance(p.S);
 		Assert.Equal("Wolves", AllianceManager.Instance.Alliance.members.Single().name);
 		p.S.Do("call UiAllianceContent OnClickDismissButton", "call MessageWindow OnClickOkButton");
 		Ok(p.S, "msg_alliance_dismiss_success");
-		Assert.True(p.S.Until(() => Session.Find<ClanController>()?.PageUiTabs.IsInit == true));
+		Assert.True(p.S.Until(() => InClans()));
 		Assert.Null(AllianceManager.Instance.Alliance);
 	}
 
 	[Fact]
-	public void AllianceNeedsRubiesAClanOwnerAndRoom()
+	public void AllianceNeedsRubiesAndRoom()
 	{
 		using var p = new Players();
 		p.Play("Bob");
@@ -346,7 +248,7 @@ public class AllianceSiegeTests
 		{
 			p.S.Do("call UiClanPanel OnClickLevelUpButton", "call MessageWindow OnClickOkButton");
 			Ok(p.S, "msg_clan_levelup");
-			Assert.True(p.S.Until(() => ClanManager.Instance.ClanMember.level == level && Session.Find<ClanController>()?.PageUiTabs.IsInit == true));
+			Assert.True(p.S.Until(() => ClanManager.Instance.ClanMember.level == level && InClans()));
 		}
 		p.Play("Ann");
 		Found(p.S, "Wolves", 1000);
@@ -356,36 +258,5 @@ public class AllianceSiegeTests
 		AnswerInvite(p.S, "OnClickAcceptInviteButton");
 		Ok(p.S, "error_400");
 		Assert.Null(AllianceManager.Instance.Alliance);
-	}
-
-	[Fact]
-	public void SiegeNeedsRubiesAndOnlyOwnersRunAlliancesAndSieges()
-	{
-		using var p = new Players();
-		p.Play("Bob");
-		Found(p.S, "Bears", 0);
-		p.Play("Cara");
-		ToClans(p.S);
-		p.S.Do("call UiWithoutClanContent OnClickSearchClanButton", "wait 2");
-		Live<UiClanCell>(c => c.GetComponentsInChildren<Text>().Any(t => t.text.EndsWith(". Bears"))).OnClickCreatePretenderButton();
-		Ok(p.S, "msg_clan_pretender_create");
-		p.Play("Bob");
-		ToClans(p.S);
-		Live<UiClanMemberCell>(c => c.GetComponentsInChildren<Text>().Any(t => t.text == "Cara")).OnClickButton();
-		p.S.Do("call MessageWindow OnClickOkButton");
-		Ok(p.S, "msg_clan_pretender_accept");
-		OpenBuilding(p.S, 3);
-		Assert.True(Active(Session.Find<BuildingInfoWindow>(), "joinButton"));
-		p.S.Do("call BuildingInfoWindow OnClickJoinButton");
-		Ok(p.S, "msg_siege_high_price");
-		Assert.Null(DataCenter.Instance.SiegeManager.Siege.Building);
-		p.Play("Cara");
-		ToClans(p.S);
-		Assert.True(ClanManager.Instance.IsClanMember);
-		p.S.Do("call ClanController OnClickAllianceButton");
-		Ok(p.S, "msg_alliance_not_allow_create_alliance");
-		OpenBuilding(p.S, 3);
-		Assert.False(Active(Session.Find<BuildingInfoWindow>(), "joinButton"));
-		Assert.Equal(Localization.Instance.Get("building_member_join"), Session.Find<BuildingInfoWindow>().GetComponentsInChildren<Text>().First(x => x.name == "joinText").text);
 	}
 }

@@ -1,12 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 // Daily and clan dungeons (I1, I2) and clans (J1-J5), played by linked players on one server.
-public class DungeonClanTests
+public partial class DungeonClanTests
 {
 	// One device (data folder) a player; the idle players' folders are set aside.
 	sealed class Players : IDisposable
@@ -17,6 +18,8 @@ public class DungeonClanTests
 		public Session Play(string player, bool tutorialDone = true)
 		{
 			if (S != null) { S.Quit(); Directory.Move(S.DataPath, S.DataPath + "." + current); }
+			// A new run of the game: the static siege of the last run (in this test process) is gone.
+			typeof(SiegeManager).GetField("siege", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			bool known = S != null && Directory.Exists(S.DataPath + "." + player);
 			if (known) Directory.Move(S.DataPath + "." + player, S.DataPath);
 			Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", "id-" + player);
@@ -53,8 +56,7 @@ public class DungeonClanTests
 
 	static void Ok(Session s, string key)
 	{
-		if (!s.Until(() => Shows(key), 40)) Console.WriteLine("DBG siege " + DataCenter.Instance.SiegeManager.Siege + " net " + TimeManager.Instance.NetworkDateTime + " real " + DateTime.UtcNow + " t " + Time.time);
-		Assert.True(Shows(key), "no message " + key);
+		Assert.True(s.Until(() => Shows(key), 40), "no message " + key);
 		s.Do("call MessageWindow OnClickOkButton", "wait 2");
 	}
 
@@ -92,54 +94,6 @@ public class DungeonClanTests
 		s.Do("wait 1");
 	}
 
-	// A button of the control panel, opened from the clan panel when it is not open yet.
-	static void Control(Session s, string button)
-	{
-		if (Session.Find<UiClanControlPanel>() == null) s.Do("call UiClanPanel OnClickControlButton");
-		s.Do("call UiClanControlPanel " + button, "wait 1");
-	}
-
-	// An owner's action through the control panel that asks for a text in the InputWindow.
-	static void Edit(Session s, string button, string text, string done)
-	{
-		Control(s, button);
-		Type<InputWindow>(text);
-		s.Do("call InputWindow OnClickOkButton");
-		Ok(s, done);
-	}
-
-	// Yes to the question, then the answer.
-	static void Confirm(Session s, string done)
-	{
-		s.Do("call MessageWindow OnClickOkButton", "wait 1");
-		Ok(s, done);
-	}
-
-	static void Donate(Session s, int crystals)
-	{
-		s.Do("call UiClanPanel OnClickContributionButton", "wait 1");
-		Type<ContributionClanWindow>(crystals.ToString());
-		s.Do("call ContributionClanWindow CheckInputField", "call ContributionClanWindow OnClickContributeButton");
-		Ok(s, "msg_clan_contribute");
-	}
-
-	// Presses a button of the member list row showing that name (the player's tap on that row).
-	static void Row(Session s, string name, string button)
-	{
-		var cells = UnityEngine.Object.FindObjectsOfType<UiClanMemberCell>();
-		int i = Array.FindIndex(cells, c => c.GetComponentsInChildren<Text>().Any(t => t.text == name));
-		Assert.True(i >= 0, "no row " + name);
-		s.Do("call UiClanMemberCell#" + (i + 1) + " " + button, "wait 1");
-	}
-
-	static void Apply(Session s)
-	{
-		ToClans(s);
-		s.Do("call UiWithoutClanContent OnClickSearchClanButton", "wait 2", "call UiClanCell OnClickCreatePretenderButton");
-		Ok(s, "msg_clan_pretender_create");
-		Assert.True(s.Until(ClanScreen, 20));
-	}
-
 	static void ToClanDungeon(Session s)
 	{
 		s.Do("call InterfaceController OnClickDungeonButton");
@@ -168,6 +122,7 @@ public class DungeonClanTests
 		Assert.True(s.Until(() => Session.Find<UiDungeonTabContent>() != null, 20));
 		s.Do("wait 1", "call DungeonMenuController OnClickClanDungeonButton");
 		Ok(s, "msg_clan_dungeon_unable");
+		// A hero strong enough to clear a stage in a few taps.
 		DataCenter.Instance.HeroData.Level = 300;
 		s.Do("call UiDungeonTabContent OnClickAttackDungeonButton");
 		Assert.True(s.Until(() => Session.Find<DungeonController>() != null, 20));
@@ -239,159 +194,5 @@ public class DungeonClanTests
 		Assert.Equal("Wolves", ClanManager.Instance.ClanMember.name);
 		Home(s, "ClanController");
 		Assert.Equal(100, DataCenter.Instance.Crystals);
-	}
-
-	[Fact]
-	public void PretenderBelowMinimumStageIsStoppedThenAppliesAndCancels()
-	{
-		using var p = new Players();
-		var s = p.Play("Ann");
-		Found(s, "Wolves");
-		Edit(s, "OnClickEditPretenderMinLvl", "100", "msg_clan_set_pretenders_min_stage");
-		Assert.Equal(100, ClanManager.Instance.ClanMember.pretender_min_stage);
-		s = p.Play("Bob");
-		ToClans(s);
-		s.Do("call UiWithoutClanContent OnClickSearchClanButton", "wait 2");
-		Assert.Contains(Session.Find<UiClanCell>().GetComponentsInChildren<Text>(), t => t.text == "1. Wolves");
-		s.Do("call UiClanCell OnClickCreatePretenderButton");
-		Ok(s, "msg_clan_pretender_lvl_to_small");
-		Statistics.HighestStage = 150;
-		s.Do("call UiClanCell OnClickInfoButton", "wait 1", "call ClanInfoWindow OnClickCreatePretenderButton");
-		Ok(s, "msg_clan_pretender_create");
-		Assert.True(s.Until(ClanScreen, 20));
-		Assert.Equal("Wolves", ClanManager.Instance.ClanPretender.name);
-		Assert.False(ClanManager.Instance.IsClanMember);
-		s.Do("call UiWithoutClanContent OnClickSearchClanButton", "wait 2", "call UiClanCell OnClickCancelPretenderButton");
-		Ok(s, "msg_clan_pretender_cancel");
-		Assert.True(s.Until(ClanScreen, 20));
-		Assert.Null(ClanManager.Instance.ClanPretender);
-	}
-
-	[Fact]
-	public void OwnerTakesOrRefusesPretendersAndSetsUpTheClan()
-	{
-		using var p = new Players();
-		var s = p.Play("Ann");
-		Found(s, "Wolves");
-		Apply(p.Play("Bob"));
-		int bob = User.Id;
-		Apply(p.Play("Cid"));
-		Console.SetError(Console.Out);
-		s = p.Play("Ann");
-		Earn(s, 300);
-		ToClans(s);
-		Row(s, "Bob", "OnClickButton");
-		Confirm(s, "msg_clan_pretender_accept");
-		Row(s, "Cid", "OnClickCancelButton");
-		Confirm(s, "msg_clan_pretender_cancel");
-		Assert.Equal(2, ClanManager.Instance.ClanMember.members_count);
-		Donate(s, 200);
-		Edit(s, "OnClickEditDescriptionButton", "Hunters", "msg_clan_description");
-		Edit(s, "OnClickEditClanMessageButton", "Hi", "msg_clan_message");
-		Edit(s, "OnClickEditShortName", "W", "msg_clan_short_name_characters_min");
-		Type<InputWindow>("WF");
-		s.Do("call InputWindow OnClickOkButton");
-		Ok(s, "msg_clan_change_short_name");
-		Control(s, "OnClickCloseButton");
-		Ok(s, "msg_clan_close");
-		Control(s, "OnClickEditClanColorButton");
-		s.Do("call UiClanColorButton#3 OnClickButton", "call ClanColorsWindow OnClickBuyButton");
-		Ok(s, "msg_clan_buy_color");
-		s.Do("call ClanColorsWindow OnClickSelectButton");
-		Ok(s, "msg_clan_set_color");
-		s.Do("call ClanColorsWindow OnClickCloseButton", "wait 1");
-		Control(s, "OnClickSelectCoOwner");
-		Row(s, "Bob", "OnClickButton");
-		Confirm(s, "msg_clan_owner_set_coowner");
-		Assert.True(s.Until(ClanScreen, 20));
-		s.Do("wait 1");
-		// The scene was loaded again: all of it comes back from the server.
-		var clan = ClanManager.Instance.ClanMember;
-		Assert.Equal(("Hunters", "Hi", "WF", false, 2, 100L), (clan.description, clan.message, clan.short_name, clan.is_open, clan.color_id, clan.total_rubies));
-		Assert.Equal(bob, ClanManager.Instance.CoOwner);
-		Control(s, "OnClickSelectCoOwner");
-		Row(s, "Bob", "OnClickCancelButton");
-		Confirm(s, "msg_clan_owner_cancel_coowner");
-		Assert.True(s.Until(ClanScreen, 20));
-		Assert.Equal(0, ClanManager.Instance.CoOwner);
-		s.Do("wait 1", "call UiClanPanel OnClickDonationsButton", "wait 1");
-		Assert.Contains(Session.Find<ClanDonationsWindow>().GetComponentsInChildren<Text>(), t => t.text == "200");
-	}
-
-	[Fact]
-	public void MemberIsRefusedOwnerActionsAndTheClanChangesHands()
-	{
-		using var p = new Players();
-		var s = p.Play("Ann");
-		Found(s, "Wolves");
-		Apply(p.Play("Bob"));
-		Apply(p.Play("Cid"));
-		s = p.Play("Ann");
-		ToClans(s);
-		Row(s, "Bob", "OnClickButton");
-		Confirm(s, "msg_clan_pretender_accept");
-		Row(s, "Cid", "OnClickButton");
-		Confirm(s, "msg_clan_pretender_accept");
-		s.Do("call UiClanPanel OnClickControlButton", "wait 1");
-		Row(s, "Cid", "OnClickCancelButton");
-		Confirm(s, "msg_clan_members_kick");
-		s = p.Play("Bob");
-		ToClans(s);
-		Assert.False(ClanManager.Instance.IsOwner);
-		Edit(s, "OnClickEditDescriptionButton", "Mine now", "error_403");
-		Assert.Equal("", ClanManager.Instance.ClanMember.description);
-		s = p.Play("Ann");
-		ToClans(s);
-		Control(s, "OnClickChangeOwnerButton");
-		Row(s, "Bob", "OnClickButton");
-		Confirm(s, "msg_clan_owner_change");
-		Assert.True(s.Until(ClanScreen, 20));
-		s.Do("wait 1");
-		Assert.False(ClanManager.Instance.IsOwner);
-		s.Do("call UiClanPanel OnClickExitButton");
-		Confirm(s, "msg_clan_exit");
-		Assert.True(s.Until(ClanScreen, 20));
-		Assert.False(ClanManager.Instance.IsClanMember);
-		s = p.Play("Bob");
-		ToClans(s);
-		Assert.True(ClanManager.Instance.IsOwner);
-		Assert.Equal(1, ClanManager.Instance.ClanMember.members_count);
-		Control(s, "OnClickDismissClanButton");
-		Confirm(s, "msg_clan_dismiss");
-		Assert.True(s.Until(ClanScreen, 20));
-		Assert.False(ClanManager.Instance.IsClanMember);
-	}
-
-	[Fact]
-	public void MemberDonatesAndOwnerLevelsUpAndUpgradesASkill()
-	{
-		using var p = new Players();
-		var s = p.Play("Ann");
-		Found(s, "Wolves");
-		Home(s, "ClanController");
-		ToClanDungeon(s);
-		AttackClanBoss(s);
-		Home(s, "DungeonMenuController");
-		Earn(s, 1500);
-		ToClans(s);
-		// A donation must stay below the crystals the player holds.
-		s.Do("call UiClanPanel OnClickContributionButton", "wait 1");
-		Type<ContributionClanWindow>("1500");
-		s.Do("call ContributionClanWindow CheckInputField");
-		Ok(s, "msg_clan_donate_over_max");
-		s.Do("call ContributionClanWindow OnClickCloseButton", "wait 1");
-		Donate(s, 1200);
-		Assert.Equal(300, DataCenter.Instance.Crystals);
-		s.Do("call UiClanPanel OnClickLevelUpButton");
-		Confirm(s, "msg_clan_levelup");
-		Assert.True(s.Until(ClanScreen, 20));
-		s.Do("wait 1", "call UiClanPanel OnClickClanSkillButton", "wait 1", "call UiClanSkillCell OnClickUpgradeButton");
-		Confirm(s, "msg_clan_skill_upgrade_success");
-		Home(s, "ClanController");
-		Assert.Equal(300, DataCenter.Instance.Crystals);
-		ToClans(s);
-		var clan = ClanManager.Instance.ClanMember;
-		Assert.Equal((2, 100L, 0.0), (clan.level, clan.total_rubies, clan.points));
-		Assert.Equal(1, DataCenter.Instance.ClanSkillManager.ClanSkills[0].Level);
 	}
 }

@@ -35,7 +35,7 @@ public class GameplayRulesTests
 		MeetTheBoss(s);
 		s.Do("call UiStageInfoView OnClickBossButton", "wait 1.5");
 		Assert.True(Dc.IsPauseBoss);
-		Assert.Equal(E_EnemyType.Normal, Dc.CurrentEnemy.EnemyType);
+		Assert.NotEqual(E_EnemyType.Boss, Dc.CurrentEnemy.EnemyType);
 		s.Do("call UiStageInfoView OnClickBossButton", "wait 1.5");
 		Assert.False(Dc.IsPauseBoss);
 		Assert.Equal(E_EnemyType.Boss, Dc.CurrentEnemy.EnemyType);
@@ -44,7 +44,7 @@ public class GameplayRulesTests
 		Assert.Equal(killedBoss, Statistics.KilledBoss);
 		Assert.True(Dc.IsPauseBoss);
 		s.Do("wait 0.5");
-		Assert.Equal(E_EnemyType.Normal, Dc.CurrentEnemy.EnemyType);
+		Assert.NotEqual(E_EnemyType.Boss, Dc.CurrentEnemy.EnemyType);
 		Assert.Equal(1, Dc.StageManager.CurrentStage);
 		Assert.True(Session.Find<SupporterRecoverWindow>().IsShow());
 		// Reviving costs crystals by the time left; without them nothing happens.

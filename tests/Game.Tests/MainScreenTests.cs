@@ -69,7 +69,11 @@ public class MainScreenTests
 			Assert.Equal(0, Dc.Gold);
 			Assert.Equal(gold, Dc.CachedGold);
 			s.Do("wait 0.6");
-			Collect(s);
+			double value = Session.Find<Drop>().Value;
+			s.Do("tap Drop");
+			Assert.InRange(Dc.Gold, value, gold);
+			// The others are picked up by themselves after their time on the ground.
+			s.Do("wait 6");
 			Assert.Equal(gold, Dc.Gold);
 			Assert.Equal(gold, Statistics.CollectedGold);
 			Assert.Equal(0, Dc.CachedGold);
@@ -90,6 +94,8 @@ public class MainScreenTests
 	{
 		for (int i = 0; i < 500 && !TutorialController.IsCompleteBasicTutorial; i++)
 		{
+			// A boss that outlasted its timer took a supporter: the player closes that offer.
+			if (Live<SupporterRecoverWindow>()) s.Do("call SupporterRecoverWindow OnClickCloseButton");
 			bool boss = Dc.CurrentEnemy.EnemyType == E_EnemyType.Boss && Dc.CurrentEnemy.EnemyStatus == E_EnemyStatus.Live;
 			switch (TutorialController.Step)
 			{
@@ -107,8 +113,9 @@ public class MainScreenTests
 					else if (s.Until(() => Live<WeakPoint>(), 1)) s.Do("tap WeakPoint");
 					break;
 				case 7:
-					Assert.True(s.Until(() => Session.Find<Robot>()?.Interactable == true, 5));
-					s.Do("tap Robot");
+					// Some robot bonuses are offered for an ad: the player watches it.
+					if (Live<MessageWindow>()) s.Do("call MessageWindow OnClickOkButton");
+					else if (s.Until(() => Session.Find<Robot>()?.Interactable == true, 5)) s.Do("tap Robot");
 					break;
 				case 8:
 					if (Dc.Gold < Dc.ActiveSkillManager.ActiveSkills[0].Price) Kill(s);

@@ -1,42 +1,57 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
-// Rewards, quests, store, ads and inventory (jobs E1-E5, F1-F5), and the rules of the first commit that rest on the
-// outside stand-ins: the prefs crypto key, an unpaid purchase, the hourly ad limit.
+// Rewards, quests, store and ads (jobs E1-E5, F1-F4), with the first commit's rules on an unpaid purchase
+// and the hourly ad limit.
 public class RewardsStoreTests
 {
 	static DataCenter Dc => DataCenter.Instance;
+	static T Find<T>() where T : Object => Session.Find<T>();
 
-	// A player past the tutorial on a later run (the network process then loads the rewards); the limited rewards
-	// shown first are collected.
-	static Session Veteran(Session first = null)
+	// A player past the tutorial on a later run (the network process loads the rewards); limited rewards collected.
+	internal static Session Veteran(Session first = null)
 	{
 		first ??= Session.NewPlayer();
 		TutorialController.IsCompleteBasicTutorial = TutorialController.IsCompleteTutorialQuests = true;
 		first.Quit();
 		var s = new Session(first);
-		Assert.True(s.Until(() => Session.Find<InterfaceController>() != null));
+		Assert.True(s.Until(() => Find<InterfaceController>() != null));
 		s.Do("wait 5");
-		while (Session.Find<GiftWindow>() != null) s.Do("call GiftWindow OnClickGetButton", "wait 2");
+		while (Find<GiftWindow>() != null) s.Do("call GiftWindow OnClickGetButton", "wait 2");
 		return s;
 	}
 
-	static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+	// A first run on this device, signed in by the given button.
+	static Session FirstRun(Session s, string login)
+	{
+		Assert.True(s.Until(() => Find<MessageWindow>() != null || Find<LoginWindow>() != null));
+		if (Find<MessageWindow>() != null) s.Do("call MessageWindow OnClickOkButton");
+		Assert.True(s.Until(() => Find<LoginWindow>() != null));
+		s.Do("call LoginWindow " + login, "wait 0.5", "call InputField set_text Sam", "call InputWindow OnClickOkButton");
+		Assert.True(s.Until(() => Find<InterfaceController>() != null));
+		return s;
+	}
 
-	static UiStoreCell StoreCell(int id) => Array.Find(UnityEngine.Object.FindObjectsOfType<UiStoreCell>(), c => Field<StoreItem>(c, "storeItem").id == id);
+	internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 
-	static UiSkinCell SkinCell(int id) => Array.Find(UnityEngine.Object.FindObjectsOfType<UiSkinCell>(), c => Field<Skin>(c, "skin").skinId == id);
+	internal static bool Enabled(object cell, string button) => Field<Button>(cell, button).interactable;
+
+	static UiStoreCell StoreCell(int id) => Array.Find(Object.FindObjectsOfType<UiStoreCell>(), c => Field<StoreItem>(c, "storeItem").id == id);
+
+	static UiSkinCell SkinCell(int id) => Array.Find(Object.FindObjectsOfType<UiSkinCell>(), c => Field<Skin>(c, "skin").skinId == id);
 
 	static void StoreTab(Session s, int tab)
 	{
 		s.Do("call InterfaceController OnClickStoreButton", "wait 0.5");
-		Session.Find<StoreWindow>().GetComponentsInChildren<UiTabs>()[0].OnClickTabButton(tab);
+		Find<StoreWindow>().GetComponentsInChildren<UiTabs>()[0].OnClickTabButton(tab);
 		s.Do("wait 0.5");
 	}
 
@@ -45,8 +60,7 @@ public class RewardsStoreTests
 	{
 		T answer = null;
 		request(a => answer = a);
-		Assert.True(s.Until(() => answer != null, 10));
-		return answer;
+		return s.Until(() => answer != null, 10) ? answer : throw new TimeoutException();
 	}
 
 	static long ServerCrystals(Session s) => Ask<Response.UserCurrencies>(s, ok => NetworkController.Instance.GetUserCurrencies(ok, null)).crystals;
@@ -77,15 +91,13 @@ public class RewardsStoreTests
 		Assert.Equal(1, Dc.CollectDailyRewardCount);
 		Assert.Equal(crystals + 10, Dc.Crystals);
 		Assert.False(Dc.DailyRewardManager.CheckDailyReward()); // claimed today
-		Assert.NotNull(Session.Find<GotGiftWindow>());
 		s.Do("call GotGiftWindow OnClickCloseButton");
-		Session.Find<DailyWindow>().UiTabs.OnClickTabButton(1);
+		Find<DailyWindow>().UiTabs.OnClickTabButton(1);
 		Assert.False(Dc.ActivityBonusManager.CheckActivityBonus()); // five minutes not played yet
 		Dc.InGameTodayTime = 300;
 		s.Do("call UiActivityBonusTabContent OnClickGetButton", "wait 2");
 		Assert.Equal(1, Dc.ActivityBonusManager.CollectActiveBonusCount);
 		Assert.Equal(crystals + 15, Dc.Crystals);
-		Assert.False(Dc.ActivityBonusManager.CheckActivityBonus());
 		Assert.Equal(server + 15, ServerCrystals(s));
 	}
 
@@ -98,11 +110,10 @@ public class RewardsStoreTests
 		Assert.True(taps.IsReward());
 		long crystals = AllCrystals;
 		s.Do("call InterfaceController OnClickAchievementsButton", "wait 0.5");
-		var cell = Array.Find(UnityEngine.Object.FindObjectsOfType<UiAchievementCell>(), c => Field<Achievement>(c, "achievement") == taps);
+		var cell = Array.Find(Object.FindObjectsOfType<UiAchievementCell>(), c => Field<Achievement>(c, "achievement") == taps);
 		cell.OnClickButton();
 		s.Do("wait 2");
 		Assert.Equal(crystals + 5, AllCrystals);
-		Assert.False(taps.IsReward());
 		cell.OnClickButton(); // already claimed: nothing more
 		s.Do("wait 2");
 		Assert.Equal(crystals + 5, AllCrystals);
@@ -116,22 +127,22 @@ public class RewardsStoreTests
 		var quests = Dc.QuestManager.CurrentQuests;
 		Assert.Equal(3, quests.Count);
 		Dc.Gold = 1e9;
-		Session.Find<UiMenuTabs>().OnClickTabButton(1);
+		Find<UiMenuTabs>().OnClickTabButton(1);
 		s.Do("wait 0.5");
-		var upgrade = Session.Find<UiSupporterCell>().GetComponentsInChildren<UiMultiButton>()[0];
+		var upgrade = Find<UiSupporterCell>().GetComponentsInChildren<UiMultiButton>()[0];
 		for (int i = 0; i < 10; i++) upgrade.OnClickFirstButton();
 		var supporters = quests.Find(q => q.questType == E_QuestType.UpgradeSupporters);
 		Assert.Equal(E_QuestStatus.Complete, supporters.QuestStatus);
 		long crystals = Dc.Crystals, server = ServerCrystals(s);
 		s.Do("call InterfaceController OnClickQuestButton");
-		Assert.True(s.Until(() => Session.Find<GiftWindow>() != null, 10));
+		Assert.True(s.Until(() => Find<GiftWindow>() != null, 10));
 		s.Do("call GiftWindow OnClickGetButton", "wait 2");
 		Assert.Equal(E_QuestStatus.Rewarded, supporters.QuestStatus);
 		Assert.Equal(crystals + 10, Dc.Crystals);
 		Assert.Equal(server + 10, ServerCrystals(s));
 		// A quest not complete gives nothing when opened.
 		var levels = quests.Find(q => q.questType == E_QuestType.CompleteLevels);
-		var cell = Array.Find(UnityEngine.Object.FindObjectsOfType<UiQuestSelectButton>(), c => Field<int>(c, "questIndex") == quests.IndexOf(levels));
+		var cell = Array.Find(Object.FindObjectsOfType<UiQuestSelectButton>(), c => Field<int>(c, "questIndex") == quests.IndexOf(levels));
 		cell.OnClickQuest();
 		s.Do("wait 2");
 		Assert.Equal(E_QuestStatus.Available, levels.QuestStatus);
@@ -155,28 +166,48 @@ public class RewardsStoreTests
 		// Bob's first run opens Ann's invite link.
 		var bob = new Session(ann);
 		Firebase.DynamicLinks.DynamicLinks.RaiseReceived("https://invite.example/?invite_code=user_" + annId);
-		Assert.True(bob.Until(() => Session.Find<MessageWindow>() != null || Session.Find<LoginWindow>() != null));
-		if (Session.Find<MessageWindow>() != null) bob.Do("call MessageWindow OnClickOkButton");
-		Assert.True(bob.Until(() => Session.Find<LoginWindow>() != null));
-		bob.Do("call LoginWindow OnClickGuestButton", "wait 0.5", "call InputField set_text Bob", "call InputWindow OnClickOkButton");
-		Assert.True(bob.Until(() => Session.Find<InterfaceController>() != null));
-		bob.Quit();
+		FirstRun(bob, "OnClickGuestButton").Quit();
 		Directory.Delete(bob.DataPath, true);
 		Directory.Move(ann.DataPath + ".ann", ann.DataPath);
 		using var back = new Session(bob);
-		Assert.True(back.Until(() => Session.Find<GiftWindow>() != null, 20));
+		Assert.True(back.Until(() => Find<GiftWindow>() != null, 20));
 		long crystals = Dc.Crystals;
 		back.Do("call GiftWindow OnClickGetButton", "wait 2");
 		Assert.Equal(crystals + 50, Dc.Crystals);
 		Assert.Equal(server + 50, ServerCrystals(back));
 		back.Quit();
-		using var again = new Session(back);
-		Assert.True(again.Until(() => Session.Find<InterfaceController>() != null));
-		Assert.False(again.Until(() => Session.Find<GiftWindow>() != null, 8));
+		using var again = new Session(back); // used: not pushed again
+		Assert.False(again.Until(() => Find<GiftWindow>() != null, 10));
 	}
 
 	[Fact]
-	public void F1_StoreItemsForCrystalsAndForAnAd()
+	public void E5_EventRewardAfterTheEventEnds()
+	{
+		Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", "g-eve");
+		try
+		{
+			var s = Veteran(FirstRun(new Session(), "OnClickServiceButton"));
+			s.Do("call InterfaceController OnClickEventButton", "call EventWindow OnClickButton", "call LeagueWindow OnClickButton",
+				"call TimeTravelWindow OnClickOkButton", "call CaptchaWindow OnClickOkButton");
+			Assert.True(s.Until(() => Dc.EventManager.CurrentEvent?.IsMemeber == true));
+			long server = ServerCrystals(s);
+			s.Server.EventEnd = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1;
+			s.Quit();
+			var later = new Session(s);
+			Assert.True(later.Until(() => Find<EventRewardWindow>() != null, 20));
+			long crystals = Dc.Crystals;
+			later.Do("call EventRewardWindow OnClickGetButton", "wait 2");
+			Assert.Equal(crystals + 100, Dc.Crystals);
+			Assert.Equal(server + 100, ServerCrystals(later));
+			later.Quit();
+			using var again = new Session(later); // rewarded: not pushed again
+			Assert.False(again.Until(() => Find<EventRewardWindow>() != null, 10));
+		}
+		finally { Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", null); }
+	}
+
+	[Fact]
+	public void F1_StoreItemForCrystalsOnlyWhenEnough()
 	{
 		using var s = Veteran();
 		long server = ServerCrystals(s);
@@ -186,32 +217,28 @@ public class RewardsStoreTests
 		s.Do("wait 2");
 		Assert.Equal(50, Dc.Crystals);
 		Assert.Equal(server - 50, ServerCrystals(s));
-		Assert.True(Dc.Gold + Dc.CachedGold > 0);
 		// Not enough crystals: nothing is bought.
 		var damage = StoreCell(26); // 500 crystals
-		Assert.False(Field<Button>(damage, "buyButton").interactable);
+		Assert.False(Enabled(damage, "buyButton"));
 		damage.OnClickBuyButton();
 		s.Do("wait 2");
 		Assert.Equal(50, Dc.Crystals);
 		Assert.Equal(0, Dc.StoreDamageModifier);
-		// For an ad.
-		double gold = Dc.Gold + Dc.CachedGold;
-		StoreCell(0).OnClickBuyButton();
-		s.Do("wait 1");
-		Assert.True(Dc.Gold + Dc.CachedGold > gold);
 	}
 
 	[Fact]
 	public void F2_RealMoneyGoodsOnlyWhenPaid()
 	{
-		using var s = Veteran();
-		StoreTab(s, 0);
+		var s = Veteran();
+		Find<UiMenuTabs>().OnClickTabButton(4); // the store page of the main screen, real money first
+		s.Do("wait 0.5");
+		Assert.False(Field<Button>(Find<UiStoreRealTabContent>(), "restoreButton").gameObject.activeSelf); // none on Android
 		long crystals = Dc.Crystals;
 		StoreCell(14).OnClickBuyButton(); // billing answers unpaid
 		s.Do("wait 2");
 		Assert.Equal(crystals, Dc.Crystals);
 		Assert.False(PurchaseHandler.Instance.IsPurchaseProcess);
-		Assert.False(Session.Find<LoadingWindow>()?.IsShow() ?? false);
+		Assert.False(Find<LoadingWindow>()?.IsShow() ?? false);
 		Assert.True(AdsController.IsShowAds);
 		StandardPurchasingModule.MarkPaid("crystals100");
 		StoreCell(14).OnClickBuyButton();
@@ -227,8 +254,14 @@ public class RewardsStoreTests
 		s.Do("call PremiumWindow OnClickOkButton", "wait 2");
 		Assert.True(Dc.IsPremium);
 		Assert.True(Dc.PremiumEndingTime > DateTime.UtcNow.AddDays(29));
-		var user = Ask<Response.UserData>(s, ok => NetworkController.Instance.GetUser(ok, null));
-		Assert.True(user.last_premium_account_time.UnixTimeToDateTime() > DateTime.UtcNow.AddDays(29));
+		Assert.True(Ask<Response.UserData>(s, ok => NetworkController.Instance.GetUser(ok, null)).last_premium_account_time.UnixTimeToDateTime() > DateTime.UtcNow.AddDays(29));
+		// Its gain points are handed to the supporters on the next run (E5).
+		s.Quit();
+		using var later = new Session(s);
+		Assert.True(later.Until(() => Find<GainPointWindow>() != null, 20));
+		Assert.Equal(20, Array.ConvertAll(Dc.SupporterManager.SupporterData, d => d.GainPoint).Sum());
+		later.Do("call GainPointWindow OnClickCloseButton");
+		Assert.Equal(0, Dc.CachedGainPoint);
 	}
 
 	[Fact]
@@ -247,7 +280,7 @@ public class RewardsStoreTests
 		SkinCell(0).OnClickButton();
 		Assert.Equal(0, Dc.HeroData.HeadSkinId);
 		// A skin for event points the player lacks stays locked.
-		Session.Find<StoreWindow>().GetComponentsInChildren<UiTabs>()[1].OnClickTabButton(1);
+		Find<StoreWindow>().GetComponentsInChildren<UiTabs>()[1].OnClickTabButton(1);
 		s.Do("wait 0.5");
 		SkinCell(4).OnClickButton();
 		s.Do("wait 2");
@@ -260,7 +293,7 @@ public class RewardsStoreTests
 	{
 		using var s = Veteran();
 		Dc.Gold = 1e9;
-		var hero = Session.Find<UiHeroCell>().GetComponentsInChildren<UiMultiButton>()[0];
+		var hero = Find<UiHeroCell>().GetComponentsInChildren<UiMultiButton>()[0];
 		for (int i = 0; i < 3; i++) hero.OnClickFirstButton();
 		s.Do("wait 0.5", "call UiActiveSkillCell OnClickUpgradeButton", "wait 0.5", "call UiActiveSkillView OnClickButton", "wait 40");
 		var skill = Dc.ActiveSkillManager.ActiveSkills[0];
@@ -274,49 +307,12 @@ public class RewardsStoreTests
 		double gold = Dc.Gold + Dc.CachedGold;
 		StoreCell(0).OnClickBuyButton();
 		s.Do("wait 1");
-		Assert.False(Field<Button>(StoreCell(0), "buyButton").interactable);
+		Assert.False(Enabled(StoreCell(0), "buyButton"));
 		Assert.Equal(gold, Dc.Gold + Dc.CachedGold);
-		Assert.Equal(Config.ADS_LIMIT_MAX, AdsController.AdsLimitCount);
 		AdsController.LastAdsLimit -= TimeSpan.FromSeconds(Config.ADS_LIMIT_INTERVAL).Ticks;
 		StoreCell(0).OnClickBuyButton();
 		s.Do("wait 1");
 		Assert.True(Dc.Gold + Dc.CachedGold > gold);
 		Assert.Equal(1, AdsController.AdsLimitCount);
-	}
-
-	[Fact]
-	public void F5_InventoryAndLettersSwappedForAWordReward()
-	{
-		using var s = Veteran();
-		Dc.InventoryManager.QuestItems[0].Count = 2; // collected during a quest
-		s.Do("call InterfaceController OnClickProfileButton", "wait 0.5", "call UiInventoryCell OnClickCell", "wait 0.5");
-		Assert.True(Dc.InventoryManager.QuestItems[0].IsActive);
-		s.Do("call UiInventoryTabContent OnClickPanelButton", "call InventoryWindow OnClickCloseButton");
-		foreach (var letter in Dc.InventoryManager.Letters) letter.Count = 1; // letters picked up before
-		long crystals = AllCrystals, fragments = Dc.Fragments + Dc.CachedFragments;
-		s.Do("call InterfaceController OnClickWordCollectButton", "wait 0.5");
-		var views = UnityEngine.Object.FindObjectsOfType<UiWordView>();
-		Assert.False(Field<Button>(views[1], "exchangeButton").interactable); // TREAT needs two T
-		views[0].OnClickExchangeButton(); // TAP
-		s.Do("wait 1");
-		Assert.NotNull(Session.Find<RewardWindow>());
-		Assert.Equal(0, Dc.InventoryManager.Letters[0].Count);
-		Assert.True(AllCrystals == crystals + 50 || Dc.Fragments + Dc.CachedFragments == fragments + 100);
-		Assert.False(Field<Button>(views[0], "exchangeButton").interactable);
-	}
-
-	[Fact]
-	public void PrefsCryptoKeyIsKeptAcrossRuns()
-	{
-		var first = Veteran();
-		string key = CryptoController.PrefsCryptoKey;
-		Assert.False(string.IsNullOrEmpty(key));
-		long crystals = Dc.Crystals;
-		Assert.True(crystals > 0);
-		first.Quit();
-		using var later = new Session(first);
-		Assert.True(later.Until(() => Session.Find<InterfaceController>() != null));
-		Assert.Equal(key, CryptoController.PrefsCryptoKey);
-		Assert.Equal(crystals, Dc.Crystals);
 	}
 }

@@ -1,7 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// Settings, rating the app, external pages and the back key (jobs G1, G3).
+// Settings, rating the app, external pages and the back key (jobs G1, G3); the prefs crypto key kept across runs;
+// the inventory and the collected words (F5).
 public class SettingsTests
 {
 	[Fact]
@@ -27,11 +28,17 @@ public class SettingsTests
 		NetworkController.Instance.GetUser(u => user = u, null);
 		Assert.True(s.Until(() => user != null, 10));
 		Assert.True(user.block_pm);
-		// The settings are kept for the next run.
+		// The settings and the obscured prefs under the install's own key (CryptoController) are kept for the next run.
+		string key = CryptoController.PrefsCryptoKey;
+		int id = User.Id;
+		Assert.False(string.IsNullOrEmpty(key));
 		s.Quit();
 		using var later = new Session(s);
 		Assert.True(later.Until(() => Session.Find<InterfaceController>() != null));
 		Assert.False(GameSettings.Music || GameSettings.DropCurrency);
+		Assert.Equal(key, CryptoController.PrefsCryptoKey);
+		Assert.Equal(id, User.Id);
+		Assert.Null(Session.Find<LoginWindow>());
 	}
 
 	[Fact]
@@ -59,5 +66,27 @@ public class SettingsTests
 		Input.PressKey(KeyCode.Escape);
 		s.Do("wait 0.5", "call MessageWindow OnClickOkButton");
 		Assert.True(Application.quitRequested);
+	}
+
+	[Fact]
+	public void F5_InventoryAndLettersSwappedForAWordReward()
+	{
+		using var s = RewardsStoreTests.Veteran();
+		var dc = DataCenter.Instance;
+		dc.InventoryManager.QuestItems[0].Count = 2; // collected during a quest
+		s.Do("call InterfaceController OnClickProfileButton", "wait 0.5", "call UiInventoryCell OnClickCell", "wait 0.5");
+		Assert.True(dc.InventoryManager.QuestItems[0].IsActive);
+		s.Do("call UiInventoryTabContent OnClickPanelButton", "call InventoryWindow OnClickCloseButton");
+		foreach (var letter in dc.InventoryManager.Letters) letter.Count = 1; // letters picked up before
+		long crystals = dc.Crystals + dc.CachedCrystals, fragments = dc.Fragments + dc.CachedFragments;
+		s.Do("call InterfaceController OnClickWordCollectButton", "wait 0.5");
+		var views = UnityEngine.Object.FindObjectsOfType<UiWordView>();
+		Assert.False(RewardsStoreTests.Enabled(views[1], "exchangeButton")); // TREAT needs two T
+		views[0].OnClickExchangeButton(); // TAP
+		s.Do("wait 1");
+		Assert.NotNull(Session.Find<RewardWindow>());
+		Assert.Equal(0, dc.InventoryManager.Letters[0].Count);
+		Assert.True(dc.Crystals + dc.CachedCrystals == crystals + 50 || dc.Fragments + dc.CachedFragments == fragments + 100);
+		Assert.False(RewardsStoreTests.Enabled(views[0], "exchangeButton"));
 	}
 }

@@ -39,7 +39,9 @@ namespace UnityEngine
 		// Destroys every object and resets time, scenes, input and loaded resources.
 		public static void Reset()
 		{
-			foreach (var g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
+			// Objects made by the messages of those destroyed (a singleton asked for again) go too.
+			for (int pass = 0; pass < 3 && objects.Count > 0; pass++)
+				foreach (var g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); operations.Clear(); doomed.Clear();
 			SceneManager.ResetScenes();
 			Resources.cache.Clear();

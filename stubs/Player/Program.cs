@@ -40,11 +40,13 @@ namespace Player
 		// Starts the server stand-in on the port (or takes the one given), points GameConfig's addresses at it, loads the boot scene.
 		public static GameServer.Server Boot(int port, GameServer.Server server = null)
 		{
-			server ??= GameServer.Server.Start(port);
+			// The server's clock runs with the game's time (the loop advances it in fixed steps): from now, or on from where
+			// a reused server's clock stands.
+			var now = DateTimeOffset.UtcNow;
+			var origin = server != null && GameServer.Server.Clock() > now ? GameServer.Server.Clock() : now;
 			EngineLoop.Reset();
-			// The server's clock runs with the game's time (which the loop advances in fixed steps), from now.
-			var origin = DateTimeOffset.UtcNow;
 			GameServer.Server.Clock = () => origin.AddSeconds(Time.realtimeSinceStartup);
+			server ??= GameServer.Server.Start(port);
 			var config = SingletonScriptableObject<GameConfig>.Instance;
 			config.apiUrl = new UriBuilder(config.apiUrl) { Port = port }.ToString();
 			config.bundleUrl = new UriBuilder(config.bundleUrl) { Port = port }.ToString();

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -112,5 +113,48 @@ public class GameplayRulesTests
 		Dc.Fragments = GameConfig.Instance.GetNextArtifactPrice(5) - 1;
 		Assert.Equal(-1, GameController.Instance.BuyArtifact());
 		Assert.Equal(0, Dc.ArtifactManager.Artifacts[0].Level);
+	}
+
+	// Taps the chosen point once nothing else (a drop, the robot, a lower point) lies over it, as a player waits for.
+	static void TapPoint(Session s, System.Func<EventPoint[], EventPoint> choose)
+	{
+		for (int i = 0; i < 100; i++, s.Do("wait 0.1"))
+		{
+			EventPoint point = choose(Object.FindObjectsOfType<EventPoint>());
+			var hits = Physics2D.RaycastAll(point.transform.position, Vector2.zero);
+			if (hits.Length > 0 && hits[0].collider.gameObject == point.gameObject)
+			{
+				s.Do("tap EventPoint#" + (System.Array.IndexOf(Object.FindObjectsOfType<EventPoint>(), point) + 1));
+				return;
+			}
+		}
+		Assert.Fail("the point stays covered");
+	}
+
+	// While an event runs, every tenth stage's boss is beaten by tapping its numbered points in order.
+	[Fact]
+	public void EventBossFallsToItsPointsTappedInOrder()
+	{
+		using var s = MainScreenTests.Veteran();
+		// The server's event runs from its start; the game asks for it once the player has taken the gifts shown.
+		for (int i = 0; i < 20 && Dc.EventManager.CurrentEvent?.EventStatus != E_EventStatus.Start; i++) { MainScreenTests.ClosePopups(s); s.Do("wait 1"); }
+		Assert.Equal(E_EventStatus.Start, Dc.EventManager.CurrentEvent.EventStatus);
+		MeetTheBoss(s);
+		for (int i = 0; i < 200 && Dc.CurrentEnemy.EnemyType != E_EnemyType.SpecialBoss; i++) MainScreenTests.Kill(s);
+		Assert.Equal(10, Dc.StageManager.CurrentStage);
+		Assert.Equal(E_EnemyType.SpecialBoss, Dc.CurrentEnemy.EnemyType);
+		Assert.Equal(5, Object.FindObjectsOfType<EventPoint>().Length);
+		// Out of order: the fight is failed and the points go; the boss button brings the boss back.
+		TapPoint(s, points => points.FirstOrDefault(p => p.Index > 0));
+		Assert.True(Dc.IsFailBoss && Dc.IsPauseBoss);
+		Assert.Empty(Object.FindObjectsOfType<EventPoint>());
+		s.Do("wait 1.5", "call UiStageInfoView OnClickBossButton", "wait 1.5");
+		Assert.Equal(E_EnemyType.SpecialBoss, Dc.CurrentEnemy.EnemyType);
+		int killed = Statistics.KilledEnemy;
+		// A tapped point hides, so the first one shown is always the next.
+		for (int k = 1; k <= 5; k++) TapPoint(s, points => points[0]);
+		Assert.Equal(killed + 1, Statistics.KilledEnemy);
+		Assert.Equal(E_EnemyStatus.Dead, Dc.CurrentEnemy.EnemyStatus);
+		Assert.True(s.Until(() => Dc.StageManager.CurrentStage == 11, 5));
 	}
 }

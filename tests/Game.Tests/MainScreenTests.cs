@@ -14,8 +14,8 @@ public class MainScreenTests
 	internal static void Kill(Session s)
 	{
 		int killed = Statistics.KilledEnemy;
-		Assert.True(s.Until(() => Live<Enemy>(), 10));
-		for (int i = 0; i < 2000 && Statistics.KilledEnemy == killed; i++) s.Do("tap Enemy");
+		// Between locations no enemy is shown for a moment.
+		for (int i = 0; i < 2000 && Statistics.KilledEnemy == killed && s.Until(() => Live<Enemy>(), 10); i++) s.Do("tap Enemy");
 		Assert.True(Statistics.KilledEnemy > killed);
 		s.Do("wait 0.6");
 		Collect(s);

@@ -16,6 +16,8 @@ public class SettingsTests
 		s.Do("wait 0.5", "call UiPowerModeSettingsTabContent OnClickEnemiesAnimationButton", "call UiPowerModeSettingsTabContent OnClickGoldDropButton",
 			"call UiPowerModeSettingsTabContent OnClickFlyingTextButton", "call UiPowerModeSettingsTabContent OnClickChangeLocationButton");
 		Assert.False(GameSettings.EnemiesAnimation || GameSettings.DropCurrency || GameSettings.FlyingTextPopUp || GameSettings.ChangeLocation);
+		var labels = Session.Find<UiPowerModeSettingsTabContent>().GetComponentsInChildren<UnityEngine.UI.Text>();
+		Assert.Contains(labels, t => t.text.EndsWith(": " + Localization.Instance.Get("settings_power_mode_off")));
 		s.Do("call UiPowerModeSettingsTabContent OnClickLockFramerateButton");
 		Assert.Equal(GameSettings.UnlockFrameRate ? 60 : 30, Application.targetFrameRate);
 		s.Do("call UiPowerModeSettingsTabContent OnClickLockFramerateButton");

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): renderers, particles, animation, audio and canvas components
-// that keep their state and draw or play nothing.
+// that keep their state and draw or play nothing (an Animator only times its clips to send their events).
 using System;
 using System.Collections.Generic;
 

@@ -111,7 +111,7 @@ public class SkinsWindow : Window
     }
 
     /// <summary>
-    /// An owned skin is dressed at once, and a locked one only if the purchase succeeds; the
+    /// An owned skin is dressed at once, and a locked one is bought; the
     /// animation plays even when the purchase fails.
     /// </summary>
     void OnClickSkinButton(int id)

@@ -1,105 +1,35 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Steps;
 
 // K1, K2: alliances, run by linked players on one server (the siege jobs are in SiegeTests.cs).
 public partial class AllianceSiegeTests
 {
-	// Linked players on one server, one device each: a player's data folder is moved into the session's folder while it plays.
-	sealed class Players : IDisposable
-	{
-		public Session S;
-		string current;
-
-		public void Play(string player)
-		{
-			if (S != null) { S.Quit(); Directory.Move(S.DataPath, S.DataPath + "." + current); }
-			bool known = S != null && Directory.Exists(S.DataPath + "." + player);
-			if (known) Directory.Move(S.DataPath + "." + player, S.DataPath);
-			Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", "g-" + player);
-			Environment.SetEnvironmentVariable("GAME_SOCIAL_NAME", player);
-			S = new Session(S);
-			current = player;
-			if (!known)
-			{
-				Assert.True(S.Until(() => Session.Find<MessageWindow>() != null || Session.Find<LoginWindow>() != null));
-				if (Session.Find<MessageWindow>() != null) S.Do("call MessageWindow OnClickOkButton");
-				Assert.True(S.Until(() => Session.Find<LoginWindow>() != null));
-				S.Do("call LoginWindow OnClickServiceButton");
-				Assert.True(S.Until(() => Session.Find<InputWindow>() != null));
-				S.Do("call InputField set_text " + player, "call InputWindow OnClickOkButton");
-			}
-			Assert.True(S.Until(() => Session.Find<InterfaceController>() != null));
-			S.Do("wait 3");
-			if (known) return;
-			// A player who has played the tutorial before.
-			TutorialController.IsCompleteBasicTutorial = TutorialController.IsCompleteTutorialQuests = true;
-			S.Quit();
-			S = new Session(S);
-			Assert.True(S.Until(() => Session.Find<InterfaceController>() != null));
-			if (S.Until(() => Session.Find<GiftWindow>() != null, 5)) S.Do("call GiftWindow OnClickGetButton", "wait 2");
-		}
-
-		public void Dispose()
-		{
-			// The siege is kept in a static, which would outlive this run in later tests.
-			DataCenter.Instance.SiegeManager.SetSiege(null);
-			S?.Dispose();
-			Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", null);
-			Environment.SetEnvironmentVariable("GAME_SOCIAL_NAME", null);
-		}
-	}
-
-	static void Enter<T>(string text) where T : Component => Session.Find<T>().GetComponentsInChildren<InputField>()[0].text = text;
-
-	static bool Shows(string key) => Session.Find<MessageWindow>()?.GetComponentsInChildren<Text>().Any(t => t.text == Localization.Instance.Get(key)) == true;
-
-	static void Ok(Session s, string key)
-	{
-		Assert.True(s.Until(() => Shows(key), 10), "no message " + key);
-		s.Do("call MessageWindow OnClickOkButton", "wait 3");
-	}
-
-	static bool InClans() => Session.Find<ClanController>()?.PageUiTabs.IsInit == true;
-
-	static void ToClans(Session s)
-	{
-		if (Session.Find<ClanController>() == null) s.Do("call InterfaceController OnClickClansButton");
-		Assert.True(s.Until(() => InClans(), 20));
-		s.Do("wait 2");
-	}
-
-	// Crystals as a reward gives them, mirrored to the server.
-	static void Grant(Session s, int crystals)
-	{
-		DataCenter.Instance.Crystals += crystals;
-		NetworkController.Instance.ChangeCurrency(0, crystals, null, null);
-		s.Do("wait 1");
-	}
-
 	// The player founds a clan for crystals and donates rubies to it.
 	static void Found(Session s, string clan, int rubies)
 	{
-		Grant(s, 1000 + rubies);
-		ToClans(s);
-		s.Do("call UiWithoutClanContent OnClickCreateClanButton", "wait 1");
-		Enter<CreateClanWindow>(clan);
-		s.Do("call CreateClanWindow OnClickCreateButton");
-		Assert.True(s.Until(() => ClanManager.Instance.IsClanMember && InClans(), 20));
-		s.Do("wait 3");
+		Steps.Found(s, clan, 1000 + rubies);
 		if (rubies > 0) Donate(s, rubies);
 	}
 
-	static void Donate(Session s, int rubies)
+	// Ann founds the clan Wolves with 2000 rubies.
+	static void AnnsWolves(Players p)
 	{
-		ClanController.Instance.PageUiTabs.OnClickTabButton(0);
-		s.Do("call UiClanPanel OnClickContributionButton", "wait 1");
-		Enter<ContributionClanWindow>(rubies.ToString());
-		s.Do("call ContributionClanWindow CheckInputField", "call ContributionClanWindow OnClickContributeButton");
-		Ok(s, "msg_clan_contribute");
+		p.Play("Ann");
+		Found(p.S, "Wolves", 2000);
+	}
+
+	// Bob's clan Bears invited to the alliance North of Ann's clan Wolves; Bob plays next.
+	static void InviteBears(Players p, int bearsRubies = 0)
+	{
+		p.Play("Bob");
+		Found(p.S, "Bears", bearsRubies);
+		AnnsWolves(p);
+		CreateAlliance(p.S, "North");
+		Invite(p.S, "Bears");
+		p.Play("Bob");
 	}
 
 	static void ToAlliance(Session s)
@@ -112,10 +42,10 @@ public partial class AllianceSiegeTests
 	{
 		ToAlliance(s);
 		s.Do("call UiWithoutAllianceContent OnClickCreateAllianceButton", "wait 1");
-		Enter<CreateAllianceWindow>(name);
+		Type<CreateAllianceWindow>(name);
 		s.Do("call CreateAllianceWindow OnClickCreateButton", "wait 1", "call MessageWindow OnClickOkButton");
 		Ok(s, "alliance_created");
-		Assert.True(s.Until(() => InClans()));
+		Assert.True(s.Until(ClanScreen));
 	}
 
 	// The live row of that type showing the text (or a text ending with it).
@@ -134,24 +64,16 @@ public partial class AllianceSiegeTests
 	{
 		ToAlliance(s);
 		s.Do("call UiWithoutAllianceContent OnClickShowInvitesButton", "wait 1", "call UiAllianceCell " + answer, "wait 3");
-		Assert.True(s.Until(() => InClans()));
+		Assert.True(s.Until(ClanScreen));
 	}
 
 	static bool Active(Component c, string child) => c.GetComponentsInChildren<Transform>(true).First(x => x.name == child).gameObject.activeSelf;
 
-	static void Home(Session s, bool siege = true)
-	{
-		s.Do("call ClanController OnClickHomeButton");
-		Assert.True(s.Until(() => Session.Find<InterfaceController>() != null && (!siege || InterfaceController.Instance.SiegeButton.gameObject.activeSelf), 20));
-		s.Do("wait 2");
-	}
-
 	[Fact]
 	public void OwnerCreatesAnAlliance()
 	{
-		using var p = new Players();
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
+		using var p = new Players(true);
+		AnnsWolves(p);
 		CreateAlliance(p.S, "North");
 		Assert.Equal("North", AllianceManager.Instance.Alliance.name);
 		Assert.Equal(User.Id, AllianceManager.Instance.Alliance.owner_id);
@@ -162,41 +84,29 @@ public partial class AllianceSiegeTests
 	[Fact]
 	public void ClanAcceptsAnInviteAndLeaves()
 	{
-		using var p = new Players();
-		p.Play("Bob");
-		Found(p.S, "Bears", 0);
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
-		CreateAlliance(p.S, "North");
-		Invite(p.S, "Bears");
-		p.Play("Bob");
+		using var p = new Players(true);
+		InviteBears(p);
 		AnswerInvite(p.S, "OnClickAcceptInviteButton");
 		Assert.Equal("North", AllianceManager.Instance.Alliance.name);
 		Assert.Equal(2, AllianceManager.Instance.Alliance.members.Length);
 		ToAlliance(p.S);
 		p.S.Do("call UiAllianceContent OnClickLeaveButton", "call MessageWindow OnClickOkButton", "wait 3");
-		Assert.True(p.S.Until(() => InClans()));
+		Assert.True(p.S.Until(ClanScreen));
 		Assert.Null(AllianceManager.Instance.Alliance);
 	}
 
 	[Fact]
 	public void OnlyTheAllianceOwnerKicksAndDismissesAfterInvitesAreAnswered()
 	{
-		using var p = new Players();
-		p.Play("Bob");
-		Found(p.S, "Bears", 0);
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
-		CreateAlliance(p.S, "North");
-		Invite(p.S, "Bears");
-		p.Play("Bob");
+		using var p = new Players(true);
+		InviteBears(p);
 		ToAlliance(p.S);
 		p.S.Do("call UiWithoutAllianceContent OnClickShowInvitesButton", "wait 1", "call UiAllianceCell OnClickInfoButton", "wait 2");
 		Assert.Contains(Session.Find<ClanInfoWindow>().GetComponentsInChildren<Text>(), x => x.text.Contains("Wolves"));
 		p.S.Do("call ClanInfoWindow OnClickCloseButton");
 		AnswerInvite(p.S, "OnClickRejectInviteButton");
 		Assert.Null(Session.Find<UiAllianceCell>());
-		Home(p.S, false);
+		Home(p.S);
 		ToClans(p.S);
 		Assert.Empty(AllianceManager.Instance.AllianceInvites.invites);
 		Assert.Null(AllianceManager.Instance.Alliance);
@@ -223,32 +133,32 @@ public partial class AllianceSiegeTests
 		Row<UiAllianceMemberCell>("Bears").OnClickDismiss();
 		p.S.Do("call MessageWindow OnClickOkButton", "wait 2");
 		Assert.Null(Row<UiAllianceMemberCell>("Bears"));
-		Home(p.S, false);
+		Home(p.S);
 		ToAlliance(p.S);
 		Assert.Equal("Wolves", AllianceManager.Instance.Alliance.members.Single().name);
 		p.S.Do("call UiAllianceContent OnClickDismissButton", "call MessageWindow OnClickOkButton");
 		Ok(p.S, "msg_alliance_dismiss_success");
-		Assert.True(p.S.Until(() => InClans()));
+		Assert.True(p.S.Until(ClanScreen));
 		Assert.Null(AllianceManager.Instance.Alliance);
 	}
 
 	[Fact]
 	public void AllianceNeedsRubiesAndRoom()
 	{
-		using var p = new Players();
+		using var p = new Players(true);
 		p.Play("Bob");
 		Found(p.S, "Bears", 0);
 		ToAlliance(p.S);
 		p.S.Do("call UiWithoutAllianceContent OnClickCreateAllianceButton", "wait 1");
 		Assert.False(Enabled<CreateAllianceWindow>("createButton"));
 		p.S.Do("call CreateAllianceWindow OnClickCloseButton");
-		Grant(p.S, 10000);
+		Earn(p.S, 10000);
 		Donate(p.S, 10000);
 		for (int level = 2; level <= 5; level++)
 		{
 			p.S.Do("call UiClanPanel OnClickLevelUpButton", "call MessageWindow OnClickOkButton");
 			Ok(p.S, "msg_clan_levelup");
-			Assert.True(p.S.Until(() => ClanManager.Instance.ClanMember.level == level && InClans()));
+			Assert.True(p.S.Until(() => ClanManager.Instance.ClanMember.level == level && ClanScreen()));
 		}
 		p.Play("Ann");
 		Found(p.S, "Wolves", 1000);

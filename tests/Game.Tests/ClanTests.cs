@@ -2,8 +2,9 @@ using System;
 using System.Linq;
 using UnityEngine.UI;
 using Xunit;
+using static Steps;
 
-// Clans (J3-J5): finding and joining a clan, running it, growing it; helpers in DungeonClanTests.cs.
+// Clans (J3-J5): finding and joining a clan, running it, growing it; helpers in DungeonClanTests.cs and Players.cs.
 public partial class DungeonClanTests
 {
 	// A button of the control panel, opened from the clan panel when it is not open yet.
@@ -22,19 +23,12 @@ public partial class DungeonClanTests
 		Ok(s, done);
 	}
 
-	// Yes to the question, then the answer.
-	static void Confirm(Session s, string done)
+	// Yes to the question, then the answer; with reload, until the clan screen is back.
+	static void Confirm(Session s, string done, bool reload = false)
 	{
 		s.Do("call MessageWindow OnClickOkButton", "wait 1");
 		Ok(s, done);
-	}
-
-	static void Donate(Session s, int crystals)
-	{
-		s.Do("call UiClanPanel OnClickContributionButton", "wait 1");
-		Type<ContributionClanWindow>(crystals.ToString());
-		s.Do("call ContributionClanWindow CheckInputField", "call ContributionClanWindow OnClickContributeButton");
-		Ok(s, "msg_clan_contribute");
+		if (reload) Assert.True(s.Until(ClanScreen, 20));
 	}
 
 	// Presses a button of the member list row showing that name (the player's tap on that row).
@@ -52,6 +46,16 @@ public partial class DungeonClanTests
 		s.Do("call UiWithoutClanContent OnClickSearchClanButton", "wait 2", "call UiClanCell OnClickCreatePretenderButton");
 		Ok(s, "msg_clan_pretender_create");
 		Assert.True(s.Until(ClanScreen, 20));
+	}
+
+	// Ann's clan Wolves, Bob (user id bob) and Cid applying to it; Ann plays next.
+	static Session WithPretenders(Players p, out int bob)
+	{
+		Found(p.Play("Ann"), "Wolves");
+		Apply(p.Play("Bob"));
+		bob = User.Id;
+		Apply(p.Play("Cid"));
+		return p.Play("Ann");
 	}
 
 	[Fact]
@@ -85,12 +89,7 @@ public partial class DungeonClanTests
 	public void OwnerTakesOrRefusesPretendersAndSetsUpTheClan()
 	{
 		using var p = new Players();
-		var s = p.Play("Ann");
-		Found(s, "Wolves");
-		Apply(p.Play("Bob"));
-		int bob = User.Id;
-		Apply(p.Play("Cid"));
-		s = p.Play("Ann");
+		var s = WithPretenders(p, out int bob);
 		Earn(s, 300);
 		ToClans(s);
 		Row(s, "Bob", "OnClickButton");
@@ -115,8 +114,7 @@ public partial class DungeonClanTests
 		s.Do("call ClanColorsWindow OnClickCloseButton", "wait 1");
 		Control(s, "OnClickSelectCoOwner");
 		Row(s, "Bob", "OnClickButton");
-		Confirm(s, "msg_clan_owner_set_coowner");
-		Assert.True(s.Until(ClanScreen, 20));
+		Confirm(s, "msg_clan_owner_set_coowner", true);
 		s.Do("wait 1");
 		// The scene was loaded again: all of it comes back from the server.
 		var clan = ClanManager.Instance.ClanMember;
@@ -124,8 +122,7 @@ public partial class DungeonClanTests
 		Assert.Equal(bob, ClanManager.Instance.CoOwner);
 		Control(s, "OnClickSelectCoOwner");
 		Row(s, "Bob", "OnClickCancelButton");
-		Confirm(s, "msg_clan_owner_cancel_coowner");
-		Assert.True(s.Until(ClanScreen, 20));
+		Confirm(s, "msg_clan_owner_cancel_coowner", true);
 		Assert.Equal(0, ClanManager.Instance.CoOwner);
 		s.Do("wait 1", "call UiClanPanel OnClickDonationsButton", "wait 1");
 		Assert.Contains(Session.Find<ClanDonationsWindow>().GetComponentsInChildren<Text>(), t => t.text == "200");
@@ -145,11 +142,7 @@ public partial class DungeonClanTests
 	public void MemberIsRefusedOwnerActionsAndTheClanChangesHands()
 	{
 		using var p = new Players();
-		var s = p.Play("Ann");
-		Found(s, "Wolves");
-		Apply(p.Play("Bob"));
-		Apply(p.Play("Cid"));
-		s = p.Play("Ann");
+		var s = WithPretenders(p, out _);
 		ToClans(s);
 		Row(s, "Bob", "OnClickButton");
 		Confirm(s, "msg_clan_pretender_accept");
@@ -167,21 +160,18 @@ public partial class DungeonClanTests
 		ToClans(s);
 		Control(s, "OnClickChangeOwnerButton");
 		Row(s, "Bob", "OnClickButton");
-		Confirm(s, "msg_clan_owner_change");
-		Assert.True(s.Until(ClanScreen, 20));
+		Confirm(s, "msg_clan_owner_change", true);
 		s.Do("wait 1");
 		Assert.False(ClanManager.Instance.IsOwner);
 		s.Do("call UiClanPanel OnClickExitButton");
-		Confirm(s, "msg_clan_exit");
-		Assert.True(s.Until(ClanScreen, 20));
+		Confirm(s, "msg_clan_exit", true);
 		Assert.False(ClanManager.Instance.IsClanMember);
 		s = p.Play("Bob");
 		ToClans(s);
 		Assert.True(ClanManager.Instance.IsOwner);
 		Assert.Equal(1, ClanManager.Instance.ClanMember.members_count);
 		Control(s, "OnClickDismissClanButton");
-		Confirm(s, "msg_clan_dismiss");
-		Assert.True(s.Until(ClanScreen, 20));
+		Confirm(s, "msg_clan_dismiss", true);
 		Assert.False(ClanManager.Instance.IsClanMember);
 	}
 
@@ -189,10 +179,7 @@ public partial class DungeonClanTests
 	public void MemberDonatesAndOwnerLevelsUpAndUpgradesASkill()
 	{
 		using var p = new Players();
-		var s = p.Play("Ann");
-		Found(s, "Wolves");
-		Home(s, "ClanController");
-		ToClanDungeon(s);
+		var s = AtClanDungeon(p);
 		AttackClanBoss(s);
 		Home(s, "DungeonMenuController");
 		Earn(s, 1500);
@@ -206,11 +193,10 @@ public partial class DungeonClanTests
 		Donate(s, 1200);
 		Assert.Equal(300, DataCenter.Instance.Crystals);
 		s.Do("call UiClanPanel OnClickLevelUpButton");
-		Confirm(s, "msg_clan_levelup");
-		Assert.True(s.Until(ClanScreen, 20));
+		Confirm(s, "msg_clan_levelup", true);
 		s.Do("wait 1", "call UiClanPanel OnClickClanSkillButton", "wait 1", "call UiClanSkillCell OnClickUpgradeButton");
 		Confirm(s, "msg_clan_skill_upgrade_success");
-		Home(s, "ClanController");
+		Home(s);
 		Assert.Equal(300, DataCenter.Instance.Crystals);
 		ToClans(s);
 		var clan = ClanManager.Instance.ClanMember;

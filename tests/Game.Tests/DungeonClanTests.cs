@@ -1,97 +1,19 @@
 using System;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Steps;
 
 // Daily and clan dungeons (I1, I2) and clans (J1-J5), played by linked players on one server.
 public partial class DungeonClanTests
 {
-	// One device (data folder) a player; the idle players' folders are set aside.
-	sealed class Players : IDisposable
+	// Ann's clan Wolves, with Ann at its dungeon.
+	static Session AtClanDungeon(Players p)
 	{
-		public Session S;
-		string current;
-
-		public Session Play(string player, bool tutorialDone = true)
-		{
-			if (S != null) { S.Quit(); Directory.Move(S.DataPath, S.DataPath + "." + current); }
-			// A new run of the game: the static siege of the last run (in this test process) is gone.
-			typeof(SiegeManager).GetField("siege", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			bool known = S != null && Directory.Exists(S.DataPath + "." + player);
-			if (known) Directory.Move(S.DataPath + "." + player, S.DataPath);
-			Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", "id-" + player);
-			Environment.SetEnvironmentVariable("GAME_SOCIAL_NAME", player);
-			S = new Session(S);
-			current = player;
-			if (!known)
-			{
-				// The bundle prompt, unless this device's engine already holds the bundles.
-				Assert.True(S.Until(() => Session.Find<MessageWindow>() != null || Session.Find<LoginWindow>() != null));
-				if (Session.Find<MessageWindow>() != null) S.Do("call MessageWindow OnClickOkButton");
-				Assert.True(S.Until(() => Session.Find<LoginWindow>() != null));
-				S.Do("call LoginWindow OnClickServiceButton");
-				Assert.True(S.Until(() => Session.Find<InputWindow>() != null));
-				S.Do("call InputField set_text " + player, "call InputWindow OnClickOkButton");
-			}
-			Assert.True(S.Until(() => Session.Find<InterfaceController>() != null));
-			S.Do("wait 3");
-			TutorialController.IsCompleteBasicTutorial = TutorialController.IsCompleteTutorialQuests = tutorialDone;
-			return S;
-		}
-
-		public void Dispose()
-		{
-			S?.Dispose();
-			Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", null);
-			Environment.SetEnvironmentVariable("GAME_SOCIAL_NAME", null);
-		}
-	}
-
-	static void Type<T>(string text) where T : Component => Session.Find<T>().GetComponentsInChildren<InputField>()[0].text = text;
-
-	static bool Shows(string key) => Session.Find<MessageWindow>()?.GetComponentsInChildren<Text>().Any(t => t.text == Localization.Instance.Get(key)) == true;
-
-	static void Ok(Session s, string key)
-	{
-		Assert.True(s.Until(() => Shows(key), 40), "no message " + key);
-		s.Do("call MessageWindow OnClickOkButton", "wait 2");
-	}
-
-	static bool ClanScreen() => Session.Find<ClanController>()?.PageUiTabs?.IsInit == true;
-
-	static void ToClans(Session s)
-	{
-		s.Do("call InterfaceController OnClickClansButton");
-		Assert.True(s.Until(ClanScreen, 20));
-		s.Do("wait 1");
-	}
-
-	static void Home(Session s, string controller)
-	{
-		s.Do("call " + controller + " OnClickHomeButton");
-		Assert.True(s.Until(() => Session.Find<InterfaceController>() != null, 20));
-		s.Do("wait 3");
-	}
-
-	// Crystals earned in play: counted on the device and sent to the server as the game does.
-	static void Earn(Session s, int crystals)
-	{
-		DataCenter.Instance.Crystals += crystals;
-		s.Do("call GameController ChangeCurrency 0 " + crystals, "wait 1");
-	}
-
-	static void Found(Session s, string clan)
-	{
-		Earn(s, 500);
-		ToClans(s);
-		s.Do("call UiWithoutClanContent OnClickCreateClanButton", "wait 1");
-		Type<CreateClanWindow>(clan);
-		s.Do("call CreateClanWindow OnClickCreateButton");
-		Assert.True(s.Until(() => ClanManager.Instance.IsClanMember && ClanScreen(), 20));
-		s.Do("wait 1");
+		var s = p.Play("Ann");
+		Found(s, "Wolves");
+		Home(s);
+		ToClanDungeon(s);
+		return s;
 	}
 
 	static void ToClanDungeon(Session s)
@@ -144,10 +66,7 @@ public partial class DungeonClanTests
 	public void ClanDungeonAttackCooldownCutByAdAndLeaderboard()
 	{
 		using var p = new Players();
-		var s = p.Play("Ann");
-		Found(s, "Wolves");
-		Home(s, "ClanController");
-		ToClanDungeon(s);
+		var s = AtClanDungeon(p);
 		Assert.Equal(3, (int)DataCenter.Instance.ClanDungeonManager.ClanDungeon.RemainsAttack);
 		AttackClanBoss(s);
 		var dungeon = DataCenter.Instance.ClanDungeonManager.ClanDungeon;
@@ -192,7 +111,7 @@ public partial class DungeonClanTests
 		Assert.True(s.Until(() => ClanManager.Instance.IsClanMember && ClanScreen(), 20));
 		Assert.True(ClanManager.Instance.IsOwner);
 		Assert.Equal("Wolves", ClanManager.Instance.ClanMember.name);
-		Home(s, "ClanController");
+		Home(s);
 		Assert.Equal(100, DataCenter.Instance.Crystals);
 	}
 }

@@ -65,6 +65,19 @@ public class RewardsStoreTests
 
 	static long ServerCrystals(Session s) => Ask<Response.UserCurrencies>(s, ok => NetworkController.Instance.GetUserCurrencies(ok, null)).crystals;
 
+	// The reward window the server pushes on this run pays its crystals on the device and the server; collected, it is not pushed again on the next run.
+	static void CollectedOnce<T>(Session s, long server, int crystals) where T : Object
+	{
+		Assert.True(s.Until(() => Find<T>() != null, 20));
+		long held = Dc.Crystals;
+		s.Do("call " + typeof(T).Name + " OnClickGetButton", "wait 2");
+		Assert.Equal(held + crystals, Dc.Crystals);
+		Assert.Equal(server + crystals, ServerCrystals(s));
+		s.Quit();
+		using var again = new Session(s);
+		Assert.False(again.Until(() => Find<T>() != null, 10));
+	}
+
 	static long AllCrystals => Dc.Crystals + Dc.CachedCrystals;
 
 	[Fact]
@@ -170,14 +183,7 @@ public class RewardsStoreTests
 		Directory.Delete(bob.DataPath, true);
 		Directory.Move(ann.DataPath + ".ann", ann.DataPath);
 		using var back = new Session(bob);
-		Assert.True(back.Until(() => Find<GiftWindow>() != null, 20));
-		long crystals = Dc.Crystals;
-		back.Do("call GiftWindow OnClickGetButton", "wait 2");
-		Assert.Equal(crystals + 50, Dc.Crystals);
-		Assert.Equal(server + 50, ServerCrystals(back));
-		back.Quit();
-		using var again = new Session(back); // used: not pushed again
-		Assert.False(again.Until(() => Find<GiftWindow>() != null, 10));
+		CollectedOnce<GiftWindow>(back, server, 50);
 	}
 
 	[Fact]
@@ -193,15 +199,7 @@ public class RewardsStoreTests
 			long server = ServerCrystals(s);
 			s.Server.EventEnd = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1;
 			s.Quit();
-			var later = new Session(s);
-			Assert.True(later.Until(() => Find<EventRewardWindow>() != null, 20));
-			long crystals = Dc.Crystals;
-			later.Do("call EventRewardWindow OnClickGetButton", "wait 2");
-			Assert.Equal(crystals + 100, Dc.Crystals);
-			Assert.Equal(server + 100, ServerCrystals(later));
-			later.Quit();
-			using var again = new Session(later); // rewarded: not pushed again
-			Assert.False(again.Until(() => Find<EventRewardWindow>() != null, 10));
+			CollectedOnce<EventRewardWindow>(new Session(s), server, 100);
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", null); }
 	}

@@ -2,8 +2,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Steps;
 
-// L1, L2: the clan enters a siege on a map building, members attack it or help an ally (players and helpers: AllianceSiegeTests.cs).
+// L1, L2: the clan enters a siege on a map building, members attack it or help an ally (helpers: AllianceSiegeTests.cs, Players.cs).
 public partial class AllianceSiegeTests
 {
 	static bool Enabled<T>(string button) where T : Component => Session.Find<T>().GetComponentsInChildren<Button>(true).First(b => b.name == button).interactable;
@@ -23,14 +24,22 @@ public partial class AllianceSiegeTests
 		Ok(s, "msg_siege_join");
 	}
 
+	// The owner enters the clan into a siege on building 3, which then begins; the siege window open.
+	static void StartSiege(Session s)
+	{
+		Join(s, 3);
+		s.Server.SiegeStart = Now - 1;
+		Home(s, siege: true);
+		s.Do("call InterfaceController OnClickSiegeButton", "wait 2");
+	}
+
 	[Fact]
 	public void OwnerEntersTheClanIntoASiege()
 	{
-		using var p = new Players();
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
+		using var p = new Players(true);
+		AnnsWolves(p);
 		Join(p.S, 6);
-		Assert.True(p.S.Until(() => InClans()));
+		Assert.True(p.S.Until(ClanScreen));
 		Assert.Equal(6, DataCenter.Instance.SiegeManager.Siege.Building.id);
 		Assert.Equal(1400, ClanManager.Instance.ClanMember.total_rubies);
 	}
@@ -49,13 +58,9 @@ public partial class AllianceSiegeTests
 	[Fact]
 	public void MemberAttacksInASiege()
 	{
-		using var p = new Players();
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
-		Join(p.S, 3);
-		p.S.Server.SiegeStart = Now - 1;
-		Home(p.S);
-		p.S.Do("call InterfaceController OnClickSiegeButton", "wait 2");
+		using var p = new Players(true);
+		AnnsWolves(p);
+		StartSiege(p.S);
 		Fight(p.S);
 		Ok(p.S, "msg_siege_end_attack_rework");
 		Assert.True(p.S.Until(() => Session.Find<InterfaceController>() != null && DataCenter.Instance.SiegeManager.Siege.RemainsAttack == 2, 20));
@@ -66,13 +71,9 @@ public partial class AllianceSiegeTests
 	[Fact]
 	public void AnAttackAbortedAfterTheSiegeEndedGoesHome()
 	{
-		using var p = new Players();
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
-		Join(p.S, 3);
-		p.S.Server.SiegeStart = Now - 1;
-		Home(p.S);
-		p.S.Do("call InterfaceController OnClickSiegeButton", "wait 2");
+		using var p = new Players(true);
+		AnnsWolves(p);
+		StartSiege(p.S);
 		p.S.Do("call SiegeInfoWindow OnClickAttackButton");
 		Assert.True(p.S.Until(() => Session.Find<SiegeController>() != null));
 		p.S.Server.SiegeEnd = Now + 10;
@@ -87,21 +88,12 @@ public partial class AllianceSiegeTests
 	[Fact]
 	public void MemberHelpsAnAllyInASiege()
 	{
-		using var p = new Players();
-		p.Play("Bob");
-		Found(p.S, "Bears", 200);
-		p.Play("Ann");
-		Found(p.S, "Wolves", 2000);
-		CreateAlliance(p.S, "North");
-		Invite(p.S, "Bears");
-		p.Play("Bob");
+		using var p = new Players(true);
+		InviteBears(p, 200);
 		AnswerInvite(p.S, "OnClickAcceptInviteButton");
 		Join(p.S, 1);
 		p.Play("Ann");
-		Join(p.S, 3);
-		p.S.Server.SiegeStart = Now - 1;
-		Home(p.S);
-		p.S.Do("call InterfaceController OnClickSiegeButton", "wait 2");
+		StartSiege(p.S);
 		Session.Find<SiegeInfoWindow>().GetComponentsInChildren<UiTabs>()[0].OnClickTabButton(2);
 		p.S.Do("wait 1");
 		var ally = Row<UiAllianceAttackCell>("Bears");
@@ -117,7 +109,7 @@ public partial class AllianceSiegeTests
 	[Fact]
 	public void SiegeNeedsRubiesAndOnlyOwnersRunAlliancesAndSieges()
 	{
-		using var p = new Players();
+		using var p = new Players(true);
 		p.Play("Bob");
 		Found(p.S, "Bears", 0);
 		p.Play("Cara");

@@ -27,7 +27,7 @@ namespace GameServer
 			skills = c.skills.Select((level, i) => new { id = i + 1, level })
 		};
 		object BuildingJ(int id) => new { id, hp = 1e6 * id, cost = 100 * id, owner_clan = ShortJ(Find(buildingOwner[id])) };
-		object EventJ(U u) => new { event_id = 1, league = 1, event_type = 0, is_member = u.EventMember, status = Status(EventStart, EventEnd), start_time = Time(EventStart), end_time = Time(EventEnd) };
+		object EventJ(U u) => new { event_id = eventId, league = 1, event_type = 0, is_member = u.EventMember, status = Status(EventStart, EventEnd), start_time = Time(EventStart), end_time = Time(EventEnd) };
 		static object Board(object members, object help = null, double total = 0, object allyDamage = null, object clans = null) =>
 			new { members, alliance_help = help ?? None, clan_damage = new { total_damage = total, alliance_damage = allyDamage ?? None }, clans = clans ?? None };
 		static object Rows(IEnumerable<Hit> h, Func<Hit, int> key, Func<int, string> name) =>
@@ -77,9 +77,18 @@ namespace GameServer
 			DropAllianceIfEmpty(c.alliance_id);
 		}
 
-		// Ends the siege once its time is over: the clan with most damage on a building owns it, members get a result to claim, the next siege waits.
+		// Ends the event once its time is over (members get their rank to claim, the next event waits a day), then the siege the same way:
+		// the clan with most damage on a building owns it, members get a result to claim, the next siege waits.
 		void Tick()
 		{
+			if (Now >= EventEnd)
+			{
+				foreach (var u in users.Values.Where(u => u.EventMember)) { u.EventRewardId = eventId; u.EventRank = users.Values.Count(x => x.EventMember && x.EventScore > u.EventScore) + 1; }
+				foreach (var u in users.Values) { u.EventMember = false; u.EventScore = 0; }
+				eventId++;
+				EventStart = Now + 86400;
+				EventEnd = EventStart + 7 * 86400;
+			}
 			if (Now < SiegeEnd) return;
 			foreach (var g in joined.GroupBy(j => j.Value))
 			{
@@ -323,7 +332,7 @@ namespace GameServer
 					return null;
 				},
 
-				// events: one event, running from EventStart to EventEnd; members are ranked by score
+				// events: the current one runs from EventStart to EventEnd; members are ranked by score, their rank in the ended one waits to be claimed
 				["events/get"] = r => new { events = new[] { EventJ(r.U) } },
 				["events/getCurrent"] = r => EventJ(r.U),
 				["events/join"] = r => r.U.EventMember = true,
@@ -336,16 +345,14 @@ namespace GameServer
 				["events/getRewards"] = r =>
 				{
 					var u = r.U;
-					if (Now < EventEnd || !u.EventMember || u.EventRewarded) return new { rewards = None };
-					int rank = users.Values.Count(x => x.EventMember && x.EventScore > u.EventScore) + 1;
-					return new { rewards = new[] { new { event_id = 1, league = 1, rank, rewards = new[] { new { reward_type = 0, value = 100f / rank } } } } };
+					if (u.EventRank == 0) return new { rewards = None };
+					return new { rewards = new[] { new { event_id = u.EventRewardId, league = 1, rank = u.EventRank, rewards = new[] { new { reward_type = 0, value = 100f / u.EventRank } } } } };
 				},
 				["events/gotReward"] = r =>
 				{
 					var u = r.U;
-					if (Now >= EventEnd && u.EventMember && !u.EventRewarded)
-						Credit(u, 0, 100.0 / (users.Values.Count(x => x.EventMember && x.EventScore > u.EventScore) + 1));
-					return u.EventRewarded = true;
+					if (u.EventRank > 0) Credit(u, 0, 100.0 / u.EventRank);
+					return u.EventRank = 0;
 				},
 				["events/getEventRewards"] = r => new { league_id = 1, event_rewards = None },
 

@@ -145,10 +145,10 @@ namespace GameServer
 		// ---- state ----
 		class U
 		{
-			public int Id, Stage, Clan, Applied, LoginCount, ActCount, EventScore, QuestIds;
+			public int Id, Stage, Clan, Applied, LoginCount, ActCount, EventScore, EventRewardId, EventRank, QuestIds;
 			public string Key, Name = "", SocialName = "", Platform = "", Progress, Invite;
 			public Dictionary<int, string> Social = new Dictionary<int, string>();
-			public bool Cheat, BlockChat, BlockPm, EventMember, EventRewarded;
+			public bool Cheat, BlockChat, BlockPm, EventMember;
 			public long Premium, Online, Crystals, Fragments, Potions, Medals, ClanRubies, ClanPoints, LoginTime, ActTime, DungeonUntil, QuestDay;
 			public SortedDictionary<int, int> Portal = new SortedDictionary<int, int>();
 			public List<Quest> Quests = new List<Quest>();
@@ -186,7 +186,7 @@ namespace GameServer
 		readonly Dictionary<int, Dungeon> dungeons = new Dictionary<int, Dungeon>();
 		// Siege: joined building per clan, attacks, building owners and past owners (index = building id).
 		const int Buildings = 6;
-		int siegeId = 1, clanIds, allianceIds, dungeonIds, giftIds;
+		int siegeId = 1, eventId = 1, clanIds, allianceIds, dungeonIds, giftIds;
 		readonly Dictionary<int, int> joined = new Dictionary<int, int>();
 		readonly List<Hit> hits = new List<Hit>();
 		readonly int[] buildingOwner = new int[Buildings + 1];

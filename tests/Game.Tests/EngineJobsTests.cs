@@ -131,6 +131,31 @@ public class EngineJobsTests
 	}
 
 	[Fact]
+	public void SyncLoopRestartsWhenTheEventAndTheSiegeEnd()
+	{
+		using var p = new Players(true);
+		var s = p.Play("Nia");
+		Steps.Found(s, "Owls");
+		// Back home the loop takes an event ending soon and a running siege ending later.
+		long now = GameServer.Server.Clock().ToUnixTimeSeconds();
+		s.Server.EventEnd = now + 20;
+		s.Server.SiegeStart = now - 1;
+		s.Server.SiegeEnd = now + 80;
+		Steps.Home(s);
+		var ev = Dc.EventManager.CurrentEvent;
+		int siege = Dc.SiegeManager.Siege.Id;
+		Assert.Equal(E_EventStatus.Start, ev.EventStatus);
+		Assert.Equal(E_SiegeStatus.Start, Dc.SiegeManager.Siege.Status);
+		// The event ends: the restarted loop takes the next event, waiting to start.
+		Assert.True(s.Until(() => Dc.EventManager.CurrentEvent.Id != ev.Id, 50));
+		Assert.Equal(E_EventStatus.Wait, Dc.EventManager.CurrentEvent.EventStatus);
+		Assert.Equal(siege, Dc.SiegeManager.Siege.Id);
+		// The siege ends: the restarted loop takes the next siege.
+		Assert.True(s.Until(() => Dc.SiegeManager.Siege.Id != siege, 90));
+		Assert.Equal(E_SiegeStatus.Wait, Dc.SiegeManager.Siege.Status);
+	}
+
+	[Fact]
 	public void CrystalsAboveLimitMarkCheaterOnNextStart()
 	{
 		var first = PastTutorial();

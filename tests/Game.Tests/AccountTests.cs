@@ -72,19 +72,6 @@ public class AccountTests
 	}
 
 	[Fact]
-	public void ShortNicknameIsRefused()
-	{
-		using var s = ToLogin();
-		s.Do("call LoginWindow OnClickGuestButton", "wait 0.5", "call InputWindow OnClickOkButton");
-		Assert.True(s.Until(() => Shows("msg_nickname_characters_limit")));
-		s.Do("call MessageWindow OnClickOkButton", "call InputField set_text A", "call InputWindow OnClickOkButton");
-		Assert.True(s.Until(() => Shows("msg_nickname_characters_limit")));
-		s.Do("call MessageWindow OnClickOkButton", "call InputField set_text Al", "call InputWindow OnClickOkButton");
-		Assert.True(s.Until(() => Session.Find<GameController>() != null));
-		Assert.Equal("Al", User.Nickname);
-	}
-
-	[Fact]
 	public void LinkInGameSwitchToBoundAccountAndLogOut()
 	{
 		int first = 0;

@@ -11,35 +11,13 @@ public class EngineJobsTests
 	static float SyncTime => (float)GameConfig.Instance.networkUpdateTime;
 
 	// Plays the basic tutorial the way its hints ask, until it is complete.
-	static void PlayTutorial(Session s)
-	{
-		for (int i = 0; i < 3000 && !TutorialController.IsCompleteBasicTutorial; i++)
-		{
-			int step = TutorialController.Step;
-			// The robot's bonus may be offered for an ad: the player accepts.
-			if (Live<MessageWindow>()) s.Do("call MessageWindow OnClickOkButton");
-			if (Live<WeakPoint>()) s.Do("tap WeakPoint");
-			else if (step == 7 && Session.Find<Robot>()?.Interactable == true) s.Do("tap Robot");
-			else if (Live<Enemy>()) s.Do("tap Enemy");
-			if (Live<Drop>()) s.Do("tap Drop");
-			if (step == 2 || step == 8 && Dc.HeroData.Level < Dc.ActiveSkillManager.ActiveSkills[0].unlockLevel)
-			{
-				if (Dc.Gold >= Dc.HeroData.GetPrice(1)) s.Do("call UiMenuTabs OnClickTabButton 0", "call UiHeroCell OnClickUpgradeButton");
-			}
-			else if (step == 3 && Dc.Gold >= Dc.SupporterManager.SupporterData[0].GetPrice(1)) HireSupporter(s);
-			else if (step == 8 && Dc.Gold >= Dc.ActiveSkillManager.ActiveSkills[0].Price) s.Do("call UiMenuTabs OnClickTabButton 0", "call UiActiveSkillCell OnClickUpgradeButton");
-			else if (step == 9) s.Do("call UiActiveSkillView OnClickButton");
-			s.Do("wait 0.1");
-		}
-	}
-
 	static void HireSupporter(Session s) => s.Do("call UiMenuTabs OnClickTabButton 1", "wait 0.1", "call UiSupporterCell OnClickUpgradeButton");
 
 	// A new player past the basic tutorial, the limited-reward gifts of the first full sync taken.
 	static Session PastTutorial()
 	{
 		var s = Session.NewPlayer();
-		PlayTutorial(s);
+		MainScreenTests.PlayBasicTutorial(s);
 		Assert.True(TutorialController.IsCompleteBasicTutorial, "stopped at step " + TutorialController.Step);
 		TakeGifts(s);
 		return s;
@@ -68,7 +46,7 @@ public class EngineJobsTests
 		// NetworkProcess stops after users/getCurrency: no event is asked for.
 		Assert.Null(Dc.EventManager.CurrentEvent);
 
-		PlayTutorial(s);
+		MainScreenTests.PlayBasicTutorial(s);
 		Assert.True(TutorialController.IsCompleteBasicTutorial, "stopped at step " + TutorialController.Step);
 		Assert.Equal(3, Dc.QuestManager.CurrentQuests.FindAll(q => q.isTutorial).Count);
 		TakeGifts(s);
@@ -184,7 +162,7 @@ public class EngineJobsTests
 		// An event that starts in an hour: the player is told when it starts.
 		s.Server.EventStart = GameServer.Server.Clock().ToUnixTimeSeconds() + 3600;
 		s.Server.EventEnd = s.Server.EventStart + 3600;
-		PlayTutorial(s);
+		MainScreenTests.PlayBasicTutorial(s);
 		TakeGifts(s);
 		Assert.Equal(E_EventStatus.Wait, Dc.EventManager.CurrentEvent.EventStatus);
 		s.Do("pause");

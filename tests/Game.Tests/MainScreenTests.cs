@@ -90,7 +90,7 @@ public class MainScreenTests
 
 	// Each step as its hint says: kill, pick up gold, upgrade the hero, hire a supporter, meet the boss, hit a weak
 	// point, beat the boss, tap the robot, learn a skill, use it.
-	static void PlayBasicTutorial(Session s)
+	internal static void PlayBasicTutorial(Session s)
 	{
 		for (int i = 0; i < 500 && !TutorialController.IsCompleteBasicTutorial; i++)
 		{

@@ -236,6 +236,9 @@ public class ChatController : SingletonMonoBehaviour < ChatController > {
                 if (value.is_vip_online && ChatController.onVipOnline != null) {
                     ChatController.onVipOnline();
                 }
+                if (ChatController.onTimeReceived != null) {
+                    ChatController.onTimeReceived(value.last_update_time);
+                }
             }, 
             delegate (int code, string message) {
                 // Polling continues after any error. A second poll started from the OK button

@@ -106,6 +106,10 @@ public class EngineJobsTests
 		// The next round of the loop sends users/setCheat.
 		Assert.True(s.Until(() => CheatController.IsSync, SyncTime + 5));
 		Assert.True(ServerSaysCheat());
+		// The clock check pauses the game until the chat's poll brings the server time.
+		s.Do("call CheatController CheckTime");
+		Assert.True(TimeManager.Instance.IsPauseTime);
+		Assert.True(s.Until(() => !TimeManager.Instance.IsPauseTime && Time.timeScale == 1f, 10));
 	}
 
 	[Fact]

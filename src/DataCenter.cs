@@ -457,7 +457,7 @@ public class DataCenter : SingletonResources<DataCenter>
 
 	/// <summary>
 	/// Removes the local game data. isWipeAccount also removes what belongs to the account
-	/// (statistics, achievements, premium and purchases); isWipeUser also forgets the signed-in user.
+	/// (statistics, achievements, premium, purchases and chat); isWipeUser also forgets the signed-in user.
 	/// </summary>
 	public void WipeAll(bool isWipeAccount, bool isWipeUser = false)
 	{
@@ -479,10 +479,10 @@ public class DataCenter : SingletonResources<DataCenter>
 		CollectDailyRewardCount = 0;
 		InGameTodayTime = 0;
 		OfflineBonusGold = 0;
-		QuestManager.ClearQuests();
 
 		if (isWipeAccount)
 		{
+			ChatController.Instance.Wipe();
 			foreach (var property in typeof(Statistics).GetProperties())
 			{
 				if (property.CanWrite) property.SetValue(null, Activator.CreateInstance(property.PropertyType));
@@ -500,6 +500,8 @@ public class DataCenter : SingletonResources<DataCenter>
 		}
 
 		Init();
+		// After Init, which adds the tutorial quests back: an empty list makes the next sync load the quests anew.
+		QuestManager.ClearQuests();
 		PlayerPrefs.Save();
 	}
 

@@ -59,8 +59,6 @@ public class CreateAllianceWindow : Window {
       messageWindow.Show(string.Format(Localization.Instance.Get("msg_alliance_create"), inputField.text), true);
     } else {
       MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
-      // The OK handler is added with += instead of set, so handlers from earlier uses of the
-      // shared message window may also run.
       messageWindow.onClickOkButton += () => {
         messageWindow.Hide();
       };

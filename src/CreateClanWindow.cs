@@ -99,8 +99,6 @@ public class CreateClanWindow : Window {
       }
     } else {
       MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();         
-      // These handlers are added with +=, so ones left by earlier uses of the shared message
-      // window may also fire.
       messageWindow.onClickOkButton += () => {
         messageWindow.Hide();
       };              

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The shared OK/Cancel message dialog. Callbacks are not cleared on hide, so callers set them
+/// The shared OK/Cancel message dialog. Callbacks are cleared on hide, so callers set them
 /// before each Show; the cancel button appears only while a cancel callback is set.
 /// </summary>
 public class MessageWindow : Window
@@ -28,6 +28,14 @@ public class MessageWindow : Window
         messageText.text = text;
         okButtonText.text = string.IsNullOrEmpty(okText) ? Localization.Instance.Get("ok") : okText;
         cancelButton.gameObject.SetActive(onClickCancelButton != null);
+    }
+
+    public override void Hide(bool animation = true)
+    {
+        base.Hide(animation);
+
+        onClickOkButton = null;
+        onClickCancelButton = null;
     }
 
     public void OnClickOkButton()

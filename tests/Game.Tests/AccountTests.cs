@@ -91,7 +91,12 @@ public class AccountTests
 			Assert.Equal("Ann", User.Nickname);
 			Assert.Equal("g-200", User.SocialToken);
 		});
-		// Logged in, the same button logs out: data wiped, back to the loading screen.
+		// Logged in, the same button logs out: data wiped (the chat and a claimed tutorial quest too), back to the loading screen.
+		ChatController.Instance.SendMassage(E_ChatType.World, 0, "bye", null, null);
+		Assert.True(s.Until(() => ChatController.LastMessageId > 0, 15));
+		QuestManager quests = DataCenter.Instance.QuestManager;
+		quests.AddQuest(quests.Quests[0].quest);
+		quests.CompleteQuest(quests.Quests[0].quest);
 		s.Do("wait 3", "call InterfaceController OnClickSettingsButton", "call SettingsWindow OnClickSocialLoginButton");
 		Assert.True(s.Until(() => Shows("msg_logout_user")));
 		s.Do("call MessageWindow OnClickOkButton");
@@ -99,6 +104,9 @@ public class AccountTests
 		Assert.Equal("", User.SocialToken);
 		Assert.True(s.Until(() => Session.Find<LoginWindow>() != null));
 		Assert.NotEqual(first, User.Id);
+		Assert.Equal(0, ChatController.LastMessageId);
+		Assert.Empty(ChatController.Instance.GetMessages(E_ChatType.World));
+		Assert.Empty(quests.CurrentQuests);
 		s.Dispose();
 	}
 
@@ -121,9 +129,14 @@ public class AccountTests
 		s.Do("call GameController BuyStoreItem 21", "wait 2");
 		Assert.Null(Session.Find<InputWindow>());
 		Assert.False(DataCenter.Instance.IsChangeNicknamePurchased);
+		// A cancelled logout leaves no handler on the message window: OK on the purchase message only closes it.
+		s.Do("call InterfaceController ShowLogoutUserWindow", "call MessageWindow OnClickCancelButton");
 		UnityEngine.Purchasing.StandardPurchasingModule.MarkPaid("changeNickname");
 		s.Do("call GameController BuyStoreItem 21");
-		Assert.True(s.Until(() => Session.Find<InputWindow>() != null));
+		Assert.True(s.Until(() => Session.Find<InputWindow>() != null && Session.Find<MessageWindow>() != null));
+		s.Do("call MessageWindow OnClickOkButton", "wait 3");
+		Assert.NotNull(Session.Find<InputWindow>());
+		Assert.Null(Session.Find<LoadingControlller>());
 		s.Do("call InputField set_text Evelyn", "call InputWindow OnClickOkButton");
 		Assert.True(s.Until(() => Session.Find<MessageWindow>() != null));
 		s.Do("call MessageWindow OnClickOkButton");

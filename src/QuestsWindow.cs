@@ -448,7 +448,10 @@ public class QuestsWindow : Window
                     GameController.Instance.StartDistributeGainPoint();
                 }
                 // The view is rebuilt after the reward, so the next Complete or InProgress quest
-                // is shown.
+                // is shown; the rewarded tutorial quest has left the list, so the cells and the
+                // active index are set anew.
+                activeQuest = -1;
+                UpdateCurrentQuestsPanel();
                 ChangeQuestView();
                 onQuestRewarded?.Invoke();
             };

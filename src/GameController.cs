@@ -1902,7 +1902,7 @@ public class GameController : MonoBehaviour
     {
         Enemy enemy = SingletonResources<DataCenter>.Instance.GenerateEnemy(SingletonResources<DataCenter>.Instance.StageManager.CurrentStage);
         enemy.onShow = OnEnemyShow;
-        enemy.onAttacked = OnEnemyAttacked;
+        enemy.onAttacked = enemy.EnemyType == E_EnemyType.SpecialBoss ? OnEventEnemyAttacked : OnEnemyAttacked;
         enemy.onBossTimerUpdate = OnBossTimerUpdate;
         enemy.onBossTimerComplete = OnBossTimerComplete;
         enemy.onDead = OnEnemyDead;

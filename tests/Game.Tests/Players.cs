@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -65,7 +66,8 @@ public static class Steps
 {
 	public static void Type<T>(string text) where T : Component => Session.Find<T>().GetComponentsInChildren<InputField>()[0].text = text;
 
-	public static bool Shows(string key) => Session.Find<MessageWindow>()?.GetComponentsInChildren<Text>().Any(t => t.text == Localization.Instance.Get(key)) == true;
+	// The text of the key, its {n} placeholders standing for any value.
+	public static bool Shows(string key) => Session.Find<MessageWindow>()?.GetComponentsInChildren<Text>().Any(t => Regex.IsMatch(t.text, "^" + Regex.Replace(Regex.Escape(Localization.Instance.Get(key)), @"\\\{\d+}", ".*") + "$")) == true;
 
 	public static void Ok(Session s, string key)
 	{

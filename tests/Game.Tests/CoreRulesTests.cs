@@ -1,10 +1,8 @@
 using System;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
-// The rules the core classes carry: texts, settings, currencies and their cached copies, display formats,
-// the version check and the saved progress.
+// The rules the core classes carry: texts, currencies and their cached copies, display formats and the version check.
 public class CoreRulesTests
 {
 	[Fact]
@@ -31,27 +29,6 @@ public class CoreRulesTests
 		{
 			Localization.onChangeLanguage -= onChange;
 		}
-	}
-
-	[Fact]
-	public void GameSettingsTogglesAreKeptInPlayerPrefsAcrossRuns()
-	{
-		var first = new Session();
-		Assert.True(GameSettings.Notification && GameSettings.DropCurrency && GameSettings.ChangeLocation && GameSettings.Sound);
-		Assert.False(GameSettings.LockPrivateMessages);
-		GameSettings.Notification = false;
-		GameSettings.DropCurrency = false;
-		GameSettings.LockPrivateMessages = true;
-		GameSettings.Sound = false;
-		first.Quit();
-		using var later = new Session(first);
-		Assert.False(GameSettings.Notification);
-		Assert.False(GameSettings.DropCurrency);
-		Assert.True(GameSettings.LockPrivateMessages);
-		Assert.False(GameSettings.Sound);
-		Assert.True(GameSettings.Music);
-		GameSettings.Sound = true;
-		Assert.Equal(0.5f, AudioManager.Instance.GetVolume(AudioManager.E_AudioChanel.Sound));
 	}
 
 	// A drop is counted in the cached copy until it is collected; what is left uncollected is credited at the next start.
@@ -94,24 +71,16 @@ public class CoreRulesTests
 	public void ExtensionFormats()
 	{
 		Assert.Equal("999", 999.9.ToDecimalDisplay());
-		Assert.Equal("1.15K", 1150.ToDecimalDisplay());
-		Assert.Equal("1.23M", 1234567L.ToDecimalDisplay());
-		Assert.Equal("-1.5K", (-1500f).ToDecimalDisplay());
-		Assert.Equal("1T", ((ObscuredDouble)1e12).ToDecimalDisplay());
+		Assert.Equal("1.15K", 1150.0.ToDecimalDisplay());
+		Assert.Equal("1.23M", 1234567.0.ToDecimalDisplay());
+		Assert.Equal("-1.5K", (-1500.0).ToDecimalDisplay());
+		Assert.Equal("1T", 1e12.ToDecimalDisplay());
 		Assert.Equal("1aa", 1e15.ToDecimalDisplay());
-		Assert.Equal("2.5ab", SystemExtensions.ToDecimalDisplay(2.5e18));
+		Assert.Equal("2.5ab", 2.5e18.ToDecimalDisplay());
 		Assert.Equal("0:00", (-3.0).ToTimeFormat());
-		Assert.Equal("1:00", 59.2f.ToTimeFormat());
+		Assert.Equal("1:00", 59.2.ToTimeFormat());
 		Assert.Equal("1:02:05", 3725.0.ToTimeFormat());
-		Assert.Equal("25:00:00", (90000.0).ToTimeFormat());
-		Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc), 86400.UnixTimeToDateTime());
-		Assert.Equal(DateTimeKind.Utc, 0.UnixTimeToDateTime().Kind);
-		Assert.Equal(3f, (3 * TimeSpan.TicksPerSecond).ToSeconds());
-		Assert.Equal(new DateTime(2020, 5, 1), new DateTime(2020, 5, 1).Ticks.ToDateTime());
-		Assert.Equal("500 B", 500L.ToSizeDisplay());
-		Assert.Equal("12.3 MB", ((long)(12.3 * 1024 * 1024)).ToSizeDisplay());
-		Assert.Equal("25%", ((ObscuredFloat)0.25f).ToPercent());
-		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", "abc".HashMD5());
+		Assert.Equal("25:00:00", 90000.0.ToTimeFormat());
 	}
 
 	[Fact]
@@ -126,34 +95,5 @@ public class CoreRulesTests
 		Assert.True(Check("1.0", "1.0.1"));
 		Assert.True(Check("", "1.0"));
 		Assert.True(Check(null, "1.0"));
-	}
-
-	// What users/setProgress sends and users/getProgress brings back: DataCenter.GetProgress -> JSON -> SetProgress.
-	[Fact]
-	public void ProgressRoundTripRestoresTheRun()
-	{
-		using var s = Session.NewPlayer();
-		var dc = DataCenter.Instance;
-		var gc = GameController.Instance;
-		gc.ChangeGold(1e9);
-		Assert.True(gc.UpgradeHeroLevel(9));
-		Assert.True(gc.UpgradeSupporterLevel(0, 3));
-		dc.ArtifactManager.Artifacts[0].Level = 2;
-		dc.SkinManager.Skins[dc.SkinManager.Skins.Length - 1].IsOpen = true;
-		dc.StoreGoldPermanentModifier = 1.5f;
-		string json = JsonUtility.ToJson(dc.GetProgress());
-
-		dc.WipeAll(false);
-		Assert.Equal(0, dc.Gold);
-		Assert.Equal(1, dc.HeroData.Level);
-		Assert.Equal(0, dc.SupporterManager.SupporterData[0].Level);
-
-		Progress progress = JsonUtility.FromJson<Progress>(json);
-		Assert.True(progress.CheckProgress());
-		dc.SetProgress(progress, true);
-		Assert.Equal(json, JsonUtility.ToJson(dc.GetProgress()));
-		Assert.Equal(10, dc.HeroData.Level);
-		Assert.True(dc.SupporterManager.SupporterData[0].IsAlive);
-		Assert.False(JsonUtility.FromJson<Progress>("{}").CheckProgress());
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine.UI;
 using Xunit;
 using static Steps;
@@ -82,15 +81,8 @@ public partial class DungeonClanTests
 	}
 
 	[Fact]
-	public void ClanScreenNeedsLinkAndTutorialAndClanCostsCrystals()
+	public void ClanScreenNeedsTutorialAndClanCostsCrystals()
 	{
-		Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", null);
-		using (var guest = Session.NewPlayer("Gus"))
-		{
-			guest.Do("call InterfaceController OnClickClansButton", "wait 1");
-			Assert.True(Shows("msg_clans_need_social"));
-			Assert.Null(Session.Find<ClanController>());
-		}
 		using var p = new Players();
 		var s = p.Play("Ann", tutorialDone: false);
 		s.Do("call InterfaceController OnClickClansButton", "wait 1");

@@ -49,6 +49,19 @@ public class EngineJobsTests
 		MainScreenTests.PlayBasicTutorial(s);
 		Assert.True(TutorialController.IsCompleteBasicTutorial, "stopped at step " + TutorialController.Step);
 		Assert.Equal(3, Dc.QuestManager.CurrentQuests.FindAll(q => q.isTutorial).Count);
+		// Played through a weak point, the robot and the first skill, whose turret fires until the skill ends.
+		Assert.True(Statistics.WeakPointHit > 0 && Statistics.KilledBoss > 0 && Statistics.CollectedRobotBonus > 0);
+		ActiveSkill turret = Dc.ActiveSkillManager.ActiveSkills[0];
+		Assert.True(turret.Level > 0);
+		Assert.Equal(1, Statistics.UsedSkills);
+		Assert.Equal(E_ActiveSkillStatus.Executing, turret.Status);
+		Assert.True(s.Until(() => SingletonMonoBehaviour<ObjectManager>.Instance.Turret.IsAttak, 2));
+		Assert.True(s.Until(() => turret.Status != E_ActiveSkillStatus.Executing, 120));
+		Assert.False(SingletonMonoBehaviour<ObjectManager>.Instance.Turret.IsAttak);
+		Assert.Equal(E_ActiveSkillStatus.Rollback, turret.Status);
+		s.Do("call UiActiveSkillView OnClickButton", "wait 0.5");
+		Assert.Equal(1, Statistics.UsedSkills);
+		MainScreenTests.ClosePopups(s);
 		TakeGifts(s);
 		Assert.NotNull(Dc.EventManager.CurrentEvent);
 

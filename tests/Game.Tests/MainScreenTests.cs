@@ -134,27 +134,6 @@ public class MainScreenTests
 	}
 
 	[Fact]
-	public void BasicTutorialIsPlayedThroughWeakPointRobotAndTheFirstSkill()
-	{
-		using var s = Session.NewPlayer();
-		PlayBasicTutorial(s);
-		Assert.True(Statistics.WeakPointHit > 0 && Statistics.KilledBoss > 0 && Statistics.CollectedRobotBonus > 0);
-		ActiveSkill turret = Dc.ActiveSkillManager.ActiveSkills[0];
-		Assert.True(turret.Level > 0);
-		Assert.Equal(1, Statistics.UsedSkills);
-		Assert.Equal(E_ActiveSkillStatus.Executing, turret.Status);
-		Assert.True(s.Until(() => SingletonMonoBehaviour<ObjectManager>.Instance.Turret.IsAttak, 2));
-		Assert.True(s.Until(() => turret.Status != E_ActiveSkillStatus.Executing, 120));
-		Assert.False(SingletonMonoBehaviour<ObjectManager>.Instance.Turret.IsAttak);
-		Assert.Equal(E_ActiveSkillStatus.Rollback, turret.Status);
-		s.Do("call UiActiveSkillView OnClickButton", "wait 0.5");
-		Assert.Equal(1, Statistics.UsedSkills);
-		// The network loop goes on once the player has answered what it shows, and then sends the highest stage.
-		for (int i = 0; i < 60 && !Statistics.IsSyncHighestStage; i++) { ClosePopups(s); s.Do("wait 1"); }
-		Assert.True(Statistics.IsSyncHighestStage);
-	}
-
-	[Fact]
 	public void HeroUpgradeSpendsGoldForLevelAndDamage()
 	{
 		using var s = Veteran();

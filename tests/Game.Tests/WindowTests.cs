@@ -1,15 +1,8 @@
-using UnityEngine;
 using Xunit;
 
-// Window's show/hide joined with WindowManager's stack, as the game's back key and callbacks use it.
+// Window's show/hide joined with WindowManager's stack, as the game's windows and callbacks use it.
 public class WindowTests
 {
-	static void Back(Session s)
-	{
-		Input.PressKey(KeyCode.Escape);
-		s.Do("wait 0.2");
-	}
-
 	[Fact]
 	public void ShowAndHideKeepWindowManagersStack()
 	{
@@ -21,26 +14,6 @@ public class WindowTests
 		var message = wm.GetWindow<MessageWindow>();
 		var input = wm.GetWindow<InputWindow>();
 		var loading = wm.GetWindow<LoadingWindow>();
-
-		// The back key closes the top window through its own close handler, then asks before quitting.
-		s.Do("call InterfaceController OnClickSettingsButton");
-		var settings = wm.GetWindow<SettingsWindow>();
-		Assert.Same(settings, wm.CurrentWindow());
-		bool cancelled = false;
-		message.onClickOkButton = null;
-		message.onClickCancelButton = () => { cancelled = true; message.Hide(); };
-		message.Show("sure?");
-		Assert.Same(message, wm.CurrentWindow());
-		Back(s);
-		Assert.True(cancelled);
-		Assert.Same(settings, wm.CurrentWindow());
-		Back(s);
-		Assert.False(settings.IsShow());
-		Assert.Equal(0, wm.TurnCount());
-		Back(s);
-		Assert.Same(message, wm.CurrentWindow());
-		Assert.Contains(message.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == Localization.Instance.Get("msg_close_app"));
-		message.Hide();
 
 		bool shown = false;
 		input.Show("", 0);

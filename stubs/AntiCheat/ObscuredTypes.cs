@@ -15,7 +15,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public override bool Equals(object o) => o is ObscuredInt x ? value == x.value : value.Equals(o);
 		public override int GetHashCode() => value.GetHashCode();
 		public override string ToString() => value.ToString();
-		public string ToString(string format) => value.ToString(format);
 		public string ToString(string format, IFormatProvider provider) => value.ToString(format, provider);
 	}
 
@@ -26,12 +25,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static void SetNewCryptoKey(long key) { }
 		public static implicit operator ObscuredLong(long v) => new ObscuredLong { value = v };
 		public static implicit operator long(ObscuredLong v) => v.value;
-		public static ObscuredLong operator ++(ObscuredLong v) => v.value + 1;
-		public static ObscuredLong operator --(ObscuredLong v) => v.value - 1;
 		public override bool Equals(object o) => o is ObscuredLong x ? value == x.value : value.Equals(o);
 		public override int GetHashCode() => value.GetHashCode();
 		public override string ToString() => value.ToString();
-		public string ToString(string format) => value.ToString(format);
 		public string ToString(string format, IFormatProvider provider) => value.ToString(format, provider);
 	}
 
@@ -42,12 +38,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static void SetNewCryptoKey(int key) { }
 		public static implicit operator ObscuredFloat(float v) => new ObscuredFloat { value = v };
 		public static implicit operator float(ObscuredFloat v) => v.value;
-		public static ObscuredFloat operator ++(ObscuredFloat v) => v.value + 1;
-		public static ObscuredFloat operator --(ObscuredFloat v) => v.value - 1;
 		public override bool Equals(object o) => o is ObscuredFloat x ? value.Equals(x.value) : value.Equals(o);
 		public override int GetHashCode() => value.GetHashCode();
 		public override string ToString() => value.ToString();
-		public string ToString(string format) => value.ToString(format);
 		public string ToString(string format, IFormatProvider provider) => value.ToString(format, provider);
 	}
 
@@ -58,12 +51,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static void SetNewCryptoKey(long key) { }
 		public static implicit operator ObscuredDouble(double v) => new ObscuredDouble { value = v };
 		public static implicit operator double(ObscuredDouble v) => v.value;
-		public static ObscuredDouble operator ++(ObscuredDouble v) => v.value + 1;
-		public static ObscuredDouble operator --(ObscuredDouble v) => v.value - 1;
 		public override bool Equals(object o) => o is ObscuredDouble x ? value.Equals(x.value) : value.Equals(o);
 		public override int GetHashCode() => value.GetHashCode();
 		public override string ToString() => value.ToString();
-		public string ToString(string format) => value.ToString(format);
 		public string ToString(string format, IFormatProvider provider) => value.ToString(format, provider);
 	}
 

@@ -53,7 +53,6 @@ namespace UnityEngine.Purchasing
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		void OnInitializeFailed(InitializationFailureReason error);
 		void OnPurchaseFailed(Product i, PurchaseFailureReason p);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args);
 	}

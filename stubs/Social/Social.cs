@@ -7,7 +7,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		string id { get; }
-		string userName { get; }
 		void Authenticate(Action<bool> callback);
 	}
 

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -20,25 +19,6 @@ namespace UnityEngine
 		public object Current => null;
 		public bool MoveNext() => keepWaiting;
 		public virtual void Reset() { }
-	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting => Time.realtimeSinceStartup < until;
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => !predicate();
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => predicate();
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -59,7 +39,6 @@ namespace UnityEngine
 		public AsyncOperation() { EngineLoop.operations.Add(this); }
 		protected internal virtual void Poll() { }
 		bool finished;
-		Action<AsyncOperation> onCompleted;
 		public bool isDone
 		{
 			get => finished;
@@ -68,15 +47,9 @@ namespace UnityEngine
 				if (finished || !value) return;
 				finished = true;
 				progress = 1f;
-				onCompleted?.Invoke(this);
 			}
 		}
 		public float progress { get; protected internal set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed
-		{
-			add { if (finished) value(this); else onCompleted += value; }
-			remove => onCompleted -= value;
-		}
 	}
 }

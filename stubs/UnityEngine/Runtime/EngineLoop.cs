@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): EngineLoop, the driver that does the engine's player loop
-// (messages, coroutines, Invoke, time, scene loading, end-of-frame Destroy). Not a Unity API.
+// (messages, coroutines, time, scene loading, end-of-frame Destroy). Not a Unity API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,17 +24,9 @@ namespace UnityEngine
 		internal static bool holdNew;
 		internal static List<GameObject> built;
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
 		static readonly List<(Object obj, float at)> doomed = new List<(Object, float)>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-
-		internal sealed class Invocation
-		{
-			public MonoBehaviour owner;
-			public string method;
-			public float at, repeat;
-		}
 
 		// Destroys every object and resets time, scenes, input and loaded resources.
 		public static void Reset()
@@ -42,7 +34,7 @@ namespace UnityEngine
 			// Objects made by the messages of those destroyed (a singleton asked for again) go too.
 			for (int pass = 0; pass < 3 && objects.Count > 0; pass++)
 				foreach (var g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
-			objects.Clear(); coroutines.Clear(); invokes.Clear(); operations.Clear(); doomed.Clear();
+			objects.Clear(); coroutines.Clear(); operations.Clear(); doomed.Clear();
 			SceneManager.ResetScenes();
 			Resources.cache.Clear();
 			AssetBundle.loaded.Clear();
@@ -52,7 +44,7 @@ namespace UnityEngine
 			Application.quitRequested = quitSent = false;
 		}
 
-		// One frame: time, pending scene loads, Start, Update, coroutines, Invoke, LateUpdate, end of frame.
+		// One frame: time, pending scene loads, Start, Update, coroutines, LateUpdate, end of frame.
 		public static void Frame()
 		{
 			Time.frameCount++;
@@ -73,13 +65,6 @@ namespace UnityEngine
 					if (c.live && !c.started) { c.started = true; Send(c, "Start"); }
 			foreach (var c in Live(c => c.started)) if (c.live) Send(c, "Update");
 			RunCoroutines(co => co.wait is not WaitForEndOfFrame);
-			foreach (var inv in invokes.ToArray())
-			{
-				if (Time.time < inv.at || !invokes.Contains(inv)) continue;
-				if (!inv.owner) { invokes.Remove(inv); continue; }
-				if (inv.repeat > 0) inv.at += inv.repeat; else invokes.Remove(inv);
-				Send(inv.owner, inv.method);
-			}
 			foreach (var c in Live(c => c.started)) if (c.live) Send(c, "LateUpdate");
 			RunCoroutines(co => co.wait is WaitForEndOfFrame);
 			foreach (var d in doomed.ToArray())
@@ -226,11 +211,7 @@ namespace UnityEngine
 		{
 			if (c.awoken) Send(c, "OnDestroy");
 			c.destroyed = true;
-			if (c is MonoBehaviour mb)
-			{
-				StopCoroutines(mb, x => true);
-				invokes.RemoveAll(i => i.owner == mb);
-			}
+			if (c is MonoBehaviour mb) StopCoroutines(mb, x => true);
 		}
 
 		// Runs a scene builder with new objects held inactive, fills their null saved references, then wakes them.
@@ -284,9 +265,6 @@ namespace UnityEngine
 			if (t != null) types[name] = t;
 			return t;
 		}
-
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat) =>
-			invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat });
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{

@@ -44,11 +44,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
 			(T)Cloner.Clone(original, parent, worldPositionStays, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-			Instantiate(original, position, rotation, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-			(T)Cloner.Clone(original, parent, false, Tuple.Create(position, rotation));
-		public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null);
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): 2D colliders with point queries (Physics2D), Rigidbody2D and Camera.
+// Stand-in for the Unity engine (UnityEngine): 2D colliders with point queries (Physics2D) and Camera.
 using System;
 using System.Linq;
 namespace UnityEngine
@@ -30,8 +30,6 @@ namespace UnityEngine
 			return (p - Center).sqrMagnitude <= r * r;
 		}
 	}
-
-	public class Rigidbody2D : Component { }
 
 	public struct RaycastHit2D
 	{

@@ -14,8 +14,6 @@ namespace UnityEngine.SceneManagement
 		SceneManager.Data D { get { int h = handle; return SceneManager.scenes.FirstOrDefault(s => s.handle == h); } }
 		public string name => D?.name;
 		public string path => D?.path;
-		public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-		public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
 		public override bool Equals(object o) => o is Scene s && s.handle == handle;
 		public override int GetHashCode() => handle;
 	}
@@ -32,7 +30,6 @@ namespace UnityEngine.SceneManagement
 		internal static int CurrentHandle => EngineLoop.holdNew && buildingHandle != 0 ? buildingHandle : activeHandle;
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static int sceneCount => scenes.Count;
-		public static Scene GetActiveScene() => new Scene(activeHandle);
 		public static bool SetActiveScene(Scene s)
 		{
 			if (s.name == null) return false;
@@ -56,7 +53,6 @@ namespace UnityEngine.SceneManagement
 			if (Builder(sceneName) == null) { Debug.LogError("Scene '" + sceneName + "' couldn't be loaded: not in the scene table"); return; }
 			pending.Add((sceneName, mode, null));
 		}
-		public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			if (Builder(sceneName) == null) { Debug.LogError("Scene '" + sceneName + "' couldn't be loaded: not in the scene table"); return null; }

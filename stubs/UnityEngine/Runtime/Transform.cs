@@ -14,9 +14,6 @@ namespace UnityEngine
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public Transform root => parentT == null ? this : parentT.root;
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
-		public Transform Find(string n) => children.Find(c => c.name == n);
 		public void SetAsLastSibling()
 		{
 			parentT?.children.Remove(this);
@@ -70,7 +67,6 @@ namespace UnityEngine
 			get => localPosition;
 			set => localPosition = new Vector3(value.x, value.y, localPosition.z);
 		}
-		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 		public void SetSizeWithCurrentAnchors(Axis axis, float size) =>
 			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Application, Screen and SystemInfo.
+// Stand-in for the Unity engine (UnityEngine): Application, QualitySettings and Screen.
 using System;
 using System.IO;
 
@@ -8,13 +8,8 @@ namespace UnityEngine
 	{
 		public static string version => "1.0";
 		public static string productName => "Game";
-		public static string identifier => "com.game";
 		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static bool isEditor => false;
-		public static bool isPlaying => true;
 		public static int targetFrameRate { get; set; } = -1;
-		public static SystemLanguage systemLanguage => SystemLanguage.English;
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string dataPath => AppContext.BaseDirectory;
 
 		// GAME_DATA_PATH, else ~/.tapgame; created on first use.

@@ -41,8 +41,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { DeleteKey(key); S.ints[key] = value; }
 		public static void SetFloat(string key, float value) { DeleteKey(key); S.floats[key] = value; }
 		public static void SetString(string key, string value) { DeleteKey(key); S.strings[key] = value; }
-		public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
 		public static void DeleteKey(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
-		public static void DeleteAll() => store = new Store();
 	}
 }

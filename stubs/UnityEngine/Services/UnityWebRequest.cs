@@ -28,7 +28,6 @@ namespace UnityEngine.Networking
 		public bool isDone { get => done && sentFrame != Time.frameCount; private set => done = value; }
 		bool done;
 		public float downloadProgress => isDone ? 1 : 0;
-		public float uploadProgress => isDone ? 1 : 0;
 		Dictionary<string, string> headers;
 		readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
 		int sentFrame = -1;
@@ -47,10 +46,6 @@ namespace UnityEngine.Networking
 			downloadHandler = new DownloadHandlerBuffer(),
 			uploadHandler = new UploadHandlerRaw(form.data) { contentType = "application/x-www-form-urlencoded" }
 		};
-
-		public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
-
-		public string GetResponseHeader(string name) => headers != null && headers.TryGetValue(name, out var v) ? v : null;
 
 		public Dictionary<string, string> GetResponseHeaders() => headers;
 

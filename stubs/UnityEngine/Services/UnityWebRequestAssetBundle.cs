@@ -3,8 +3,6 @@ namespace UnityEngine.Networking
 {
 	public static class UnityWebRequestAssetBundle
 	{
-		public static UnityWebRequest GetAssetBundle(string uri, uint crc = 0) => GetAssetBundle(uri, new Hash128(), crc);
-
 		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) => GetAssetBundle(uri, new Hash128(0, 0, 0, version), crc);
 
 		public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc = 0) =>

@@ -12,10 +12,7 @@ namespace UnityEngine
 			request.SendWebRequest();
 		}
 		public override bool keepWaiting => !request.isDone;
-		public bool isDone => request.isDone;
-		public string url => request.url;
 		public string error => request.error;
-		public string text => request.downloadHandler.text;
 		public byte[] bytes => request.downloadHandler.data;
 		public Texture2D texture
 		{

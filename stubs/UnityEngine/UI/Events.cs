@@ -4,10 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	// Runtime listeners only; they are not copied with the object (as in the engine).
 	[Serializable]
@@ -16,33 +14,13 @@ namespace UnityEngine.Events
 		[NonSerialized] List<Delegate> listeners;
 		List<Delegate> L => listeners ??= new List<Delegate>();
 		protected void Add(Delegate d) => L.Add(d);
-		protected void Remove(Delegate d) => L.Remove(d);
-		public void RemoveAllListeners() => L.Clear();
-		public int GetListenerCount() => L.Count;
 		protected Delegate[] Snapshot() => L.ToArray();
-	}
-
-	[Serializable]
-	public class UnityEvent : UnityEventBase
-	{
-		public void AddListener(UnityAction call) => Add(call);
-		public void RemoveListener(UnityAction call) => Remove(call);
-		public void Invoke() { foreach (UnityAction d in Snapshot()) d(); }
 	}
 
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => Add(call);
-		public void RemoveListener(UnityAction<T0> call) => Remove(call);
 		public void Invoke(T0 a) { foreach (UnityAction<T0> d in Snapshot()) d(a); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) => Add(call);
-		public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-		public void Invoke(T0 a, T1 b) { foreach (UnityAction<T0, T1> d in Snapshot()) d(a, b); }
 	}
 }

@@ -11,12 +11,6 @@ namespace UnityEngine
 		public static Color white => new Color(1, 1, 1);
 		public static Color black => new Color(0, 0, 0);
 		public static Color red => new Color(1, 0, 0);
-		public static Color green => new Color(0, 1, 0);
-		public static Color blue => new Color(0, 0, 1);
-		public static Color yellow => new Color(1, 0.92f, 0.016f);
-		public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-		public static Color grey => gray;
-		public static Color clear => new Color(0, 0, 0, 0);
 		public static Color Lerp(Color x, Color y, float t)
 		{
 			t = Mathf.Clamp01(t);
@@ -28,9 +22,6 @@ namespace UnityEngine
 			switch (i) { case 0: return new Color(v, t, p); case 1: return new Color(q, v, p); case 2: return new Color(p, v, t);
 				case 3: return new Color(p, q, v); case 4: return new Color(t, p, v); default: return new Color(v, p, q); }
 		}
-		public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
-		public static bool operator ==(Color x, Color y) => x.Equals(y);
-		public static bool operator !=(Color x, Color y) => !x.Equals(y);
 		public bool Equals(Color o) => r == o.r && g == o.g && b == o.b && a == o.a;
 		public override bool Equals(object o) => o is Color c && Equals(c);
 		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
@@ -49,18 +40,6 @@ namespace UnityEngine
 
 	public static class ColorUtility
 	{
-		public static bool TryParseHtmlString(string s, out Color color)
-		{
-			color = Color.white;
-			if (string.IsNullOrEmpty(s) || s[0] != '#' || (s.Length != 7 && s.Length != 9)) return false;
-			try
-			{
-				byte P(int i) => Convert.ToByte(s.Substring(i, 2), 16);
-				color = new Color32(P(1), P(3), P(5), s.Length == 9 ? P(7) : (byte)255);
-				return true;
-			}
-			catch (FormatException) { return false; }
-		}
 		public static string ToHtmlStringRGB(Color c) { Color32 k = c; return $"{k.r:X2}{k.g:X2}{k.b:X2}"; }
 	}
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
 		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
 	}
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
 	[Serializable]
 	public struct Hash128 : IEquatable<Hash128>
 	{
@@ -35,7 +33,5 @@ namespace UnityEngine
 		public bool Equals(Hash128 o) => a == o.a && b == o.b && c == o.c && d == o.d;
 		public override bool Equals(object o) => o is Hash128 h && Equals(h);
 		public override int GetHashCode() => HashCode.Combine(a, b, c, d);
-		public static bool operator ==(Hash128 x, Hash128 y) => x.Equals(y);
-		public static bool operator !=(Hash128 x, Hash128 y) => !x.Equals(y);
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Rect, Bounds, curves and gradients.
+// Stand-in for the Unity engine (UnityEngine): Rect, curves and gradients.
 using System;
 
 namespace UnityEngine
@@ -6,23 +6,8 @@ namespace UnityEngine
 	[Serializable]
 	public struct Rect
 	{
-		public float x, y, width, height;
-		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public float width, height;
 		public Vector2 size => new Vector2(width, height);
-		public Vector2 center => new Vector2(x + width / 2, y + height / 2);
-		public float xMin => x; public float yMin => y; public float xMax => x + width; public float yMax => y + height;
-		public bool Contains(Vector3 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
-	}
-
-	[Serializable]
-	public struct Bounds
-	{
-		public Vector3 center, extents;
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-		public Vector3 size => extents * 2;
-		public Vector3 min => center - extents;
-		public Vector3 max => center + extents;
-		public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
 	}
 
 	[Serializable]
@@ -40,7 +25,7 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		public Keyframe[] keys;
-		public WrapMode preWrapMode, postWrapMode;
+		public WrapMode postWrapMode;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 		public float Evaluate(float t)
 		{

@@ -1,6 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using static Response;
 
 /// <summary>
 /// Read-only values, set once in the constructor.

@@ -8,8 +8,6 @@ using UnityEngine;
 /// </summary>
 public class Drop : MonoBehaviour
 {
-    public const string TAG = "Drop";
-
     [SerializeField] private float lifeTime = 5f;
 
     /// <summary>

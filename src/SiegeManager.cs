@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using static Response;
 
 /// <summary>
 /// Holds the active siege and moves its status forward on network time: Wait to Start to End, never

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Confirms a time travel, or joining an event, which restarts the run the same way. Shows the gold
+/// Confirms a time travel, or joining an event, which restarts the run the same way. Shows the fragments
 /// bonus it brings.
 /// </summary>
 public class TimeTravelWindow : Window

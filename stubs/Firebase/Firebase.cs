@@ -73,7 +73,7 @@ namespace Firebase.DynamicLinks
 			return Task.FromResult(new ShortDynamicLink { Url = url });
 		}
 
-		// Hook for the player's `call` and for tests: the app receives this link.
+		// Hook for tests and for the start link: the app receives this link.
 		public static void RaiseReceived(string url)
 		{
 			Debug.Log("Firebase stand-in: dynamic link " + url);

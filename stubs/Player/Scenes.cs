@@ -1,5 +1,5 @@
-// Stand-in for the Unity player's scenes: what each scene of the game holds (JOBS.md "(b) Scenes"), built by type name
-// so that classes still out of the build are skipped. Null saved references of these objects get blanks from the engine.
+// Stand-in for the Unity player's scenes: what each scene of the game holds, built by type name. Null saved references
+// of these objects get blanks from the engine.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

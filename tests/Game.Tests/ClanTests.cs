@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Steps;
 
-// Clans (J3-J5): finding and joining a clan, running it, growing it; helpers in DungeonClanTests.cs and Players.cs.
+// Clans: finding and joining a clan, running it, growing it; helpers in DungeonClanTests.cs and Players.cs.
 public partial class DungeonClanTests
 {
 	// A button of the control panel, opened from the clan panel when it is not open yet.

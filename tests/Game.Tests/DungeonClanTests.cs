@@ -2,7 +2,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Steps;
 
-// Daily and clan dungeons (I1, I2) and clans (J1-J5), played by linked players on one server.
+// Daily and clan dungeons and clans, played by linked players on one server.
 public partial class DungeonClanTests
 {
 	// Ann's clan Wolves, with Ann at its dungeon.

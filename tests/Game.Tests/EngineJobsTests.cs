@@ -3,14 +3,14 @@ using Assets.SimpleAndroidNotifications;
 using UnityEngine;
 using Xunit;
 
-// Jobs the engine runs by itself: N1 the sync loop and anti-cheat, N2 notifications on pause, N3 the tutorial.
+// Jobs the engine runs by itself: the sync loop and anti-cheat, notifications on pause, the tutorial.
 public class EngineJobsTests
 {
 	static DataCenter Dc => DataCenter.Instance;
 	static bool Live<T>() where T : UnityEngine.Object => Session.Find<T>() != null;
 	static float SyncTime => (float)GameConfig.Instance.networkUpdateTime;
 
-	// Plays the basic tutorial the way its hints ask, until it is complete.
+	// Hires the first supporter from its tab.
 	static void HireSupporter(Session s) => s.Do("call UiMenuTabs OnClickTabButton 1", "wait 0.1", "call UiSupporterCell OnClickUpgradeButton");
 
 	// A new player past the basic tutorial, the limited-reward gifts of the first full sync taken.

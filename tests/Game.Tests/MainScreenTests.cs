@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The main screen as the player plays it: the fight, the basic tutorial, the hero, skills, supporters, artifacts and
-// time travel (JOBS.md B1, C1-C4, D1-D3). Bosses, stages, revives and the chest's pick: GameplayRulesTests.
+// The main screen as the player plays it: the fight, the hero, supporters, artifacts and time travel; the basic
+// tutorial's play (its test: EngineJobsTests). Bosses, stages, revives and the chest's pick: GameplayRulesTests.
 public class MainScreenTests
 {
 	internal static DataCenter Dc => DataCenter.Instance;

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Rewards, quests, store and ads (jobs E1-E5, F1-F4), with the first commit's rules on an unpaid purchase
+// Rewards, quests, store and ads, with the game's rules on an unpaid purchase
 // and the hourly ad limit.
 public class RewardsStoreTests
 {
@@ -81,7 +81,7 @@ public class RewardsStoreTests
 	static long AllCrystals => Dc.Crystals + Dc.CachedCrystals;
 
 	[Fact]
-	public void E1_OfflineGoldIsDoubledByAnAd()
+	public void OfflineGoldIsDoubledByAnAd()
 	{
 		using var s = Veteran();
 		s.Do("pause");
@@ -96,7 +96,7 @@ public class RewardsStoreTests
 	}
 
 	[Fact]
-	public void E2_DailyLoginAndActivityRewardsOncePerStep()
+	public void DailyLoginAndActivityRewardsOncePerStep()
 	{
 		using var s = Veteran();
 		long crystals = Dc.Crystals, server = ServerCrystals(s);
@@ -115,7 +115,7 @@ public class RewardsStoreTests
 	}
 
 	[Fact]
-	public void E3_AchievementRewardIsClaimedOnce()
+	public void AchievementRewardIsClaimedOnce()
 	{
 		using var s = Veteran();
 		for (int i = 0; i < 100; i++) s.Do("tap Enemy");
@@ -134,7 +134,7 @@ public class RewardsStoreTests
 	}
 
 	[Fact]
-	public void E4_DailyQuestProgressClaimAndSwap()
+	public void DailyQuestProgressClaimAndSwap()
 	{
 		using var s = Veteran();
 		var quests = Dc.QuestManager.CurrentQuests;
@@ -169,7 +169,7 @@ public class RewardsStoreTests
 	}
 
 	[Fact]
-	public void E5_InviteGiftPushedByServerIsCollectedOnce()
+	public void InviteGiftPushedByServerIsCollectedOnce()
 	{
 		var ann = Veteran();
 		int annId = User.Id;
@@ -187,7 +187,7 @@ public class RewardsStoreTests
 	}
 
 	[Fact]
-	public void E5_EventRewardAfterTheEventEnds()
+	public void EventRewardAfterTheEventEnds()
 	{
 		Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", "g-eve");
 		try
@@ -205,7 +205,7 @@ public class RewardsStoreTests
 	}
 
 	[Fact]
-	public void F1_StoreItemForCrystalsOnlyWhenEnough()
+	public void StoreItemForCrystalsOnlyWhenEnough()
 	{
 		using var s = Veteran();
 		long server = ServerCrystals(s);
@@ -225,7 +225,7 @@ public class RewardsStoreTests
 	}
 
 	[Fact]
-	public void F2_RealMoneyGoodsOnlyWhenPaid()
+	public void RealMoneyGoodsOnlyWhenPaid()
 	{
 		var s = Veteran();
 		Find<UiMenuTabs>().OnClickTabButton(4); // the store page of the main screen, real money first
@@ -253,7 +253,7 @@ public class RewardsStoreTests
 		Assert.True(Dc.IsPremium);
 		Assert.True(Dc.PremiumEndingTime > DateTime.UtcNow.AddDays(29));
 		Assert.True(Ask<Response.UserData>(s, ok => NetworkController.Instance.GetUser(ok, null)).last_premium_account_time.UnixTimeToDateTime() > DateTime.UtcNow.AddDays(29));
-		// Its gain points are handed to the supporters on the next run (E5).
+		// Its gain points are handed to the supporters on the next run.
 		s.Quit();
 		using var later = new Session(s);
 		Assert.True(later.Until(() => Find<GainPointWindow>() != null, 20));
@@ -263,7 +263,7 @@ public class RewardsStoreTests
 	}
 
 	[Fact]
-	public void F3_BuyAndDressHeroSkins()
+	public void BuyAndDressHeroSkins()
 	{
 		using var s = Veteran();
 		long server = ServerCrystals(s);
@@ -287,7 +287,7 @@ public class RewardsStoreTests
 	}
 
 	[Fact]
-	public void F4_AdResetsSkillCooldownWithinTheHourlyLimit()
+	public void AdResetsSkillCooldownWithinTheHourlyLimit()
 	{
 		using var s = Veteran();
 		Dc.Gold = 1e9;

@@ -1,12 +1,12 @@
 using UnityEngine;
 using Xunit;
 
-// Settings, rating the app, external pages and the back key (jobs G1, G3); the prefs crypto key kept across runs;
-// the inventory and the collected words (F5).
+// Settings, rating the app, external pages and the back key; the prefs crypto key kept across runs;
+// the inventory and the collected words.
 public class SettingsTests
 {
 	[Fact]
-	public void G1_SettingsTogglesAndPrivateMessagesOnTheServer()
+	public void SettingsTogglesAndPrivateMessagesOnTheServer()
 	{
 		using var s = Session.NewPlayer();
 		s.Do("call InterfaceController OnClickSettingsButton", "wait 0.5");
@@ -44,7 +44,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void G3_RateAppExternalPagesAndBackKey()
+	public void RateAppExternalPagesAndBackKey()
 	{
 		using var s = Session.NewPlayer();
 		// Under three stars the store page is not opened; the rating is kept.
@@ -71,7 +71,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void F5_InventoryAndLettersSwappedForAWordReward()
+	public void InventoryAndLettersSwappedForAWordReward()
 	{
 		using var s = RewardsStoreTests.Veteran();
 		var dc = DataCenter.Instance;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Steps;
 
-// L1, L2: the clan enters a siege on a map building, members attack it or help an ally (helpers: AllianceSiegeTests.cs, Players.cs).
+// Sieges: the clan enters a siege on a map building, members attack it or help an ally (helpers: AllianceSiegeTests.cs, Players.cs).
 public partial class AllianceSiegeTests
 {
 	static bool Enabled<T>(string button) where T : Component => Session.Find<T>().GetComponentsInChildren<Button>(true).First(b => b.name == button).interactable;

@@ -93,7 +93,7 @@ namespace UnityEngine
 		}
 	}
 
-	// Blank objects for still-null saved references of loaded components (DESIGN.md "Saved references").
+	// Blank objects for still-null saved references of loaded components, as a scene's saved references hold.
 	internal static class Blanks
 	{
 		const int MaxDepth = 3;

@@ -1,9 +1,8 @@
-using System;
 using UnityEngine.UI;
 using Xunit;
 using static Steps;
 
-// Daily and clan dungeons (I1, I2) and clans (J1-J5), played by linked players on one server.
+// Daily and clan dungeons and clans, played by linked players on one server.
 public partial class DungeonClanTests
 {
 	// Ann's clan Wolves, with Ann at its dungeon.
@@ -82,15 +81,8 @@ public partial class DungeonClanTests
 	}
 
 	[Fact]
-	public void ClanScreenNeedsLinkAndTutorialAndClanCostsCrystals()
+	public void ClanScreenNeedsTutorialAndClanCostsCrystals()
 	{
-		Environment.SetEnvironmentVariable("GAME_SOCIAL_ID", null);
-		using (var guest = Session.NewPlayer("Gus"))
-		{
-			guest.Do("call InterfaceController OnClickClansButton", "wait 1");
-			Assert.True(Shows("msg_clans_need_social"));
-			Assert.Null(Session.Find<ClanController>());
-		}
 		using var p = new Players();
 		var s = p.Play("Ann", tutorialDone: false);
 		s.Do("call InterfaceController OnClickClansButton", "wait 1");

@@ -3,14 +3,14 @@ using Assets.SimpleAndroidNotifications;
 using UnityEngine;
 using Xunit;
 
-// Jobs the engine runs by itself: N1 the sync loop and anti-cheat, N2 notifications on pause, N3 the tutorial.
+// Jobs the engine runs by itself: the sync loop and anti-cheat, notifications on pause, the tutorial.
 public class EngineJobsTests
 {
 	static DataCenter Dc => DataCenter.Instance;
 	static bool Live<T>() where T : UnityEngine.Object => Session.Find<T>() != null;
 	static float SyncTime => (float)GameConfig.Instance.networkUpdateTime;
 
-	// Plays the basic tutorial the way its hints ask, until it is complete.
+	// Hires the first supporter from its tab.
 	static void HireSupporter(Session s) => s.Do("call UiMenuTabs OnClickTabButton 1", "wait 0.1", "call UiSupporterCell OnClickUpgradeButton");
 
 	// A new player past the basic tutorial, the limited-reward gifts of the first full sync taken.
@@ -49,6 +49,19 @@ public class EngineJobsTests
 		MainScreenTests.PlayBasicTutorial(s);
 		Assert.True(TutorialController.IsCompleteBasicTutorial, "stopped at step " + TutorialController.Step);
 		Assert.Equal(3, Dc.QuestManager.CurrentQuests.FindAll(q => q.isTutorial).Count);
+		// Played through a weak point, the robot and the first skill, whose turret fires until the skill ends.
+		Assert.True(Statistics.WeakPointHit > 0 && Statistics.KilledBoss > 0 && Statistics.CollectedRobotBonus > 0);
+		ActiveSkill turret = Dc.ActiveSkillManager.ActiveSkills[0];
+		Assert.True(turret.Level > 0);
+		Assert.Equal(1, Statistics.UsedSkills);
+		Assert.Equal(E_ActiveSkillStatus.Executing, turret.Status);
+		Assert.True(s.Until(() => SingletonMonoBehaviour<ObjectManager>.Instance.Turret.IsAttak, 2));
+		Assert.True(s.Until(() => turret.Status != E_ActiveSkillStatus.Executing, 120));
+		Assert.False(SingletonMonoBehaviour<ObjectManager>.Instance.Turret.IsAttak);
+		Assert.Equal(E_ActiveSkillStatus.Rollback, turret.Status);
+		s.Do("call UiActiveSkillView OnClickButton", "wait 0.5");
+		Assert.Equal(1, Statistics.UsedSkills);
+		MainScreenTests.ClosePopups(s);
 		TakeGifts(s);
 		Assert.NotNull(Dc.EventManager.CurrentEvent);
 

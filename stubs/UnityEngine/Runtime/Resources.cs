@@ -15,7 +15,6 @@ namespace UnityEngine
 		static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static Object Load(string path, Type type)
 		{
 			if (string.IsNullOrEmpty(path)) return null;
@@ -94,7 +93,7 @@ namespace UnityEngine
 		}
 	}
 
-	// Blank objects for still-null saved references of loaded components (DESIGN.md "Saved references").
+	// Blank objects for still-null saved references of loaded components, as a scene's saved references hold.
 	internal static class Blanks
 	{
 		const int MaxDepth = 3;

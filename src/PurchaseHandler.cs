@@ -152,6 +152,8 @@ public class PurchaseHandler : SingletonMonoBehaviour<PurchaseHandler>, IStoreLi
 			Debug.Log("No support recovery function");
 			return;
 		}
+
+		subscriptionAppleStoreExtensions.RestoreTransactions(OnTransactionsRestored);
 	}
 
 	public SubscriptionInfo GetSubscriptionInfo(Product item)

@@ -64,7 +64,6 @@ namespace Firebase.DynamicLinks
 
 	public static class DynamicLinks
 	{
-		static string startLink = Environment.GetEnvironmentVariable("GAME_DYNAMIC_LINK");
 		public static event EventHandler<ReceivedDynamicLinkEventArgs> DynamicLinkReceived;
 
 		public static Task<ShortDynamicLink> GetShortLinkAsync(DynamicLinkComponents components, DynamicLinkOptions options)
@@ -80,11 +79,12 @@ namespace Firebase.DynamicLinks
 			DynamicLinkReceived?.Invoke(null, new ReceivedDynamicLinkEventArgs { ReceivedDynamicLink = new ReceivedDynamicLink { Url = new Uri(url) } });
 		}
 
+		// The link of GAME_DYNAMIC_LINK is received once (the setting is cleared); a restart given it again receives it again.
 		internal static void RaiseStartLink()
 		{
-			if (string.IsNullOrEmpty(startLink)) return;
-			string url = startLink;
-			startLink = null;
+			string url = Environment.GetEnvironmentVariable("GAME_DYNAMIC_LINK");
+			if (string.IsNullOrEmpty(url)) return;
+			Environment.SetEnvironmentVariable("GAME_DYNAMIC_LINK", null);
 			RaiseReceived(url);
 		}
 	}

@@ -1,7 +1,8 @@
 // Stand-in for the Unity player (the engine's start and frame loop): starts the server stand-in, loads Scenes/MainScene and
-// runs frames while it reads commands (wait/call/tap/pause/resume/screen/quit) from stdin or a file argument.
+// runs frames while it reads commands (wait/call/tap/key/pause/resume/screen/restart/quit) from stdin or a file argument.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -37,6 +38,9 @@ namespace Player
 			return 0;
 		}
 
+		static GameServer.Server current;
+		static int currentPort;
+
 		// Starts the server stand-in on the port (or takes the one given), points GameConfig's addresses at it, loads the boot scene.
 		public static GameServer.Server Boot(int port, GameServer.Server server = null)
 		{
@@ -46,7 +50,8 @@ namespace Player
 			var origin = server != null && GameServer.Server.Clock() > now ? GameServer.Server.Clock() : now;
 			EngineLoop.Reset();
 			GameServer.Server.Clock = () => origin.AddSeconds(Time.realtimeSinceStartup);
-			server ??= GameServer.Server.Start(port);
+			current = server ??= GameServer.Server.Start(port);
+			currentPort = port;
 			var config = SingletonScriptableObject<GameConfig>.Instance;
 			config.apiUrl = new UriBuilder(config.apiUrl) { Port = port }.ToString();
 			config.bundleUrl = new UriBuilder(config.bundleUrl) { Port = port }.ToString();
@@ -65,9 +70,11 @@ namespace Player
 				case "wait": EngineLoop.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
 				case "call": Call(Find(w[1]), w[2], w.Skip(3).ToArray()); break;
 				case "tap": Tap(w.Length > 1 ? Find(w[1]) : null); break;
+				case "key": Input.PressKey(Enum.Parse<KeyCode>(w[1], true)); EngineLoop.Frame(); EngineLoop.Frame(); break;
 				case "pause": EngineLoop.Pause(true); break;
 				case "resume": EngineLoop.Pause(false); break;
 				case "screen": Screen(); break;
+				case "restart": Restart(w.Skip(1)); break;
 				case "quit": EngineLoop.Quit(); break;
 				default: Console.WriteLine("error: unknown command " + w[0]); break;
 			}
@@ -84,11 +91,21 @@ namespace Player
 			return (Component)all[n - 1];
 		}
 
-		// Calls the method as a button wired in the scene would; arguments are converted to its parameter types.
+		// Quits the game as the device does, applies the settings (NAME=value), starts again from MainScene on the same server.
+		static void Restart(IEnumerable<string> settings)
+		{
+			EngineLoop.Quit();
+			foreach (var kv in settings.Select(s => s.Split('=', 2))) Environment.SetEnvironmentVariable(kv[0], kv.Length > 1 ? kv[1] : null);
+			PlayerPrefs.Reload();
+			Boot(currentPort, current);
+		}
+
+		// Calls the method as a button wired in the scene would (a public method with at most one argument); the argument
+		// is converted to its parameter type.
 		static void Call(Component target, string method, string[] args)
 		{
-			foreach (var m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)
-				.Where(x => x.Name == method).OrderBy(x => x.GetParameters().Length != args.Length))
+			foreach (var m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+				.Where(x => x.Name == method && x.GetParameters().Length <= 1).OrderBy(x => x.GetParameters().Length != args.Length))
 			{
 				var ps = m.GetParameters();
 				object[] values;
@@ -102,7 +119,7 @@ namespace Player
 				else if (m.ReturnType != typeof(void)) Console.WriteLine(result);
 				return;
 			}
-			throw new Exception("no method " + target.GetType().Name + "." + method + " taking " + string.Join(" ", args));
+			throw new Exception("no public method " + target.GetType().Name + "." + method + " taking " + string.Join(" ", args) + " (a button calls a public method with at most one argument)");
 		}
 
 		static object Convert(string s, Type t)

@@ -65,7 +65,7 @@ namespace UnityEngine.Purchasing
 	}
 
 	public interface IStoreExtension { }
-	public interface IAppleExtensions : IStoreExtension { Dictionary<string, string> GetIntroductoryPriceDictionary(); }
+	public interface IAppleExtensions : IStoreExtension { Dictionary<string, string> GetIntroductoryPriceDictionary(); void RestoreTransactions(Action<bool> callback); }
 	public interface IGooglePlayStoreExtensions : IStoreExtension { }
 	public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
 
@@ -104,6 +104,8 @@ namespace UnityEngine.Purchasing
 			public ProductCollection products { get; set; }
 			public T GetExtension<T>() where T : IStoreExtension => (T)(object)this;
 			public Dictionary<string, string> GetIntroductoryPriceDictionary() => new Dictionary<string, string>();
+			// What was paid on this device is already owned at initialization: a restore adds nothing.
+			public void RestoreTransactions(Action<bool> callback) => callback(true);
 
 			public void InitiatePurchase(Product p)
 			{

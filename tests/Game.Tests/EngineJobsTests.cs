@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Assets.SimpleAndroidNotifications;
 using UnityEngine;
 using Xunit;
@@ -11,7 +12,11 @@ public class EngineJobsTests
 	static float SyncTime => (float)GameConfig.Instance.networkUpdateTime;
 
 	// Plays the basic tutorial the way its hints ask, until it is complete.
-	static void HireSupporter(Session s) => s.Do("call UiMenuTabs OnClickTabButton 1", "wait 0.1", "call UiSupporterCell OnClickUpgradeButton");
+	static void HireSupporter(Session s)
+	{
+		s.Do("call UiMenuTabs OnClickTabButton 1", "wait 0.1");
+		s.Buy<UiSupporterCell>();
+	}
 
 	// A new player past the basic tutorial, the limited-reward gifts of the first full sync taken.
 	static Session PastTutorial()
@@ -62,7 +67,7 @@ public class EngineJobsTests
 			s.Do("call UiActiveSkillView OnClickButton", "wait 0.1");
 		}
 		for (int i = 0; i < 5 && Dc.QuestManager.CurrentQuests.Exists(q => q.isTutorial); i++)
-			s.Do("call InterfaceController OnClickQuestButton", "wait 1", "call QuestsWindow OnClickQuest 0", "wait 1",
+			s.Do("call InterfaceController OnClickQuestButton", "wait 1", "call UiQuestSelectButton OnClickQuest", "wait 1",
 				"call GiftWindow OnClickGetButton", "wait 1", "call QuestsWindow OnClickCloseButton", "wait 1");
 		Assert.True(TutorialController.IsCompleteTutorialQuests);
 		// The restarted NetworkProcess goes on to the daily quests.
@@ -85,7 +90,9 @@ public class EngineJobsTests
 		s.Do("wait 0.5");
 		Assert.True(Statistics.LevelUpSupporters > 0);
 		Assert.Equal(2, TutorialController.Step);
-		s.Do("call UiMenuTabs OnClickTabButton 0", "call UiHeroCell OnClickUpgradeButton", "wait 0.5");
+		s.Do("call UiMenuTabs OnClickTabButton 0");
+		s.Buy<UiHeroCell>();
+		s.Do("wait 0.5");
 		Assert.True(TutorialController.Step >= 4);
 	}
 
@@ -98,7 +105,7 @@ public class EngineJobsTests
 
 		// The detector's report reaches GameController.OnCheatDetection: the event is dropped.
 		Assert.NotNull(Dc.EventManager.CurrentEvent);
-		s.Do("call CheatController OnObscuredDetected");
+		typeof(CheatController).GetMethod("OnObscuredDetected", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Session.Find<CheatController>(), null);
 		Assert.True(CheatController.IsCheat);
 		Assert.False(CheatController.IsSync);
 		Assert.Equal(1, CheatController.ObscuredCheatCount);
@@ -140,7 +147,8 @@ public class EngineJobsTests
 		long limit = GameConfig.Instance.crystalsAmount;
 		// Up to the limit exactly (the robot may have given some already).
 		first.Do("call GameController ReceivengCurrencies", "wait 1");
-		first.Do("call GameController ChangeCurrency 0 " + (limit - Dc.Crystals), "wait 2");
+		GameController.Instance.StartCoroutine(GameController.Instance.ChangeCurrency(0, limit - Dc.Crystals));
+		first.Do("wait 2");
 		first.Quit();
 		var second = new Session(first);
 		Assert.True(second.Until(() => Session.Find<GameController>() != null));
@@ -148,7 +156,8 @@ public class EngineJobsTests
 		Assert.Equal(limit, Dc.Crystals);
 		Assert.False(CheatController.IsCheat);
 
-		second.Do("call GameController ChangeCurrency 0 1", "wait 2");
+		GameController.Instance.StartCoroutine(GameController.Instance.ChangeCurrency(0, 1));
+		second.Do("wait 2");
 		second.Quit();
 		using var third = new Session(first);
 		Assert.True(third.Until(() => CheatController.IsCheat && CheatController.IsSync, 30));

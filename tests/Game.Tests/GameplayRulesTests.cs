@@ -12,7 +12,7 @@ public class GameplayRulesTests
 	internal static void MeetTheBoss(Session s)
 	{
 		Dc.Gold = 1e7;
-		s.Do("call UiHeroCell OnClickUpgradeXButton");
+		s.Buy<UiHeroCell>(true);
 		MainScreenTests.Tab(s, 1);
 		for (int i = 0; i < 40 && Dc.CurrentEnemy.EnemyType != E_EnemyType.Boss; i++) MainScreenTests.Kill(s);
 		Assert.Equal(E_EnemyType.Boss, Dc.CurrentEnemy.EnemyType);
@@ -23,7 +23,7 @@ public class GameplayRulesTests
 	{
 		s.Do("wait " + (Dc.BossTime - 1.5f).ToString(System.Globalization.CultureInfo.InvariantCulture));
 		Dc.Gold = Dc.SupporterManager.SupporterData[0].BaseUpgradePrice;
-		s.Do("call UiSupporterCell OnClickUpgradeButton");
+		s.Buy<UiSupporterCell>();
 		Assert.True(Dc.SupporterManager.SupporterData[0].IsAlive);
 		Assert.True(s.Until(() => Dc.IsFailBoss, 3));
 		Assert.False(Dc.SupporterManager.SupporterData[0].IsAlive);
@@ -55,7 +55,8 @@ public class GameplayRulesTests
 		s.Do("call SupporterRecoverWindow OnClickOkButton", "wait 0.5");
 		Assert.False(sup.IsAlive);
 		Dc.Crystals = 1000;
-		s.Do("call UiSupporterCell OnClickUpgradeButton", "wait 1");
+		s.Buy<UiSupporterCell>();
+		s.Do("wait 1");
 		Assert.True(sup.IsAlive);
 		Assert.True(Dc.Crystals < 1000 && Dc.Crystals >= 1000 - price);
 	}

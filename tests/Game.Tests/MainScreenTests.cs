@@ -101,11 +101,11 @@ public class MainScreenTests
 			{
 				case 2:
 					if (Dc.Gold < Dc.HeroData.BaseUpgradePrice) Kill(s);
-					else s.Do("call UiHeroCell OnClickUpgradeButton");
+					else s.Buy<UiHeroCell>();
 					break;
 				case 3:
 					if (Dc.Gold < Dc.SupporterManager.SupporterData[0].BaseUpgradePrice) Kill(s);
-					else { Tab(s, 1); s.Do("call UiSupporterCell OnClickUpgradeButton"); Tab(s, 0); }
+					else { Tab(s, 1); s.Buy<UiSupporterCell>(); Tab(s, 0); }
 					break;
 				case 5:
 					// Weak points come now and then while the boss lives; the supporter may beat it first.
@@ -160,14 +160,14 @@ public class MainScreenTests
 		using var s = Veteran();
 		HeroData hero = Dc.HeroData;
 		Dc.Gold = 2;
-		s.Do("call UiHeroCell OnClickUpgradeButton");
+		s.Buy<UiHeroCell>();
 		Assert.Equal(1, hero.Level);
 		Assert.Equal(2, Dc.Gold);
 		// The price of the next level: (level + 2) * 1.074^(level + 1), rounded down.
 		Assert.Equal(Math.Floor(3 * Math.Pow(1.074, 2)), (double)hero.BaseUpgradePrice);
 		Dc.Gold = 100000;
 		double damage = hero.Damage, price = hero.BaseUpgradePrice;
-		s.Do("call UiHeroCell OnClickUpgradeButton");
+		s.Buy<UiHeroCell>();
 		Assert.Equal(2, hero.Level);
 		Assert.Equal(100000 - price, Dc.Gold);
 		Assert.True(hero.Damage > damage);
@@ -176,7 +176,7 @@ public class MainScreenTests
 		int step = amount >= 1000 ? 1000 : amount >= 500 ? 500 : amount >= 100 ? 100 : amount;
 		double gold = Dc.Gold, bulk = hero.GetPrice(step);
 		Assert.True(step >= 10 && bulk <= gold);
-		s.Do("call UiHeroCell OnClickUpgradeXButton");
+		s.Buy<UiHeroCell>(true);
 		Assert.Equal(2 + step, hero.Level);
 		Assert.Equal(gold - bulk, Dc.Gold);
 	}
@@ -189,20 +189,21 @@ public class MainScreenTests
 		Tab(s, 1);
 		Dc.Gold = 1000;
 		double price = sup.BaseUpgradePrice;
-		s.Do("call UiSupporterCell OnClickUpgradeButton");
+		s.Buy<UiSupporterCell>();
 		Assert.True(sup.Level == 1 && sup.IsAvaliable && sup.IsAlive);
 		Assert.Equal(1000 - price, Dc.Gold);
 		Assert.True(SingletonMonoBehaviour<ObjectManager>.Instance.Supporters[0].gameObject.activeSelf);
 		Assert.True(Dc.CurrentSupportsDamage > 0);
 		Dc.Gold = 1e60;
 		s.Do("wait 1.1");
-		for (int i = 0; i < 10 && sup.Level < sup.MaxLevel; i++) s.Do("call UiSupporterCell OnClickUpgradeXButton", "wait 1.1");
+		for (int i = 0; i < 10 && sup.Level < sup.MaxLevel; i++) { s.Buy<UiSupporterCell>(true); s.Do("wait 1.1"); }
 		Assert.Equal(1000, sup.Level);
 		int unlocked = GameConfig.Instance.GetPassiveSkillUnlockedCount(sup.Level);
 		Assert.Equal(0, sup.OpenPassiveSkillCount);
-		for (int i = 0; i < 20 && sup.OpenPassiveSkillCount < unlocked; i++) s.Do("call UiSupporterCell OnClickUpgradeButton", "wait 1.1");
+		for (int i = 0; i < 20 && sup.OpenPassiveSkillCount < unlocked; i++) { s.Buy<UiSupporterCell>(); s.Do("wait 1.1"); }
 		Assert.Equal(unlocked, sup.OpenPassiveSkillCount);
-		s.Do("call UiSupporterCell OnClickUpgradeButton", "wait 1.1");
+		s.Buy<UiSupporterCell>();
+		s.Do("wait 1.1");
 		Assert.Equal(1, sup.EvolveCount);
 		Assert.Equal(2000, sup.MaxLevel);
 		s.Do("call UiSupporterCell OnClickInfoButton", "wait 0.5");

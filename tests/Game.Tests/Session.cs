@@ -29,6 +29,13 @@ public sealed class Session : IDisposable
 		foreach (var line in lines) Player.Program.Command(line);
 	}
 
+	// The buy buttons of the first live cell of that type (its UiMultiButton): one level, or the bulk amount.
+	public void Buy<T>(bool bulk = false) where T : Component
+	{
+		var button = Find<T>().GetComponentsInChildren<UiMultiButton>()[0];
+		if (bulk) button.OnClickSecondButton(); else button.OnClickFirstButton();
+	}
+
 	public bool Until(Func<bool> condition, float maxSeconds = 60) => EngineLoop.RunUntil(condition, maxSeconds);
 
 	public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
@@ -56,11 +63,7 @@ public sealed class Session : IDisposable
 	}
 
 	// Quits the game as the device would; the server keeps running for a later run.
-	public void Quit()
-	{
-		EngineLoop.Quit();
-		PlayerPrefs.Save();
-	}
+	public void Quit() => EngineLoop.Quit();
 
 	public void Dispose()
 	{

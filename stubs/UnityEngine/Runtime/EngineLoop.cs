@@ -106,10 +106,10 @@ namespace UnityEngine
 		// The device sends these to every active behaviour.
 		public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
 		static bool quitSent;
-		// OnApplicationQuit, once; the loop then stops (as after Application.Quit).
+		// OnApplicationQuit, once, then PlayerPrefs are saved; the loop then stops (as after Application.Quit).
 		public static void Quit()
 		{
-			if (!quitSent) Broadcast("OnApplicationQuit");
+			if (!quitSent) { Broadcast("OnApplicationQuit"); PlayerPrefs.Save(); }
 			quitSent = Application.quitRequested = true;
 		}
 		static void Broadcast(string message, params object[] args)

@@ -9,7 +9,8 @@ namespace UnityEngine
 		public static string version => "1.0";
 		public static string productName => "Game";
 		public static string identifier => "com.game";
-		public static RuntimePlatform platform => RuntimePlatform.Android;
+		// GAME_PLATFORM (a RuntimePlatform name), else Android.
+		public static RuntimePlatform platform => Enum.TryParse(Environment.GetEnvironmentVariable("GAME_PLATFORM"), out RuntimePlatform p) ? p : RuntimePlatform.Android;
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
 		public static int targetFrameRate { get; set; } = -1;

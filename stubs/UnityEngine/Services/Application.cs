@@ -8,7 +8,8 @@ namespace UnityEngine
 	{
 		public static string version => "1.0";
 		public static string productName => "Game";
-		public static RuntimePlatform platform => RuntimePlatform.Android;
+		// GAME_PLATFORM (a RuntimePlatform name), else Android.
+		public static RuntimePlatform platform => Enum.TryParse(Environment.GetEnvironmentVariable("GAME_PLATFORM"), out RuntimePlatform p) ? p : RuntimePlatform.Android;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string dataPath => AppContext.BaseDirectory;
 

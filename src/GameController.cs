@@ -594,6 +594,7 @@ public class GameController : MonoBehaviour
 
     private IEnumerator RequestSaveProgress()
     {
+        yield return StartCoroutine(QuerySyncScrolls());
         var request = SingletonMonoBehaviour<NetworkController>.Instance.SetProgress(SingletonResources<DataCenter>.Instance.GetProgress(), null, (code, message) =>
         {
             MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
@@ -665,6 +666,7 @@ public class GameController : MonoBehaviour
 
     public IEnumerator ReceivengCurrencies()
     {
+        yield return StartCoroutine(QuerySyncScrolls());
         var request = SingletonMonoBehaviour<NetworkController>.Instance.GetUserCurrencies((data) =>
         {
             SingletonResources<DataCenter>.Instance.Crystals = data.crystals;
@@ -1331,6 +1333,30 @@ public class GameController : MonoBehaviour
             yield return null;
         }
         yield return null;
+    }
+
+    // Artifact levels changed on the device, with the balances they changed, go to the server before it is read again.
+    IEnumerator QuerySyncScrolls()
+    {
+        DataCenter dataCenter = SingletonResources<DataCenter>.Instance;
+        if (dataCenter.IsScrollsSync)
+        {
+            yield break;
+        }
+        Response.UserScrolls scrolls = new Response.UserScrolls
+        {
+            normal = Array.ConvertAll(dataCenter.ArtifactManager.Artifacts, a => new Response.Scroll { scroll_type = a.id, scroll_level = a.Level }),
+            portal = Array.ConvertAll(dataCenter.ArtifactManager.SpecialArtifacts, a => new Response.Scroll { scroll_type = a.id, scroll_level = a.Level })
+        };
+        string currencies = JsonUtility.ToJson(new Response.UserCurrencies { crystals = dataCenter.Crystals, fragments = dataCenter.Fragments, potions = dataCenter.TimeTravelPotion, medals = dataCenter.EventPoint });
+        var syncScrolls = SingletonMonoBehaviour<NetworkController>.Instance.SyncScrolls(currencies, JsonUtility.ToJson(scrolls), () =>
+        {
+            dataCenter.IsScrollsSync = true;
+        }, null);
+        while (!syncScrolls.isDone)
+        {
+            yield return null;
+        }
     }
 
     IEnumerator QuerySetHighStage(int stage)

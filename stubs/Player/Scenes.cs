@@ -101,6 +101,14 @@ namespace Player
 			foreach (var e in prefabs)
 				On(e.Key, (c, f) => Set(c, f, Prefab(f, e.Value.Split(' '))));
 			On("UiScrollTable.", (c, f) => c.gameObject.AddComponent(EngineLoop.FindType("UnityEngine.UI.ScrollRect")));
+			// The premium chat window's page lists the premium chat.
+			On("PremiumChatWindow.uiChatTabContent", (c, f) =>
+			{
+				var page = Add("UiChatTabContent", c.transform, f);
+				var chatType = Field(page.GetType(), "chatType");
+				chatType.SetValue(page, Enum.Parse(chatType.FieldType, "Premium"));
+				Set(c, f, page);
+			});
 			foreach (var e in saved) EngineLoop.Saved[e.Key] = e.Value;
 			Scene("MainScene", () =>
 			{

@@ -13,6 +13,16 @@ namespace GameServer
 		// Login reward id i gives 10*i crystals, activity reward id i gives 5*i crystals after 5*i minutes of play.
 		static readonly object[] LoginRewards = Enumerable.Range(1, 7).Select(i => (object)new { id = i, rewards = new[] { new { reward_type = 0, value = 10f * i } } }).ToArray();
 		static readonly object[] ActivityRewards = Enumerable.Range(1, 4).Select(i => (object)new { id = i, reward_type = 0, value = 5f * i, condition = 300 * i }).ToArray();
+		// What the game's data gives: crystals of a siege's winner and of the others, clan dungeon damage per event point,
+		// the world-message price and the dearer one within that many seconds of the last, the goods of the paid products.
+		static readonly long[] SiegeRewards = { 500, 100 };
+		const double DungeonDamagePerMedal = 100000;
+		const int WorldMessagePrice = 0, WorldMessagePrice2 = 5, WorldMessagePrice2Time = 60;
+		static readonly Dictionary<string, (long crystals, long fragments)> Products = new Dictionary<string, (long, long)>
+		{
+			["starterPack"] = (300, 1500), ["crystals100"] = (100, 0), ["crystals500"] = (500, 0), ["crystals1000"] = (1000, 0),
+			["crystals10000"] = (10000, 0), ["crystals50000"] = (50000, 0), ["crystals100000"] = (100000, 0)
+		};
 
 		// ---- reply shapes ----
 		object UserJ(U u) => new { session_key = u.Key, user_id = u.Id, user_name = u.Name, user_social_name = u.SocialName };
@@ -28,6 +38,7 @@ namespace GameServer
 		};
 		object BuildingJ(int id) => new { id, hp = 1e6 * id, cost = 100 * id, owner_clan = ShortJ(Find(buildingOwner[id])) };
 		object EventJ(U u) => new { event_id = eventId, league = 1, event_type = 0, is_member = u.EventMember, status = Status(EventStart, EventEnd), start_time = Time(EventStart), end_time = Time(EventEnd) };
+		static object Scrolls(SortedDictionary<int, int> levels) => levels.Select(p => new { scroll_type = p.Key, scroll_level = p.Value });
 		static object Board(object members, object help = null, double total = 0, object allyDamage = null, object clans = null) =>
 			new { members, alliance_help = help ?? None, clan_damage = new { total_damage = total, alliance_damage = allyDamage ?? None }, clans = clans ?? None };
 		static object Rows(IEnumerable<Hit> h, Func<Hit, int> key, Func<int, string> name) =>
@@ -227,7 +238,18 @@ namespace GameServer
 				["users/getCurrency"] = r => new
 				{
 					crystals = r.U.Crystals, fragments = r.U.Fragments, potions = (int)r.U.Potions, medals = (int)r.U.Medals,
-					scrolls = new { normal = None, portal = r.U.Portal.Select(p => new { scroll_type = p.Key, scroll_level = p.Value }) }
+					scrolls = new { normal = Scrolls(r.U.Normal), portal = Scrolls(r.U.Portal) }
+				},
+				// The device's balances and artifact levels after it bought, upgraded or sold artifacts.
+				["users/changeScrolls"] = r =>
+				{
+					var u = r.U;
+					var c = JsonNode.Parse(r.S("currencies"));
+					u.Crystals = (long)c["crystals"]; u.Fragments = (long)c["fragments"]; u.Potions = (long)c["potions"]; u.Medals = (long)c["medals"];
+					var s = JsonNode.Parse(r.S("scrolls"));
+					foreach (var (list, levels) in new[] { ("normal", u.Normal), ("portal", u.Portal) })
+						foreach (var x in s[list].AsArray()) levels[(int)x["scroll_type"]] = (int)x["scroll_level"];
+					return null;
 				},
 				["users/changeCurrency"] = r => { Credit(r.U, r.I("currency_type"), r.D("value")); return null; },
 				["users/checkTimeTravel"] = r =>
@@ -295,7 +317,12 @@ namespace GameServer
 				["users/setDungeonTime"] = r => r.U.DungeonUntil = (Today + 1) * 86400,
 
 				// store, chat, gifts
-				["transactions/set"] = r => transactions.Add(r.S("transaction_id")) ? (object)null : throw new Fail(462),
+				["transactions/set"] = r =>
+				{
+					if (!transactions.Add(r.S("transaction_id"))) throw new Fail(462);
+					if (Products.TryGetValue(r.S("product_id"), out var goods)) { r.U.Crystals += goods.crystals; r.U.Fragments += goods.fragments; }
+					return null;
+				},
 				["messages/getList"] = r =>
 				{
 					var u = r.U;
@@ -307,7 +334,7 @@ namespace GameServer
 						clan_chat = list.Where(m => m.type == 1 && c.id > 0 && m.clan == c.id).ToArray(),
 						alliance_chat = list.Where(m => m.type == 3 && c.alliance_id > 0 && m.alliance == c.alliance_id).ToArray(),
 						private_chat = list.Where(m => m.type == 2 && (m.to_user_id == u.Id || m.from_user_id == u.Id)).ToArray(),
-						premium_chat = list.Where(m => m.type > 3).ToArray(),
+						premium_chat = list.Where(m => m.type == 0 && users[m.from_user_id].Premium > m.time).ToArray(),
 						is_vip_online = users.Values.Any(x => x != u && x.Premium > Now && x.Online > Now - 300),
 						last_update_time = (int)Now, last_message_id = messages.Count
 					};
@@ -315,6 +342,12 @@ namespace GameServer
 				["messages/send"] = r =>
 				{
 					var c = Find(r.U.Clan);
+					// A world message costs a non-premium player the price, dearer soon after the last one.
+					if (r.I("type") == 0 && r.U.Premium <= Now)
+					{
+						r.U.Crystals -= Now < r.U.WorldMessageTime + WorldMessagePrice2Time ? WorldMessagePrice2 : WorldMessagePrice;
+						r.U.WorldMessageTime = Now;
+					}
 					int to = r.I("to_user_id");
 					messages.Add(new Msg
 					{
@@ -558,7 +591,11 @@ namespace GameServer
 				["clans/members/siege/getBuildingLeaderboard"] = r => SiegeBoard(r, true),
 				["clans/members/siege/attack"] = r => Attack(r, Mine(r.U).id),
 				["clans/members/siege/getResult"] = r => new { siege_id = r.U.SiegeResult[0], building_id = r.U.SiegeResult[1], reward_type = r.U.SiegeResult[2] },
-				["clans/members/siege/gotReward"] = r => r.U.SiegeResult = new[] { 0, 0, 0 },
+				["clans/members/siege/gotReward"] = r =>
+				{
+					if (r.U.SiegeResult[0] != 0) Credit(r.U, 0, SiegeRewards[r.U.SiegeResult[2]]);
+					return r.U.SiegeResult = new[] { 0, 0, 0 };
+				},
 
 				// clan dungeon
 				["clans/members/dungeon/getCurrent"] = r =>
@@ -597,10 +634,15 @@ namespace GameServer
 					return Board(d.dmg.OrderByDescending(kv => kv.Value).Select(kv => new { id = kv.Key, name = UserName(kv.Key), damage = kv.Value, attack_count = d.count.GetValueOrDefault(kv.Key) }).ToArray());
 				},
 				["clans/members/dungeon/getResult"] = r => new { result = new { clan_dungeon_id = r.U.DungeonResultId, damage = (float)r.U.DungeonResult } },
-				["clans/members/dungeon/gotReward"] = r => { r.U.DungeonResultId = 0; return r.U.DungeonResult = 0; },
+				["clans/members/dungeon/gotReward"] = r =>
+				{
+					if (r.U.DungeonResultId != 0 && r.U.DungeonResult > 0) Credit(r.U, 4, (int)r.U.DungeonResult / (int)DungeonDamagePerMedal);
+					r.U.DungeonResultId = 0;
+					return r.U.DungeonResult = 0;
+				},
 			};
 			// Endpoints the client never calls: a plain success (an empty friends list for getSocialFriends).
-			foreach (var path in new[] { "users/getSocialFriends", "users/addInviteFriend", "users/updateCurrencies", "users/changeScrolls",
+			foreach (var path in new[] { "users/getSocialFriends", "users/addInviteFriend", "users/updateCurrencies",
 				"users/getDailyRewardTime", "users/setDailyRewardTime" })
 				d[path] = r => new { friends = None };
 			// Clan owner actions are refused (403) to plain members; handing over the clan or dismissing it, also to the co-owner.

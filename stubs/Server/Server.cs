@@ -149,8 +149,8 @@ namespace GameServer
 			public string Key, Name = "", SocialName = "", Platform = "", Progress, Invite;
 			public Dictionary<int, string> Social = new Dictionary<int, string>();
 			public bool Cheat, BlockChat, BlockPm, EventMember;
-			public long Premium, Online, Crystals, Fragments, Potions, Medals, ClanRubies, ClanPoints, LoginTime, ActTime, DungeonUntil, QuestDay;
-			public SortedDictionary<int, int> Portal = new SortedDictionary<int, int>();
+			public long Premium, Online, Crystals, Fragments, Potions, Medals, ClanRubies, ClanPoints, LoginTime, ActTime, DungeonUntil, QuestDay, WorldMessageTime;
+			public SortedDictionary<int, int> Normal = new SortedDictionary<int, int>(), Portal = new SortedDictionary<int, int>();
 			public List<Quest> Quests = new List<Quest>();
 			public bool QuestChange;
 			public List<Gift> Gifts = new List<Gift>();

@@ -85,6 +85,9 @@ public class ChatEventTests : IDisposable
 	public void SendWorldAndPrivateMessages()
 	{
 		using var s = Veteran("c-1", "Jo");
+		// The balances as the server holds them, then crystals earned in play.
+		s.Do("call GameController ReceivengCurrencies", "wait 2");
+		Steps.Earn(s, 10);
 		long crystals = DataCenter.Instance.Crystals;
 		s.Do("call UiMenuTabs OnClickTabButton 3");
 		Say(s, "hello world");
@@ -93,6 +96,9 @@ public class ChatEventTests : IDisposable
 		// Within chatPrice2Time of the last world message the price is chatWorldMessagePrice2.
 		Say(s, "hello again");
 		Assert.True(s.Until(() => Listed(E_ChatType.World, "hello again"), 5));
+		Assert.Equal(crystals - GameConfig.Instance.chatWorldMessagePrice2, DataCenter.Instance.Crystals);
+		// The price stays paid after the next sync of the balances.
+		s.Do("call GameController ReceivengCurrencies", "wait 2");
 		Assert.Equal(crystals - GameConfig.Instance.chatWorldMessagePrice2, DataCenter.Instance.Crystals);
 		Say(s, "#1 psst");
 		Assert.True(s.Until(() => Listed(E_ChatType.Private, "psst"), 5));
@@ -136,8 +142,15 @@ public class ChatEventTests : IDisposable
 		Assert.True(s.Until(() => Has<UiChatCell>("anyone here?"), 15));
 		s.Do("call UiChatCell OnClickButton");
 		Assert.True(s.Until(() => Has<ProfileWindow>("Max")));
-		s.Do("call ProfileWindow OnClickCloseButton", "call InterfaceController OnClickPremiumChatButton");
-		Assert.NotNull(Session.Find<PremiumChatWindow>());
+		// A premium player's world message is listed in the premium chat too; the others' are not.
+		UnityEngine.Purchasing.StandardPurchasingModule.MarkPaid("premiumAccount");
+		s.Do("call ProfileWindow OnClickCloseButton", "call InterfaceController OnClickPremiumButton", "wait 0.5", "call PremiumWindow OnClickOkButton", "wait 2");
+		Assert.True(DataCenter.Instance.IsPremium);
+		Say(s, "premium here");
+		Assert.True(s.Until(() => Listed(E_ChatType.Premium, "premium here"), 15));
+		s.Do("call InterfaceController OnClickPremiumChatButton", "wait 1");
+		Assert.True(Has<PremiumChatWindow>("premium here"));
+		Assert.False(Has<PremiumChatWindow>("anyone here?"));
 		// The news tab of the settings window (services/getNews).
 		s.Do("call PremiumChatWindow OnClickCloseButton", "call InterfaceController OnClickSettingsButton");
 		Session.Find<SettingsWindow>().UiTabs.OnClickTabButton(2);

@@ -242,7 +242,7 @@ public class MainScreenTests
 	[Fact]
 	public void ArtifactFromAChestIsUpgradedAndSold()
 	{
-		using var s = Veteran();
+		var s = Veteran();
 		Dc.Fragments = 100;
 		Tab(s, 2);
 		s.Do("call UiArtifactTopCell OnClickBuyButton", "wait 0.5", "call UiChest#2 OnClickButton");
@@ -258,8 +258,9 @@ public class MainScreenTests
 		Assert.Equal(2, artifact.Level);
 		Assert.Equal(fragments - GameConfig.Instance.GetArtifactUpgradePrice(1, artifact.costCoX, artifact.costCoY), Dc.Fragments);
 		Artifact special = artifacts.SpecialArtifacts[0];
-		// A special artifact (won in a dungeon) is upgraded with event points.
-		special.Level = 1;
+		// A special artifact (won in a dungeon, opened on the server) is upgraded with event points.
+		NetworkController.Instance.OpenPortalScroll(special.id, () => special.Level = 1, null);
+		Assert.True(s.Until(() => special.Level == 1));
 		Dc.EventPoint = 1000;
 		Tab(s, 0);
 		Tab(s, 2);
@@ -277,6 +278,14 @@ public class MainScreenTests
 		Assert.Equal(10, Dc.Crystals);
 		Assert.Equal(fragments + back, Dc.Fragments);
 		Assert.Equal(0, (int)artifacts.OwnedNormalArtifactCount);
+		// The levels and balances stay on the next run, whose first sync sends them before it reads the server's.
+		s.Quit();
+		using var later = new Session(s);
+		Assert.True(later.Until(() => Live<InterfaceController>()));
+		later.Do("wait 3");
+		Assert.Equal((0, 2, 10L, fragments + back, 1000 - GameConfig.Instance.GetArtifactUpgradePrice(1, special.costCoX, special.costCoY)),
+			(artifact.Level, special.Level, Dc.Crystals, Dc.Fragments, (long)Dc.EventPoint));
+		Assert.True(Dc.IsScrollsSync);
 	}
 
 

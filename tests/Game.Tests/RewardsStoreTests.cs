@@ -231,6 +231,7 @@ public class RewardsStoreTests
 		Find<UiMenuTabs>().OnClickTabButton(4); // the store page of the main screen, real money first
 		s.Do("wait 0.5");
 		Assert.False(Field<Button>(Find<UiStoreRealTabContent>(), "restoreButton").gameObject.activeSelf); // none on Android
+		s.Do("call GameController ReceivengCurrencies", "wait 2"); // the balances as the server holds them
 		long crystals = Dc.Crystals;
 		StoreCell(14).OnClickBuyButton(); // billing answers unpaid
 		s.Do("wait 2");
@@ -243,6 +244,9 @@ public class RewardsStoreTests
 		s.Do("wait 2");
 		Assert.Equal(crystals + 100, Dc.Crystals);
 		Assert.False(AdsController.IsShowAds);
+		// The server credits the paid pack, so the next sync of the balances keeps it.
+		s.Do("call GameController ReceivengCurrencies", "wait 2");
+		Assert.Equal(crystals + 100, Dc.Crystals);
 		s.Do("call MessageWindow OnClickOkButton");
 		// Premium: unpaid, then paid.
 		StoreCell(23).OnClickBuyButton();

@@ -66,6 +66,15 @@ public partial class AllianceSiegeTests
 		Assert.True(p.S.Until(() => Session.Find<InterfaceController>() != null && DataCenter.Instance.SiegeManager.Siege.RemainsAttack == 2, 20));
 		p.S.Do("call InterfaceController OnClickSiegeButton", "wait 2");
 		Assert.True(DataCenter.Instance.SiegeManager.Siege.TotalClanDamage > 0);
+		// The siege ends: the winners' crystals, collected on the next game scene, stay after the next sync.
+		p.S.Do("call SiegeInfoWindow OnClickCloseButton", "call GameController ReceivengCurrencies", "wait 2");
+		long crystals = DataCenter.Instance.Crystals;
+		ToClans(p.S);
+		p.S.Server.SiegeEnd = Now - 1;
+		Home(p.S);
+		Assert.True(p.S.Until(() => Session.Find<SiegeVictoryWindow>()?.IsShow() == true, 20));
+		p.S.Do("call SiegeVictoryWindow OnClickOkButton", "wait 1", "call GiftChestWindow OnClickGetButton", "wait 2", "call GameController ReceivengCurrencies", "wait 2");
+		Assert.Equal(crystals + DataCenter.Instance.SiegeManager.SiegeRewards[0].value, DataCenter.Instance.Crystals);
 	}
 
 	[Fact]

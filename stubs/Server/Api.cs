@@ -16,7 +16,7 @@ namespace GameServer
 		// What the game's data gives: crystals of a siege's winner and of the others, clan dungeon damage per event point,
 		// the world-message price and the dearer one within that many seconds of the last, the goods of the paid products.
 		static readonly long[] SiegeRewards = { 500, 100 };
-		const double DungeonDamagePerMedal = 100000;
+		const int DungeonDamagePerMedal = 100000;
 		const int WorldMessagePrice = 0, WorldMessagePrice2 = 5, WorldMessagePrice2Time = 60;
 		static readonly Dictionary<string, (long crystals, long fragments)> Products = new Dictionary<string, (long, long)>
 		{
@@ -636,7 +636,7 @@ namespace GameServer
 				["clans/members/dungeon/getResult"] = r => new { result = new { clan_dungeon_id = r.U.DungeonResultId, damage = (float)r.U.DungeonResult } },
 				["clans/members/dungeon/gotReward"] = r =>
 				{
-					if (r.U.DungeonResultId != 0 && r.U.DungeonResult > 0) Credit(r.U, 4, (int)r.U.DungeonResult / (int)DungeonDamagePerMedal);
+					if (r.U.DungeonResultId != 0) Credit(r.U, 4, (int)r.U.DungeonResult / DungeonDamagePerMedal);
 					r.U.DungeonResultId = 0;
 					return r.U.DungeonResult = 0;
 				},

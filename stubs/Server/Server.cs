@@ -220,7 +220,8 @@ namespace GameServer
 			void Add(string bundle, string name, string type = "Sprite", string tag = null, params string[] components)
 			{
 				if (!sets.TryGetValue(bundle, out var list)) sets[bundle] = list = new List<object>();
-				list.Add(new { name, type, tag, components = type == "GameObject" ? components : null });
+				// The supporters are saved inactive: the game hides each copy, gives it its data, then shows it.
+				list.Add(new { name, type, tag, components = type == "GameObject" ? components : null, active = bundle == "supporters" ? false : (bool?)null });
 			}
 			void Prefab(string bundle, string name, string tag, params string[] components) => Add(bundle, name, "GameObject", tag, components);
 			void Sound(string name) => Add("sounds", name, "AudioClip");

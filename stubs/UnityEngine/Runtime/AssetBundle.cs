@@ -2,6 +2,7 @@
 // bundle format. For the web side (DownloadHandlerAssetBundle): `AssetBundle.LoadFromText(string json)` makes a bundle
 // from a downloaded bundle file, and `Caching.MarkCached(string bundleName, Hash128 hash)` records a cached version.
 //   bundle:   {"name":"enemies","assets":[{"name":"Enemy_1","type":"GameObject","components":["Enemy"]},{"name":"Robot","tag":"Robot",...},{"name":"icon","type":"Sprite"}]}
+//             ("active":false: a prefab saved inactive, whose copies wake at their first activation)
 //   manifest: {"bundles":[{"name":"enemies","hash":"<32 hex>","dependencies":[]}]}  (its one asset, "assetbundlemanifest")
 using System;
 using System.Collections.Generic;
@@ -58,6 +59,7 @@ namespace UnityEngine
 						}
 					obj = EngineLoop.Prefab(name, types.ToArray());
 					if (a.TryGetProperty("tag", out var tag)) ((GameObject)obj).tag = tag.GetString();
+					if (a.TryGetProperty("active", out var on) && !on.GetBoolean()) ((GameObject)obj).selfActive = false;
 				}
 				else if (t != null && typeof(Object).IsAssignableFrom(t) && !t.IsAbstract)
 				{

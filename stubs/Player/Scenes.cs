@@ -190,6 +190,8 @@ namespace Player
 				var p = spec[i + 1] is "Chat" or "Skins" ? Add("UiTabContent", group.transform, spec[i + 1]) : Add(spec[i + 1], group.transform) ?? Add("UiTabContent", group.transform, spec[i + 1]);
 				if (spec[i + 1] == "Chat") Tabs(p, "subUiTabs", Chat("UiChatTabs"));
 				if (spec[i + 1] == "Skins") Set(owner, "skinsUiTabs", Tabs(p, "subUiTabs", new[] { "UiTabs", "UiSkinsTabContent", "UiSkinsTabContent", "UiSkinsTabContent" }));
+				// Saved hidden but the first: a page wakes when its tab is chosen, after what it shows is loaded.
+				if (i > 0) p.gameObject.SetActive(false);
 				var chatType = Field(p.GetType(), "chatType") ?? Field(p.GetType(), "skinType");
 				chatType?.SetValue(p, Enum.ToObject(chatType.FieldType, i));
 				pages.SetValue(p, i);

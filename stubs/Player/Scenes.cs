@@ -56,6 +56,8 @@ namespace Player
 			["UiActivityBonusTabContent.uiActivityBonusViews"] = 4,
 			["UiAchievementCell.starImages"] = 5,
 			["RateAppWindow.starImages"] = 5,
+			["CaptchaWindow.images"] = 3,
+			["CaptchaWindow.sprites"] = Array.ConvertAll(new int[6], i => new Sprite()),
 		};
 
 		// Prefab references the scenes' objects hold: "Type.field" -> the components the prefab carries (tagged as the first).

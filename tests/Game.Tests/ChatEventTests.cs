@@ -49,7 +49,8 @@ public class ChatEventTests : IDisposable
 		using var s = Veteran("e-1", "Ivy");
 		Assert.True(InterfaceController.Instance.EventButton.gameObject.activeSelf);
 		s.Do("call InterfaceController OnClickEventButton", "call EventWindow OnClickButton", "call LeagueWindow OnClickButton",
-			"call TimeTravelWindow OnClickOkButton", "call CaptchaWindow OnClickOkButton");
+			"call TimeTravelWindow OnClickOkButton");
+		s.SolveCaptcha();
 		var game = Session.Find<GameController>();
 		Assert.True(s.Until(() => game == null && Session.Find<GameController>() != null));
 		Assert.True(s.Until(() => DataCenter.Instance.EventManager.CurrentEvent?.IsMemeber == true));

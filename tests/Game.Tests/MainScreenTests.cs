@@ -221,7 +221,10 @@ public class MainScreenTests
 		s.Do("call UiTimeTravelCell OnClickButton", "wait 0.5", "call TimeTravelWindow OnClickOkButton", "wait 0.5");
 		Assert.True(Session.Find<CaptchaWindow>().IsShow());
 		var game = GameController.Instance;
-		s.Do("call CaptchaWindow OnClickOkButton");
+		// A scrambled captcha is refused; turned upright, it lets the travel go.
+		s.Do("call CaptchaWindow OnClickOkButton", "wait 1");
+		Assert.True(Session.Find<CaptchaWindow>().IsShow() && GameController.Instance == game);
+		s.SolveCaptcha();
 		Assert.True(s.Until(() => GameController.Instance != null && GameController.Instance != game && Live<InterfaceController>(), 30));
 		s.Do("wait 3");
 		Assert.Equal(1, Dc.StageManager.CurrentStage);

@@ -194,7 +194,8 @@ public class RewardsStoreTests
 		{
 			var s = Veteran(FirstRun(new Session(), "OnClickServiceButton"));
 			s.Do("call InterfaceController OnClickEventButton", "call EventWindow OnClickButton", "call LeagueWindow OnClickButton",
-				"call TimeTravelWindow OnClickOkButton", "call CaptchaWindow OnClickOkButton");
+				"call TimeTravelWindow OnClickOkButton");
+			s.SolveCaptcha();
 			Assert.True(s.Until(() => Dc.EventManager.CurrentEvent?.IsMemeber == true));
 			long server = ServerCrystals(s);
 			s.Server.EventEnd = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1;

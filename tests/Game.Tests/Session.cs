@@ -46,6 +46,15 @@ public sealed class Session : IDisposable
 		return s;
 	}
 
+	// Turns each captcha image upright with the player's taps, then confirms.
+	public void SolveCaptcha()
+	{
+		var images = (UnityEngine.UI.Image[])typeof(CaptchaWindow).GetField("images", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Find<CaptchaWindow>());
+		for (int i = 0; i < images.Length; i++)
+			for (int k = 0; k < 12 && (int)images[i].transform.eulerAngles.z != 0; k++) Do("call CaptchaWindow OnClickImages " + i);
+		Do("call CaptchaWindow OnClickOkButton");
+	}
+
 	static int FreePort()
 	{
 		var l = new TcpListener(IPAddress.Loopback, 0);

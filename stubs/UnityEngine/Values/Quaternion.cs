@@ -26,7 +26,8 @@ namespace UnityEngine
 				double ex = Math.Asin(Math.Clamp(2 * (w * x - y * z), -1, 1));
 				double ey = Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y));
 				double ez = Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
-				float d(double a) { float f = (float)(a * 180 / Math.PI); return f < 0 ? f + 360 : f; }
+				// As the engine gives them: within a hair of 0 (a tiny negative stays, a hair under 360 reads as one under 0).
+				float d(double a) { float f = (float)(a * 180 / Math.PI); return f < -0.0057296f ? f + 360 : f > 359.99427f ? f - 360 : f; }
 				return new Vector3(d(ex), d(ey), d(ez));
 			}
 			set => this = Euler(value);

@@ -68,10 +68,10 @@ namespace UnityEngine
 			SceneManager.ProcessPending();
 			// Like the engine, finished async operations resume their coroutines early in the frame, before Update.
 			RunCoroutines(co => co.wait is AsyncOperation op && op.isDone);
-			// Deeper objects start first: the parts a scene's objects hold (their saved references, made as children here)
-			// are ready when their owner's Start uses them, as the game's controllers expect.
+			// In each root object, deeper objects start first: the parts an object holds (its saved references, made as
+			// children here) are ready when its Start uses them, as the game's controllers expect.
 			for (var pend = Live(c => !c.started); pend.Length > 0; pend = Live(c => !c.started))
-				foreach (var c in pend.OrderByDescending(c => Depth(c.transform)))
+				foreach (var c in pend.OrderBy(c => objects.IndexOf(c.transform.root.gameObject)).ThenByDescending(c => Depth(c.transform)))
 					if (c.live && !c.started) { c.started = true; Send(c, "Start"); }
 			foreach (var c in Live(c => c.started)) if (c.live) Send(c, "Update");
 			RunCoroutines(co => co.wait is not WaitForEndOfFrame);

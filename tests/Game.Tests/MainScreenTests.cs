@@ -22,11 +22,12 @@ public class MainScreenTests
 		s.Do("wait 1");
 	}
 
-	// Taps each drop on the ground once (a picked drop flies to its counter).
+	// Taps each drop on the ground once (a picked drop flies to its counter); a tap strikes the enemy too, so none
+	// while an event boss is up, which its points alone are to beat.
 	static void Collect(Session s)
 	{
 		int n = UnityEngine.Object.FindObjectsOfType<Drop>().Length;
-		for (int k = 1, live; k <= n && (live = UnityEngine.Object.FindObjectsOfType<Drop>().Length) > 0; k++) s.Do("tap Drop#" + Math.Min(k, live));
+		for (int k = 1, live; k <= n && Dc.CurrentEnemy?.EnemyType != E_EnemyType.SpecialBoss && (live = UnityEngine.Object.FindObjectsOfType<Drop>().Length) > 0; k++) s.Do("tap Drop#" + Math.Min(k, live));
 	}
 
 	// A player past the basic tutorial and its quests, back in GameScene.

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Text.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -25,21 +26,47 @@ namespace Player
 				port = new Uri(doc.RootElement.GetProperty("apiUrl").GetString()).Port;
 			}
 			catch (Exception e) { Console.Error.WriteLine("GameConfig.json: " + e.Message); }
-			var server = Boot(port);
+			var server = GameServer.Server.Start(port);
 			var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+			var game = Start(port, server);
 			string line;
-			while (!Application.quitRequested && (line = input.ReadLine()) != null)
+			for (bool running = true; running && (line = input.ReadLine()) != null;)
 			{
-				try { Command(line.Trim()); }
-				catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+				var w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				if (w.FirstOrDefault() != "restart") { running = game(line.Trim()); continue; }
+				// Quits the game as the device does, applies the settings (NAME=value), starts again on the same server.
+				game("quit");
+				foreach (var kv in w.Skip(1).Select(s => s.Split('=', 2))) Environment.SetEnvironmentVariable(kv[0], kv.Length > 1 ? kv[1] : null);
+				game = Start(port, server);
 			}
-			EngineLoop.Quit();
+			game("quit");
 			server.Stop();
 			return 0;
 		}
 
-		static GameServer.Server current;
-		static int currentPort;
+		// A start of the app: the game, the engine stand-ins and this player are loaded afresh in a context of their own, so
+		// their static fields begin as in a new process; the server stand-in and the libraries are shared. Gives the new
+		// game's command runner.
+		public static Func<string, bool> Start(int port, GameServer.Server server)
+		{
+			var program = new Fresh().LoadFromAssemblyPath(typeof(Program).Assembly.Location).GetType(typeof(Program).FullName);
+			program.GetMethod(nameof(Boot)).Invoke(null, new object[] { port, server });
+			return program.GetMethod(nameof(Run)).CreateDelegate<Func<string, bool>>();
+		}
+
+		sealed class Fresh : AssemblyLoadContext
+		{
+			protected override Assembly Load(AssemblyName name) => name.Name is "Game" or "Stubs" or "Player"
+				? LoadFromAssemblyPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(Program).Assembly.Location), name.Name + ".dll")) : null;
+		}
+
+		// Runs one command line; false once the game has quit.
+		public static bool Run(string line)
+		{
+			try { Command(line); }
+			catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+			return !Application.quitRequested;
+		}
 
 		// Starts the server stand-in on the port (or takes the one given), points GameConfig's addresses at it, loads the boot scene.
 		public static GameServer.Server Boot(int port, GameServer.Server server = null)
@@ -50,8 +77,7 @@ namespace Player
 			var origin = server != null && GameServer.Server.Clock() > now ? GameServer.Server.Clock() : now;
 			EngineLoop.Reset();
 			GameServer.Server.Clock = () => origin.AddSeconds(Time.realtimeSinceStartup);
-			current = server ??= GameServer.Server.Start(port);
-			currentPort = port;
+			server ??= GameServer.Server.Start(port);
 			var config = SingletonScriptableObject<GameConfig>.Instance;
 			config.apiUrl = new UriBuilder(config.apiUrl) { Port = port }.ToString();
 			config.bundleUrl = new UriBuilder(config.bundleUrl) { Port = port }.ToString();
@@ -74,7 +100,6 @@ namespace Player
 				case "pause": EngineLoop.Pause(true); break;
 				case "resume": EngineLoop.Pause(false); break;
 				case "screen": Screen(); break;
-				case "restart": Restart(w.Skip(1)); break;
 				case "quit": EngineLoop.Quit(); break;
 				default: Console.WriteLine("error: unknown command " + w[0]); break;
 			}
@@ -89,15 +114,6 @@ namespace Player
 			var all = Object.FindObjectsOfType(type);
 			if (n < 1 || n > all.Length) throw new Exception("no live " + spec);
 			return (Component)all[n - 1];
-		}
-
-		// Quits the game as the device does, applies the settings (NAME=value), starts again from MainScene on the same server.
-		static void Restart(IEnumerable<string> settings)
-		{
-			EngineLoop.Quit();
-			foreach (var kv in settings.Select(s => s.Split('=', 2))) Environment.SetEnvironmentVariable(kv[0], kv.Length > 1 ? kv[1] : null);
-			PlayerPrefs.Reload();
-			Boot(currentPort, current);
 		}
 
 		// Calls the method as a button wired in the scene would (a public method with at most one argument); the argument
@@ -138,7 +154,8 @@ namespace Player
 			EngineLoop.Frame();
 		}
 
-		// Open windows, then the texts of active Text and InputField components, with object paths.
+		// Open windows, the texts of active Text and InputField components and the turned active Images (z angle in whole
+		// degrees), with object paths.
 		static void Screen()
 		{
 			foreach (var c in Object.FindObjectsOfType<Component>())
@@ -148,6 +165,8 @@ namespace Player
 				else if (c.GetType().FullName is "UnityEngine.UI.Text" or "UnityEngine.UI.InputField"
 					&& c.GetType().GetProperty("text")?.GetValue(c) is string text && text.Length > 0)
 					Console.WriteLine((c.GetType().Name == "Text" ? "text " : "input ") + path + ": " + text.Replace("\n", "\\n"));
+				else if (c is UnityEngine.UI.Image && (int)c.transform.eulerAngles.z is var z && z != 0)
+					Console.WriteLine("image " + path + ": " + z);
 			}
 			Console.WriteLine("--");
 		}

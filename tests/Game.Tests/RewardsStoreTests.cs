@@ -84,8 +84,12 @@ public class RewardsStoreTests
 	public void OfflineGoldIsDoubledByAnAd()
 	{
 		using var s = Veteran();
-		s.Do("pause");
-		Dc.OfflineTime -= TimeSpan.FromHours(2).Ticks; // two hours away
+		Dc.Gold = 1000;
+		MainScreenTests.Tab(s, 1);
+		s.Buy<UiSupporterCell>(); // a supporter farms gold while the game runs
+		double gold = Dc.Gold;
+		s.Do("pause", "wait 7200"); // two hours away: the game runs no frames
+		Assert.Equal(gold, Dc.Gold);
 		s.Do("resume", "wait 2");
 		double bonus = DataCenter.OfflineBonusGold;
 		Assert.True(bonus > 0);

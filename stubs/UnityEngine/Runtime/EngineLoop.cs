@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
 using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
@@ -41,14 +42,19 @@ namespace UnityEngine
 			Input.ResetState();
 			Time.time = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = 0;
 			Time.frameCount = 0; Time.timeScale = 1;
-			Application.quitRequested = quitSent = false;
+			Application.quitRequested = quitSent = paused = false;
+			away = 0;
 		}
 
 		// One frame: time, pending scene loads, Start, Update, coroutines, LateUpdate, end of frame.
 		public static void Frame()
 		{
+			// A paused app (in the background) runs no frames; only the real-time clock goes on. The first frame after it has
+			// that time in its unscaled delta.
+			if (paused) { Time.realtimeSinceStartup += FixedStep; away += FixedStep; return; }
 			Time.frameCount++;
-			Time.unscaledDeltaTime = FixedStep;
+			Time.unscaledDeltaTime = FixedStep + away;
+			away = 0;
 			Time.realtimeSinceStartup += FixedStep;
 			Time.deltaTime = FixedStep * Time.timeScale;
 			Time.time += Time.deltaTime;
@@ -98,7 +104,9 @@ namespace UnityEngine
 		}
 
 		// The device sends these to every active behaviour.
-		public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
+		static bool paused;
+		static float away;
+		public static void Pause(bool on) => Broadcast("OnApplicationPause", paused = on);
 		static bool quitSent;
 		// OnApplicationQuit, once, then PlayerPrefs are saved; the loop then stops (as after Application.Quit).
 		public static void Quit()
@@ -264,11 +272,11 @@ namespace UnityEngine
 		});
 
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
-		// A type by simple name from the loaded assemblies, the global namespace first.
+		// A type by simple name from the loaded assemblies (those of this engine's load context first), the global namespace first.
 		public static Type FindType(string name)
 		{
 			if (types.TryGetValue(name, out var t)) return t;
-			var all = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } })
+			var all = AssemblyLoadContext.GetLoadContext(typeof(EngineLoop).Assembly).Assemblies.Concat(AppDomain.CurrentDomain.GetAssemblies()).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } })
 				.Where(x => x.Name == name || x.FullName == name).ToList();
 			t = all.FirstOrDefault(x => x.Namespace == null) ?? all.FirstOrDefault(x => x.Namespace?.StartsWith("UnityEngine") == true) ?? all.FirstOrDefault();
 			if (t != null) types[name] = t;

@@ -103,10 +103,15 @@ namespace UnityEngine
 			return true;
 		}
 
-		// The device sends these to every active behaviour.
 		static bool paused;
 		static float away;
-		public static void Pause(bool on) => Broadcast("OnApplicationPause", paused = on);
+		// The device sends these to every active behaviour.
+		public static void Pause(bool on)
+		{
+			// Taps and keys given while the app was in the background never reach it.
+			if (!on) Input.ResetState();
+			Broadcast("OnApplicationPause", paused = on);
+		}
 		static bool quitSent;
 		// OnApplicationQuit, once, then PlayerPrefs are saved; the loop then stops (as after Application.Quit).
 		public static void Quit()

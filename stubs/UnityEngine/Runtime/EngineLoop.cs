@@ -43,19 +43,19 @@ namespace UnityEngine
 			Time.time = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = 0;
 			Time.frameCount = 0; Time.timeScale = 1;
 			Application.quitRequested = quitSent = paused = false;
-			away = 0;
+			clock = lastFrame = 0;
 		}
 
 		// One frame: time, pending scene loads, Start, Update, coroutines, LateUpdate, end of frame.
 		public static void Frame()
 		{
-			// A paused app (in the background) runs no frames; only the real-time clock goes on. The first frame after it has
-			// that time in its unscaled delta.
-			if (paused) { Time.realtimeSinceStartup += FixedStep; away += FixedStep; return; }
+			// The real-time clock, summed in double so that long runs keep to whole steps. A paused app (in the background)
+			// runs no frames, only the clock goes on; the first frame after it has that time in its unscaled delta.
+			Time.realtimeSinceStartup = (float)(clock += FixedStep);
+			if (paused) return;
 			Time.frameCount++;
-			Time.unscaledDeltaTime = FixedStep + away;
-			away = 0;
-			Time.realtimeSinceStartup += FixedStep;
+			Time.unscaledDeltaTime = (float)(clock - lastFrame);
+			lastFrame = clock;
 			Time.deltaTime = FixedStep * Time.timeScale;
 			Time.time += Time.deltaTime;
 			foreach (var op in operations.ToArray())
@@ -104,7 +104,7 @@ namespace UnityEngine
 		}
 
 		static bool paused;
-		static float away;
+		static double clock, lastFrame;
 		// The device sends these to every active behaviour.
 		public static void Pause(bool on)
 		{

@@ -73,9 +73,6 @@ namespace Player
 			["DropController.dropPrefab"] = "Drop CircleCollider2D",
 		};
 
-		// Saved references to objects that start hidden in their scene: "Type.field".
-		static readonly string[] hidden = { "InterfaceController.uiSiegeButton" };
-
 		static string[] Chat(string type) => new[] { type, "UiChatTabContent", "UiChatTabContent", "UiChatTabContent", "UiChatTabContent" };
 
 		static readonly string[] gameWindows =
@@ -99,7 +96,6 @@ namespace Player
 			}
 			foreach (var e in tabs) On(e.Key, (c, f) => Tabs(c, f, e.Value));
 			foreach (var e in values) On(e.Key, (c, f) => Set(c, f, e.Value));
-			foreach (var h in hidden) On(h, Hidden);
 			foreach (var e in prefabs)
 				On(e.Key, (c, f) => Set(c, f, Prefab(f, e.Value.Split(' '))));
 			On("UiScrollTable.", (c, f) => c.gameObject.AddComponent(EngineLoop.FindType("UnityEngine.UI.ScrollRect")));
@@ -251,15 +247,6 @@ namespace Player
 			}
 			if (value is GameObject g && f != null && typeof(Component).IsAssignableFrom(f.FieldType)) value = g.GetComponent(f.FieldType);
 			f?.SetValue(c, value);
-		}
-
-		// A child object of the field's type that starts hidden.
-		static void Hidden(Component c, string field)
-		{
-			var f = Field(c.GetType(), field);
-			if (f == null || !(Add(f.FieldType.Name, c.transform, field) is Component h)) return;
-			h.gameObject.SetActive(false);
-			f.SetValue(c, h);
 		}
 	}
 }

@@ -177,6 +177,7 @@ public class ActiveSkill : ScriptableObject
 		EndUseDateTime = 0L;
 		RollbackDateTime = 0L;
 		status = E_ActiveSkillStatus.Unavailable;
+		TimeManager.onTimeHightUpdate = (Action)Delegate.Remove(TimeManager.onTimeHightUpdate, new Action(OnRollbackUpdate));
 		if (timer != null)
 		{
 			timer.Stop();

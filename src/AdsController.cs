@@ -141,7 +141,8 @@ public class AdsController : SingletonMonoBehaviour<AdsController> {
             // Fallback when no Google interstitial is loaded. The cast yields null if the
             // placement is not show-ad content.
             ShowAdPlacementContent ad = Monetization.GetPlacementContent(interstitialPlacementId) as ShowAdPlacementContent;
-            ad.Show();
+            if(ad != null)
+                ad.Show();
         }
     }
 

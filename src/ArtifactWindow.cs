@@ -88,18 +88,23 @@ public class ArtifactWindow : Window
             // Specials never show the sell panel, and a note is shown in its place.
             unableSellText.enabled = true;
 
-            // For an unowned special, level, damage, effect and the sell panel are left from the
-            // previous showing.
+            // For an unowned special, base values are shown as level 1.
             if (artifact.Level > 0)
             {
                 levelText.text = string.Format(Localization.Instance.Get("artifact_level"), artifact.Level);
                 damageText.text = string.Format(Localization.Instance.Get("artifact_damage"), (int)(artifact.DamageModifier * 100f));
                 effectText.text = string.Format(Localization.Instance.Get("special_artifact_effect_" + artifact.id), artifact.isVariableInteger ? artifact.EffectValue : artifact.EffectValue * 100f);
-
-                unableSellText.text = Localization.Instance.Get("special_artifact_sell");
-
-                sellPanelGO.SetActive(false);
             }
+            else
+            {
+                levelText.text = string.Format(Localization.Instance.Get("artifact_level"), 1);
+                damageText.text = string.Format(Localization.Instance.Get("artifact_damage"), (int)(artifact.baseDamageModifier * 100f));
+                effectText.text = string.Format(Localization.Instance.Get("special_artifact_effect_" + artifact.id), artifact.isVariableInteger ? artifact.baseEffectValue : artifact.baseEffectValue * 100f);
+            }
+
+            unableSellText.text = Localization.Instance.Get("special_artifact_sell");
+
+            sellPanelGO.SetActive(false);
         }
     }
 

@@ -118,16 +118,15 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager> {
     }
 
     /// <summary>
-    /// When a change is already tracked, this call only stops it and starts nothing new. The
-    /// coroutine started here is not stored in changeMusicCoroutine.
+    /// When a change is already tracked, this call stops it and starts a new one. The
+    /// coroutine started here is stored in changeMusicCoroutine.
     /// </summary>
     public void ChangeMusic(AudioClip audioClip, bool loop) {
         if(changeMusicCoroutine != null) {
             StopCoroutine(changeMusicCoroutine);
             changeMusicCoroutine = null;
-        } else {
-            StartCoroutine(ChangeMusicProcess(audioClip, loop));
         }
+        changeMusicCoroutine = StartCoroutine(ChangeMusicProcess(audioClip, loop));
     }
 
     public bool IsPlayMusic() {

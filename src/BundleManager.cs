@@ -163,10 +163,9 @@ public class BundleManager : SingletonMonoBehaviour<BundleManager>
 
 	public UnityWebRequest DownloadAssetBundle( string assetBundleName, Hash128 hash )
 	{
-		// The URL uses the name as passed in, while the cache and the dictionary use the
-		// variant-resolved name.
-		string url = BaseURL + assetBundleName;
+		// The URL, the cache and the dictionary all use the variant-resolved name.
         assetBundleName = GetAssetBundleVariantName( assetBundleName );
+		string url = BaseURL + assetBundleName;
         Caching.ClearOtherCachedVersions( assetBundleName, hash);
 		
 		UnityWebRequest www = UnityWebRequestAssetBundle.GetAssetBundle( url, hash );
@@ -218,7 +217,7 @@ public class BundleManager : SingletonMonoBehaviour<BundleManager>
 		}
 
 		// Also unloads bundles this manager never tracked, such as the manifest bundle.
-		AssetBundle.UnloadAllAssetBundles(true);
+		AssetBundle.UnloadAllAssetBundles(unloadAllLoadedObjects);
 	}
 
 	#endregion

@@ -453,9 +453,12 @@ public class DungeonController : SingletonMonoBehaviour<DungeonController>
 
 				System.Action<bool> callback = (bool value) =>
 				{
-					// The boss timer restarts whatever the ad result is; on success it restarts
-					// again after the ad counter goes up.
-					DataCenter.Instance.CurrentEnemy.BossTimerRestart();
+					// The boss timer restarts only when the ad succeeds; it restarts again after
+					// the ad counter goes up.
+					if(value == true)
+					{
+						DataCenter.Instance.CurrentEnemy.BossTimerRestart();
+					}
 
 					if(value == true)
 					{

@@ -2624,7 +2624,7 @@ public class GameController : MonoBehaviour
     public bool UpgradeArtifact(int id, int amount)
     {
         Artifact artifact = SingletonResources<DataCenter>.Instance.ArtifactManager.Artifacts[id];
-        if (artifact.levelMax == -1 || artifact.Level < artifact.levelMax || artifact.Level + amount <= artifact.levelMax)
+        if (artifact.levelMax == -1 || artifact.Level + amount <= artifact.levelMax)
         {
             double price = artifact.GetUpgradeXLevelPrice(amount);
             if (SingletonResources<DataCenter>.Instance.Fragments >= price)

@@ -587,7 +587,7 @@ public class LoadingControlller : MonoBehaviour
             // user не нашёлся социальную сеть, просто заново запросить токен
             if (code == 0)
             {
-                QueryCreateUser();
+                StartCoroutine(QueryCreateUserAndComplete());
                 return;
             }
 
@@ -596,6 +596,8 @@ public class LoadingControlller : MonoBehaviour
             {
                 messageWindow.Hide(true);
                 isCreateUser = true;
+                isAuthorizationComplete = true;
+                isNicknameSet = true;
             };
             messageWindow.Show(Localization.Instance.Get("error_" + code));
         });
@@ -798,6 +800,18 @@ public class LoadingControlller : MonoBehaviour
                 messageWindow.Show(Localization.Instance.Get("error_" + code));
             }
         });
+    }
+
+    /// <summary>
+    /// Creates a new account and fetches its code, then releases the authorization and nickname
+    /// waits.
+    /// </summary>
+    private IEnumerator QueryCreateUserAndComplete()
+    {
+        yield return QueryNewUser();
+
+        isAuthorizationComplete = true;
+        isNicknameSet = true;
     }
 
     /// <summary>

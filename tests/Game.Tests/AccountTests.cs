@@ -188,7 +188,7 @@ public class AccountTests
 	}
 
 	[Fact]
-	public void LaterRunSignedInAsAnotherBoundPlayerSwitchesAccount()
+	public void LaterRunSignedInAsAnotherPlayerSwitchesToTheBoundAccountOrKeepsItsOwn()
 	{
 		Session s = null;
 		int other = 0;
@@ -198,12 +198,23 @@ public class AccountTests
 		s.Quit();
 		SignedIn("g-600", () =>
 		{
-			using var later = new Session(s);
+			var later = new Session(s);
 			Assert.True(later.Until(() => Session.Find<GameController>() != null));
 			Assert.Equal(other, User.Id);
 			Assert.Equal("Ola", User.Nickname);
 			Assert.Equal("g-600", User.SocialToken);
+			later.Quit();
 		});
 		Assert.NotEqual(mine, other);
+		// An id the server does not know: the lookup's error, then the account this device has.
+		SignedIn("g-800", () =>
+		{
+			using var later = new Session(s);
+			Assert.True(later.Until(() => Shows("error_404")));
+			later.Do("call MessageWindow OnClickOkButton");
+			Assert.True(later.Until(() => Session.Find<GameController>() != null));
+			Assert.Equal(other, User.Id);
+			Assert.Equal("g-600", User.SocialToken);
+		});
 	}
 }

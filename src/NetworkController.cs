@@ -1103,7 +1103,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 		form.AddField( "code", networkCode.ToString() );
 		form.AddField( "siege_id", siegeId );
 		form.AddField( "clan_id", clanId );
-		form.AddField( "damage", damage.ToString() );
+		form.AddField( "damage", damage.ToString( CultureInfo.InvariantCulture ) );
 
 		UnityWebRequest request = UnityWebRequest.Post( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "clans/alliance/attack?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey, form );
 
@@ -1301,7 +1301,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 		Debug.LogFormat( "Request: {0}\nCode: {1} {2}\nData: {3}\nNetworkCode: {4}\tSecret: {5}", request.url, request.responseCode, request.error, request.downloadHandler.text, networkCode, Code );
 
 		if( onInternetConnection != null )
-			onInternetConnection( false );
+			onInternetConnection( IsInternetConnection );
 
 		if (request.error == "Request aborted")
 		{
@@ -1438,7 +1438,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 		form.AddField( "session_key", User.SessionKey );
 		form.AddField( "secret", Code );
 		form.AddField( "code", networkCode.ToString() );
-		form.AddField( "damage", damage.ToString() );
+		form.AddField( "damage", damage.ToString( CultureInfo.InvariantCulture ) );
 		form.AddField( "drop_id", drop_id );
 
 		UnityWebRequest request = UnityWebRequest.Post( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "clans/members/dungeon/attack?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey, form );
@@ -2215,7 +2215,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 		form.AddField( "secret", Code );
 		form.AddField( "code", networkCode.ToString() );
 		form.AddField( "siege_id", siegeId );
-		form.AddField( "damage", damage.ToString() );
+		form.AddField( "damage", damage.ToString( CultureInfo.InvariantCulture ) );
 
 		UnityWebRequest request = UnityWebRequest.Post( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "clans/members/siege/attack?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey, form );
 
@@ -2994,7 +2994,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 		form.AddField( "secret", Code );
 		form.AddField( "code", networkCode.ToString() );
 		form.AddField( "quest_id", quest_id );
-		form.AddField( "value", value.ToString() );
+		form.AddField( "value", value.ToString( CultureInfo.InvariantCulture ) );
 		form.AddField( "gotReward", gotReward ? 1 : 0 );
 
 		UnityWebRequest request = UnityWebRequest.Post( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "users/updateDailyQuest?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey, form );
@@ -3085,7 +3085,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 		form.AddField( "secret", Code );
 		form.AddField( "code", networkCode.ToString() );
 		form.AddField( "currency_type", currencyType );
-		form.AddField( "value", value.ToString() );
+		form.AddField( "value", value.ToString( CultureInfo.InvariantCulture ) );
 
 		UnityWebRequest request = UnityWebRequest.Post( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "users/changeCurrency?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey, form );
 
@@ -3112,7 +3112,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 		form.AddField( "session_key", User.SessionKey );
 		form.AddField( "secret", Code );
 		form.AddField( "code", networkCode.ToString() );
-		form.AddField( "fragments_modifier", fragmentModifier.ToString() );
+		form.AddField( "fragments_modifier", fragmentModifier.ToString( CultureInfo.InvariantCulture ) );
 		form.AddField( "potions_amount", usedPotionsAmount.ToString() );
 		form.AddField( "total_fragments", totalFragments.ToString() );
 

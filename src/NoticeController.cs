@@ -21,6 +21,8 @@ public class NoticeController : MonoBehaviour
 
     private void OnEnable()
     {
+        Instance = this;
+
         GameController.onGoldChanged += OnGoldChanged;
         GameController.onCollectAchievementReward += OnCollectAchievementReward;
 
@@ -36,8 +38,7 @@ public class NoticeController : MonoBehaviour
         AchievementManager.onAchievementComplete -= OnAchievementComplete;
         TimeManager.onEverySecondUpdate -= OnEverySecondUpdate;
 
-        // Cleared here but set only in Awake, so Instance stays null after a disable and re-enable
-        // until the object is recreated.
+        // Cleared here and set again in OnEnable when the object is re-enabled.
         Instance = null;
     }
 

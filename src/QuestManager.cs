@@ -115,9 +115,8 @@ public class QuestManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Tutorial quests that are NotAvailable or Complete are added as open; Rewarded ones are added
-    /// as completed so they never register drop items. If none are added the tutorial counts as
-    /// finished.
+    /// Tutorial quests that are NotAvailable or Complete are added as open; Rewarded ones are not
+    /// added again. If none are added the tutorial counts as finished.
     /// </summary>
     public void Init()
     {
@@ -126,10 +125,6 @@ public class QuestManager : MonoBehaviour
             if (quests[i].quest.QuestStatus == E_QuestStatus.NotAvailable || quests[i].quest.QuestStatus == E_QuestStatus.Complete)
             {
                 this.AddQuest(quests[i].quest);
-            }
-            else if (quests[i].quest.QuestStatus == E_QuestStatus.Rewarded)
-            {
-                this.AddQuest(quests[i].quest, true);
             }
         }
 
@@ -195,7 +190,7 @@ public class QuestManager : MonoBehaviour
 
     /// <summary>
     /// Clearing the last droppable item also drops the timer, which stops all quest-item drops. A
-    /// removed tutorial quest goes back to NotAvailable.
+    /// removed tutorial quest goes back to NotAvailable, unless it was rewarded.
     /// </summary>
     public void RemoveQuest(Quest quest)
     {
@@ -214,7 +209,8 @@ public class QuestManager : MonoBehaviour
             if (quest.isTutorial)
             {
                 IsTutorialComplete = true;
-                quest.QuestStatus = E_QuestStatus.NotAvailable;
+                if (quest.QuestStatus != E_QuestStatus.Rewarded)
+                    quest.QuestStatus = E_QuestStatus.NotAvailable;
             }
         }
     }

@@ -134,11 +134,11 @@ public class SupporterData : ScriptableObject
     public double GetPrice(int amount)
     {
         // This is the geometric sum of amount levels, each costing 1.075 times the one before. For
-        // example, with a base of 100, 2 levels cost 100 + 107.5 = 207.5 before the artifact
-        // modifier.
+        // example, with a base of 100, 2 levels cost 100 + 107.5 = 207.5. The artifact modifier is
+        // already in BaseUpgradePrice.
         var geometricSum = (double)BaseUpgradePrice * (1 - System.Math.Pow(1.075, amount)) / (1 - 1.075);
 
-        return System.Math.Floor(geometricSum * (1 + DataCenter.Instance.ArtifactManager.SupporterPriceModifier));
+        return System.Math.Floor(geometricSum);
     }
 
     public int GetUpgradableLevel(double currency)
@@ -151,7 +151,7 @@ public class SupporterData : ScriptableObject
         {
             var geometricProgression = (double)BaseUpgradePrice;
             // This inverts the geometric sum and truncates, so the result is the largest whole
-            // count of levels affordable without the modifier.
+            // count of levels affordable.
             var amount = (int)(System.Math.Log(1 - currency * (1 - 1.075) / geometricProgression) / System.Math.Log(1.075));
 
             // This clamps to the levels left below MaxLevel.
@@ -183,6 +183,7 @@ public class SupporterData : ScriptableObject
     private void OnDeadComplete()
     {
         IsAlive = true;
+        TimeManager.onTimeHightUpdate -= this.OnDeadUpdate;
 
         onRecoverSupporter?.Invoke(id, 1);
         onDeadComplete?.Invoke();
@@ -210,7 +211,7 @@ public class SupporterData : ScriptableObject
         date = date.AddSeconds(time);
         RecoverDateTime = date.Ticks;
 
-        // The handler is never removed here and stays subscribed after recovery.
+        // The handler is removed in OnDeadComplete once the supporter recovers.
         TimeManager.onTimeHightUpdate += this.OnDeadUpdate;
         // This runs once immediately, so the UI gets the remaining time before the first tick.
         OnDeadUpdate();

@@ -93,6 +93,7 @@ public class UiClanCell : MonoBehaviour
                 {
                     createPretenderButton.gameObject.SetActive(false);
                     cancelPretenderButton.gameObject.SetActive(true);
+                    cancelPretenderButton.interactable = true;
                 }
                 else
             {

@@ -312,9 +312,9 @@ public class UiClanContent : UiContent
         else
         {
             isSkillsShow = false;
-            // Turning the skills off re-enables every cell in the array. That includes spare cells
-            // hidden after kicks.
-            for (int i = 0; i < uiClanMemberCells.Length; i++)
+            // Turning the skills off re-enables only the cells bound to current requests and
+            // members. Spare cells hidden after kicks stay hidden.
+            for (int i = 0; i < pretenders.Count + clanMembers.Count; i++)
                 uiClanMemberCells[i].gameObject.SetActive(true);
 
             for (int i = 0; i < uiClanSkillCells.Length; i++)

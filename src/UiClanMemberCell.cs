@@ -94,10 +94,8 @@ public class UiClanMemberCell : MonoBehaviour
 				contributionRT.gameObject.SetActive( true );
 				contributionRT.SetSizeWithCurrentAnchors( RectTransform.Axis.Horizontal, shortButtonWight );
 				button.gameObject.SetActive( false );
-				// The cancel button is never shown on the owner's row. It is also never hidden in
-				// this case, so it keeps whatever state an earlier call left.
-				if( clanMember.name != SingletonMonoBehaviour<ClanManager>.Instance.ClanMember.owner )
-					cancelButton.gameObject.SetActive( true );
+				// The cancel button is never shown on the owner's row.
+				cancelButton.gameObject.SetActive( clanMember.name != SingletonMonoBehaviour<ClanManager>.Instance.ClanMember.owner );
 				break;
 			case E_CellType.ChangeOwner:
 				contributionRT.gameObject.SetActive( false );

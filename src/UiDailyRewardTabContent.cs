@@ -38,10 +38,10 @@ public class UiDailyRewardTabContent : UiTabContent
         // Integer division picks the current week; 9 collected gives week 1, the second week.
         week = DataCenter.Instance.CollectDailyRewardCount / 7;
 
-        // Loops over the reward count, so there must be at least that many views.
-        for (int i = 0; i < DataCenter.Instance.DailyRewardManager.DailyRewards.Count; i++)
+        // Binds each view of the current week to that week's reward, while rewards remain.
+        for (int i = 0; i < uiDailyRewardViews.Length && i + 7 * week < DataCenter.Instance.DailyRewardManager.DailyRewards.Count; i++)
         {
-            uiDailyRewardViews[i].Init(DataCenter.Instance.DailyRewardManager.DailyRewards[i].id);
+            uiDailyRewardViews[i].Init(DataCenter.Instance.DailyRewardManager.DailyRewards[i + 7 * week].id);
         }
 
         descriptionText.text = Localization.Instance.Get("daily_reward_description");

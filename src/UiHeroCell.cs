@@ -21,6 +21,7 @@ public class UiHeroCell : UiScrollCell {
 	private UiMultiButton uiMultiButton;
 
 	private HeroData hero;
+	private int lastUpgradableLevels = int.MaxValue;
 
 	public void Init(HeroData hero) {
 		this.hero = hero;
@@ -65,6 +66,7 @@ public class UiHeroCell : UiScrollCell {
 	/// </summary>
 	private void CalculateUpgradableLevels() {
 		int amount = hero.GetUpgradableLevel(SingletonResources<DataCenter>.Instance.Gold);
+		lastUpgradableLevels = amount;
 
 		if(amount >= 1000) {
 			uiMultiButton.SetInteractable(1, true);
@@ -97,7 +99,7 @@ public class UiHeroCell : UiScrollCell {
 	private void OnClickUpgradeXButton() {
 		// Uses the same thresholds as CalculateUpgradableLevels, so the amount bought matches the
 		// label shown. Below 10 nothing is bought.
-		int amount = hero.GetUpgradableLevel(SingletonResources<DataCenter>.Instance.Gold);
+		int amount = Mathf.Min(hero.GetUpgradableLevel(SingletonResources<DataCenter>.Instance.Gold), lastUpgradableLevels);
 
 		if(amount >= 1000) {
 			Upgrade(1000);

@@ -103,9 +103,8 @@ public class UiInventoryTabContent : UiTabContent
                 }
             }
         }
-        // At base size, leftover slots are cleared. Slots past the base size are never cleared, so
-        // a slot freed after growth keeps its old item.
-        if (SingletonScriptableObject<GameConfig>.Instance.inventoryCellsCount == uiInventoryCells.Count)
+        // Leftover slots are cleared at any grid size, so a freed slot does not keep its old item.
+        if (SingletonScriptableObject<GameConfig>.Instance.inventoryCellsCount <= uiInventoryCells.Count)
         {
             for (int i = uiInventoryCellsIndex; i < uiInventoryCells.Count; i++)
             {
@@ -113,7 +112,7 @@ public class UiInventoryTabContent : UiTabContent
                 uiInventoryCells[i].Init();
             }
         }
-        else if (uiInventoryCells.Count > SingletonScriptableObject<GameConfig>.Instance.inventoryCellsCount)
+        if (uiInventoryCells.Count > SingletonScriptableObject<GameConfig>.Instance.inventoryCellsCount)
         {
             // After growth, adds Count % 6 empty slots. Example: with 14 slots it adds 2, giving
             // 16, which is not always a multiple of 6.

@@ -42,6 +42,9 @@ public class UiSiegeTableTabContent : UiTabContent {
 		for(int i = 0; i < uiSiegeTableCells.Count; i++) {
 			uiSiegeTableCells[i].gameObject.SetActive(false);
 		}
+		for(int i = 0; i < uiSiegeHelpCells.Count; i++) {
+			uiSiegeHelpCells[i].gameObject.SetActive(false);
+		}
 
 		switch(tableType) {
 			// 에이스와 지능캐 도움 때문에 한 div로 감
@@ -76,8 +79,8 @@ public class UiSiegeTableTabContent : UiTabContent {
 				if(siegeLeaderboardData.alliance_help.Length != 0) {
 					emptyText.gameObject.SetActive(false);
 
-					// Help cells are never hidden at the start of SetData, so helper rows from an
-					// earlier, longer list stay visible.
+					// Help cells are hidden at the start of SetData, so only the helper rows for
+					// this list are shown.
 					for(int i = 0; i < siegeLeaderboardData.alliance_help.Length; i++) {
 						// 정보를 더 넣어야 하는 상황이면 UiSiegeHelpCell 생성
 						if(uiSiegeHelpCells.Count <= i) {

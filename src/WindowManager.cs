@@ -30,7 +30,7 @@ public class WindowManager : MonoBehaviour
 
         // Also finds inactive objects. All windows start hidden, so only windows opened afterwards
         // are shown.
-        windows = Resources.FindObjectsOfTypeAll<Window>();
+        windows = System.Array.FindAll(Resources.FindObjectsOfTypeAll<Window>(), w => w.gameObject.scene.IsValid());
 
         for (int i = 0; i < windows.Length; i++)
         {

@@ -13,6 +13,7 @@ namespace UnityEngine
 		internal bool held;
 		internal int sceneHandle;
 		public string tag { get; set; } = "Untagged";
+		public Scene scene => new Scene(transform.root.gameObject.sceneHandle);
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }

@@ -14,6 +14,8 @@ namespace UnityEngine.SceneManagement
 		SceneManager.Data D { get { int h = handle; return SceneManager.scenes.FirstOrDefault(s => s.handle == h); } }
 		public string name => D?.name;
 		public string path => D?.path;
+		// Prefab assets lie in no scene; DontDestroyOnLoad objects lie in a scene of their own.
+		public bool IsValid() => handle != SceneManager.AssetHandle;
 		public override bool Equals(object o) => o is Scene s && s.handle == handle;
 		public override int GetHashCode() => handle;
 	}

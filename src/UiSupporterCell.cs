@@ -28,6 +28,7 @@ public class UiSupporterCell : UiScrollCell
     /// Remembered from the last UpdateCell so a click performs the action the button was showing.
     /// </summary>
     private ButtonType currentButtonType = default;
+    private int lastMaxPurchaseLevel = int.MaxValue;
     private Sprite[] onPassiveSkillSprites = default;
     private Sprite[] offPassiveSkillSprites = default;
 
@@ -191,6 +192,7 @@ public class UiSupporterCell : UiScrollCell
     private void CalculateUpgradableLevels()
     {
         int maxPurchaseLevel = supporterData.GetUpgradableLevel(DataCenter.Instance.Gold);
+        lastMaxPurchaseLevel = maxPurchaseLevel;
 
         // Compares with one less than the remaining levels, while the click handler compares with
         // the full remaining count, so label and action can differ.
@@ -285,7 +287,7 @@ public class UiSupporterCell : UiScrollCell
         AudioManager.Instance.PlaySound("Click");
 
         // Below 10 affordable levels, no branch matches and nothing is upgraded.
-        int maxPurchaseLevel = supporterData.GetUpgradableLevel(DataCenter.Instance.Gold);
+        int maxPurchaseLevel = Mathf.Min(supporterData.GetUpgradableLevel(DataCenter.Instance.Gold), lastMaxPurchaseLevel);
 
         if (maxPurchaseLevel == upgradableLevelToMax)
         {

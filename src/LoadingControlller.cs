@@ -507,8 +507,8 @@ public class LoadingControlller : MonoBehaviour
     }
 
     /// <summary>
-    /// Ads pause is turned off before VK login. A failure finishes authorization without a nickname
-    /// prompt, and code -1 shows no message.
+    /// Ads pause is turned off before VK login. A failure falls back to guest play and opens the
+    /// nickname prompt, and code -1 shows no message.
     /// </summary>
     private void LoginVk()
     {
@@ -526,6 +526,7 @@ public class LoadingControlller : MonoBehaviour
             Debug.Log("VK FAIL + " + code);
             isLogin = true;
             isAuthorizationComplete = true;
+            SetNickname();
             if (code != -1)
             {
                 var messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();

@@ -217,4 +217,12 @@ public class AccountTests
 			Assert.Equal("g-600", User.SocialToken);
 		});
 	}
+
+	[Fact]
+	public void FailedVkSignInAtFirstRunFallsBackToGuestPlay()
+	{
+		using var s = ToLogin();
+		s.Do("call LoginWindow OnClickVkButton");
+		Assert.True(s.Until(() => Session.Find<InputWindow>() != null));
+	}
 }

@@ -159,6 +159,13 @@ public class MainScreenTests
 		s.Buy<UiHeroCell>(true);
 		Assert.Equal(2 + step, hero.Level);
 		Assert.Equal(gold - bulk, Dc.Gold);
+		// Gold got after the bulk label was worked out buys no more than the label shows (+100).
+		Dc.Gold = hero.GetPrice(151);
+		s.Buy<UiHeroCell>();
+		int level = hero.Level;
+		Dc.Gold = 1e25;
+		s.Buy<UiHeroCell>(true);
+		Assert.Equal(level + 100, hero.Level);
 	}
 
 	[Fact]
@@ -166,9 +173,14 @@ public class MainScreenTests
 	{
 		using var s = Veteran();
 		SupporterData sup = Dc.SupporterManager.SupporterData[0];
+		// With the artifact that makes supporters cheaper: the price shown is the price paid.
+		Dc.ArtifactManager.Artifacts[5].Level = 1;
+		Dc.ArtifactManager.UpdateData();
+		sup.UpdateInfo();
 		Tab(s, 1);
 		Dc.Gold = 1000;
 		double price = sup.BaseUpgradePrice;
+		Assert.Equal(49, price);
 		s.Buy<UiSupporterCell>();
 		Assert.True(sup.Level == 1 && sup.IsAvaliable && sup.IsAlive);
 		Assert.Equal(1000 - price, Dc.Gold);
@@ -194,6 +206,12 @@ public class MainScreenTests
 	public void TimeTravelResetsTheRunAndPaysFragments()
 	{
 		using var s = Veteran();
+		// A skill used before the travel is not ready after it, when it is no longer owned.
+		Dc.Gold = 1e9;
+		for (int i = 0; i < 3; i++) s.Buy<UiHeroCell>();
+		s.Do("wait 0.5", "call UiActiveSkillCell OnClickUpgradeButton", "wait 0.5", "call UiActiveSkillView OnClickButton", "wait 40");
+		ActiveSkill skill = Dc.ActiveSkillManager.ActiveSkills[0];
+		Assert.Equal(E_ActiveSkillStatus.Rollback, skill.Status);
 		GameplayRulesTests.MeetTheBoss(s);
 		for (int i = 0; i < 100 && Dc.StageManager.CurrentStage < 8; i++) Kill(s);
 		long bonus = Dc.GetTimeTravelBonus(true);
@@ -213,6 +231,8 @@ public class MainScreenTests
 		Assert.Equal(0, Dc.SupporterManager.SupporterData[0].Level);
 		Assert.Equal(1, Statistics.TimeTravelCount);
 		Assert.Equal(bonus, Dc.Fragments);
+		Assert.Equal(0, skill.Level);
+		Assert.Equal(E_ActiveSkillStatus.Unavailable, skill.Status);
 	}
 
 	static int Cell(int artifactId, bool normal)

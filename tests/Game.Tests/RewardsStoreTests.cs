@@ -213,6 +213,15 @@ public class RewardsStoreTests
 	public void StoreItemForCrystalsOnlyWhenEnough()
 	{
 		using var s = Veteran();
+		// On a device whose numbers are written the Swedish way (a minus sign of its own), the spend reaches the server.
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
+		try { BuyForCrystals(s); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+	}
+
+	static void BuyForCrystals(Session s)
+	{
 		long server = ServerCrystals(s);
 		StoreTab(s, 1);
 		Assert.Equal(100, Dc.Crystals);

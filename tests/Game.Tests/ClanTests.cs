@@ -97,6 +97,9 @@ public partial class DungeonClanTests
 		Row(s, "Cid", "OnClickCancelButton");
 		Confirm(s, "msg_clan_pretender_cancel");
 		Assert.Equal(2, ClanManager.Instance.ClanMember.members_count);
+		// The skills shown and hidden again bring back no spare row: the two members alone.
+		s.Do("call UiClanPanel OnClickClanSkillButton", "wait 1", "call UiClanPanel OnClickClanSkillButton", "wait 1");
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<UiClanMemberCell>().Length);
 		Donate(s, 200);
 		Edit(s, "OnClickEditDescriptionButton", "Hunters", "msg_clan_description");
 		Edit(s, "OnClickEditClanMessageButton", "Hi", "msg_clan_message");

@@ -50,12 +50,12 @@ public class ClanController : SingletonMonoBehaviour<ClanController>
 		// is left shown.
 		if (CheatController.IsCheat)
 		{
-			MessageWindow window2 = WindowManager.Instance.GetWindow<MessageWindow>();
-			window2.onClickOkButton = (() => {
-				window2.Hide(true);
+			MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+			messageWindow.onClickOkButton = (() => {
+				messageWindow.Hide(true);
 				OnClickHomeButton();
 			});
-			window2.Show(Localization.Instance.Get("error_403"));
+			messageWindow.Show(Localization.Instance.Get("error_403"));
 			yield break;
 		}
 		UnityWebRequest request = SingletonMonoBehaviour<NetworkController>.Instance.ClansMembersGetClan(delegate(Response.ClansMembersGetClanData value)
@@ -92,13 +92,13 @@ public class ClanController : SingletonMonoBehaviour<ClanController>
 			}
 			else
 			{
-				MessageWindow window7 = WindowManager.Instance.GetWindow<MessageWindow>();
-				if (window7 != null)
+				MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+				if (messageWindow != null)
 				{
-					window7.onClickOkButton = (() => {
-						window7.Hide(true);
+					messageWindow.onClickOkButton = (() => {
+						messageWindow.Hide(true);
 					});
-					window7.Show(Localization.Instance.Get("error_" + code));
+					messageWindow.Show(Localization.Instance.Get("error_" + code));
 				}
 			}
 		});
@@ -138,13 +138,13 @@ public class ClanController : SingletonMonoBehaviour<ClanController>
 			}, delegate(int code, string message)
 			{
 				WindowManager.Instance.GetWindow<LoadingWindow>().Hide(false);
-				MessageWindow window6 = WindowManager.Instance.GetWindow<MessageWindow>();
-				if (window6 != null)
+				MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+				if (messageWindow != null)
 				{
-					window6.onClickOkButton = (() => {
-						window6.Hide(true);
+					messageWindow.onClickOkButton = (() => {
+						messageWindow.Hide(true);
 					});
-					window6.Show(Localization.Instance.Get("error_" + code));
+					messageWindow.Show(Localization.Instance.Get("error_" + code));
 				}
 			});
 			while (!request.isDone)
@@ -162,13 +162,13 @@ public class ClanController : SingletonMonoBehaviour<ClanController>
 				}
 				else
 				{
-					MessageWindow window5 = WindowManager.Instance.GetWindow<MessageWindow>();
-					if (window5 != null)
+					MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+					if (messageWindow != null)
 					{
-						window5.onClickOkButton = (() => {
-							window5.Hide(true);
+						messageWindow.onClickOkButton = (() => {
+							messageWindow.Hide(true);
 						});
-						window5.Show(Localization.Instance.Get("error_" + code));
+						messageWindow.Show(Localization.Instance.Get("error_" + code));
 					}
 				}
 			});
@@ -248,13 +248,13 @@ public class ClanController : SingletonMonoBehaviour<ClanController>
 		{
 			if (!SingletonMonoBehaviour<ClanManager>.Instance.IsOwner)
 			{
-				MessageWindow window2 = WindowManager.Instance.GetWindow<MessageWindow>();
-				if (window2 != null)
+				MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+				if (messageWindow != null)
 				{
-					window2.onClickOkButton = (() => {
-						window2.Hide(true);
+					messageWindow.onClickOkButton = (() => {
+						messageWindow.Hide(true);
 					});
-					window2.Show(Localization.Instance.Get("msg_alliance_not_allow_create_alliance"));
+					messageWindow.Show(Localization.Instance.Get("msg_alliance_not_allow_create_alliance"));
 				}
 			}
 			else

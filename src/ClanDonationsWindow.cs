@@ -89,13 +89,13 @@ public class ClanDonationsWindow : Window
 		{
 			// On failure the window closes before the error message is shown.
 			Hide(true);
-			MessageWindow window2 = WindowManager.Instance.GetWindow<MessageWindow>();
-			if (window2 != null)
+			MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+			if (messageWindow != null)
 			{
-				window2.onClickOkButton = (() => {
-					window2.Hide(true);
+				messageWindow.onClickOkButton = (() => {
+					messageWindow.Hide(true);
 				});
-				window2.Show(Localization.Instance.Get("error_" + code));
+				messageWindow.Show(Localization.Instance.Get("error_" + code));
 			}
 		});
 		yield break;
@@ -111,13 +111,13 @@ public class ClanDonationsWindow : Window
 		}, delegate(int code, string message)
 		{
 			Hide(true);
-			MessageWindow window2 = WindowManager.Instance.GetWindow<MessageWindow>();
-			if (window2 != null)
+			MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+			if (messageWindow != null)
 			{
-				window2.onClickOkButton = (() => {
-					window2.Hide(true);
+				messageWindow.onClickOkButton = (() => {
+					messageWindow.Hide(true);
 				});
-				window2.Show(Localization.Instance.Get("error_" + code));
+				messageWindow.Show(Localization.Instance.Get("error_" + code));
 			}
 		});
 		yield break;

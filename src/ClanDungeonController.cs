@@ -222,9 +222,9 @@ public class ClanDungeonController : SingletonMonoBehaviour<ClanDungeonControlle
                     rewardWindow.Hide();
                     SingletonResources<DataCenter>.Instance.SkinManager.Skins[itemId].IsOpen = true;
                     onClanDungeonComplete?.Invoke();
-                    MessageWindow messageWindow1 = WindowManager.Instance.GetWindow<MessageWindow>();
-                    messageWindow1.onClickOkButton = () => { messageWindow1.Hide(); SceneController.Instance.LoadScene("Scenes/DungeonMenuScene", true, false, false); };
-                    messageWindow1.Show(
+                    MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+                    messageWindow.onClickOkButton = () => { messageWindow.Hide(); SceneController.Instance.LoadScene("Scenes/DungeonMenuScene", true, false, false); };
+                    messageWindow.Show(
                         string.Format(Localization.Instance.Get("msg_clan_dungeon_end_attack"), totalDamage.ToDecimalDisplay(),
                             SingletonResources<DataCenter>.Instance.ClanDungeonManager.CurrentLevel), true);
                 };
@@ -233,16 +233,16 @@ public class ClanDungeonController : SingletonMonoBehaviour<ClanDungeonControlle
             }
             else
             {
-                MessageWindow messageWindow1 = WindowManager.Instance.GetWindow<MessageWindow>();
+                MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
 
-                messageWindow1.onClickOkButton = () =>
+                messageWindow.onClickOkButton = () =>
                 {
-                    messageWindow1.Hide();
+                    messageWindow.Hide();
                     onClanDungeonComplete?.Invoke();
                     SceneController.Instance.LoadScene("Scenes/DungeonMenuScene", true, false, false);
                 };
 
-                messageWindow1.Show(
+                messageWindow.Show(
                     string.Format(Localization.Instance.Get("msg_clan_dungeon_end_attack"), totalDamage.ToDecimalDisplay(),
                         SingletonResources<DataCenter>.Instance.ClanDungeonManager.CurrentLevel), true);
             }

@@ -276,17 +276,17 @@ public class UiChatTabs : UiTabs
 			}
 			else
 			{
-				MessageWindow window2 = WindowManager.Instance.GetWindow<MessageWindow>();
-				if (window2 != null)
+				MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+				if (messageWindow != null)
 				{
-					window2.onClickCancelButton = (() => {
-						window2.Hide();
+					messageWindow.onClickCancelButton = (() => {
+						messageWindow.Hide();
 					});
-					window2.onClickOkButton = (() => {
-						window2.Hide();
+					messageWindow.onClickOkButton = (() => {
+						messageWindow.Hide();
 						GameController.Instance.LoginService();
 					});
-					window2.Show(Localization.Instance.Get("msg_chat_need_social"));
+					messageWindow.Show(Localization.Instance.Get("msg_chat_need_social"));
 				}
 			}
 			return;
@@ -312,13 +312,13 @@ public class UiChatTabs : UiTabs
 			// On the private tab a message with no target id is refused with a format hint.
 			if (chatType == E_ChatType.Private)
 			{
-				MessageWindow window3 = WindowManager.Instance.GetWindow<MessageWindow>();
-				if (window3 != null)
+				MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+				if (messageWindow != null)
 				{
-					window3.onClickOkButton = (() => {
-						window3.Hide(true);
+					messageWindow.onClickOkButton = (() => {
+						messageWindow.Hide(true);
 					});
-					window3.Show(Localization.Instance.Get("msg_chat_private_format"));
+					messageWindow.Show(Localization.Instance.Get("msg_chat_private_format"));
 				}
 				return;
 			}
@@ -326,13 +326,13 @@ public class UiChatTabs : UiTabs
 			{
 				if (User.IsChatBanned)
 				{
-					MessageWindow window4 = WindowManager.Instance.GetWindow<MessageWindow>();
-					if (window4 != null)
+					MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+					if (messageWindow != null)
 					{
-						window4.onClickOkButton = (() => {
-							window4.Hide();
+						messageWindow.onClickOkButton = (() => {
+							messageWindow.Hide();
 						});
-						window4.Show(Localization.Instance.Get("msg_chat_banned"));
+						messageWindow.Show(Localization.Instance.Get("msg_chat_banned"));
 					}
 					return;
 				}
@@ -340,13 +340,13 @@ public class UiChatTabs : UiTabs
 				// price in crystals.
 				if (SingletonResources<DataCenter>.Instance.Crystals < SingletonMonoBehaviour<ChatController>.Instance.GetWorldMessagePrice() && !SingletonResources<DataCenter>.Instance.IsPremium)
 				{
-					MessageWindow window5 = WindowManager.Instance.GetWindow<MessageWindow>();
-					if (window5 != null)
+					MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+					if (messageWindow != null)
 					{
-						window5.onClickOkButton = (() => {
-							window5.Hide();
+						messageWindow.onClickOkButton = (() => {
+							messageWindow.Hide();
 						});
-						window5.Show(Localization.Instance.Get("msg_few_cristals"));
+						messageWindow.Show(Localization.Instance.Get("msg_few_cristals"));
 					}
 					return;
 				}
@@ -357,11 +357,11 @@ public class UiChatTabs : UiTabs
 		{
 			return;
 		}
-		LoadingWindow window6 = WindowManager.Instance.GetWindow<LoadingWindow>();
-		window6.Show(false);
+		LoadingWindow loadingWindow = WindowManager.Instance.GetWindow<LoadingWindow>();
+		loadingWindow.Show(false);
 		SingletonMonoBehaviour<ChatController>.Instance.SendMassage(chatType, userId, text, delegate
 		{
-			window6.Hide(false);
+			loadingWindow.Hide(false);
 			// Crystals are only deducted after the server accepts the post, through GameController
 			// in the game scene and directly on DataCenter elsewhere.
 			if (chatType == E_ChatType.World && !SingletonResources<DataCenter>.Instance.IsPremium)
@@ -378,14 +378,14 @@ public class UiChatTabs : UiTabs
 			}
 		}, delegate(int code, string message)
 		{
-			window6.Hide(false);
-			MessageWindow window7 = WindowManager.Instance.GetWindow<MessageWindow>();
-			if (window7 != null)
+			loadingWindow.Hide(false);
+			MessageWindow messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+			if (messageWindow != null)
 			{
-				window7.onClickOkButton = (() => {
-					window7.Hide(true);
+				messageWindow.onClickOkButton = (() => {
+					messageWindow.Hide(true);
 				});
-				window7.Show(Localization.Instance.Get("error_" + code));
+				messageWindow.Show(Localization.Instance.Get("error_" + code));
 			}
 		});
 		// Cleared straight away, before the send callback runs.

@@ -613,7 +613,7 @@ public class GameController : MonoBehaviour
 
     private IEnumerator RequestDailyQuests()
     {
-        var request1 = SingletonMonoBehaviour<NetworkController>.Instance.UserGetDailyQuests((value) =>
+        var request = SingletonMonoBehaviour<NetworkController>.Instance.UserGetDailyQuests((value) =>
         {
             SingletonResources<DataCenter>.Instance.QuestManager.SetDailyQuests(value.daily_quests);
             SingletonResources<DataCenter>.Instance.QuestManager.IsChangeQuestAvailable = value.change_quest_available;
@@ -627,7 +627,7 @@ public class GameController : MonoBehaviour
             };
             messageWindow.Show(Localization.Instance.Get("error_" + code), true);
         });
-        while (!request1.isDone)
+        while (!request.isDone)
         {
             yield return null;
         }
@@ -641,7 +641,7 @@ public class GameController : MonoBehaviour
             Quest quest = SingletonResources<DataCenter>.Instance.QuestManager.CurrentQuests[i];
             if (quest.IsSyncNeed)
             {
-                var request3 = SingletonMonoBehaviour<NetworkController>.Instance.UserUpdateDailyQuest(quest.id, quest.CurrentValue, () =>
+                var request = SingletonMonoBehaviour<NetworkController>.Instance.UserUpdateDailyQuest(quest.id, quest.CurrentValue, () =>
                 {
                     quest.IsSyncNeed = false;
                 }, (code, message) =>
@@ -654,7 +654,7 @@ public class GameController : MonoBehaviour
                     messageWindow.Show(Localization.Instance.Get("error_" + code), true);
                 });
 
-                while (!request3.isDone)
+                while (!request.isDone)
                 {
                     yield return null;
                 }

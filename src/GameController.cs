@@ -3116,10 +3116,10 @@ public class GameController : MonoBehaviour
             case 1:
                 SingletonMonoBehaviour<NetworkController>.Instance.ChangeCurrency(0, storeItem.value, () =>
                 {
-                    Gift gift2 = new Gift(E_GiftCurrency.Crystals, storeItem.value);
+                    Gift crystalsGift = new Gift(E_GiftCurrency.Crystals, storeItem.value);
                     ChangeCrystals((long)(float)storeItem.value);
-                    InterfaceController.Instance.ShowGotGiftWindow(gift2);
-                    onBuyingFragments?.Invoke(gift2.value);
+                    InterfaceController.Instance.ShowGotGiftWindow(crystalsGift);
+                    onBuyingFragments?.Invoke(crystalsGift.value);
                 }, (code, message) =>
                 {
                 if (code == 476)
@@ -3153,18 +3153,18 @@ public class GameController : MonoBehaviour
             case 9:
             case 25:
             case 26:
-                Gift gift3 = new Gift(E_GiftCurrency.TotalDPS, storeItem.value);
+                Gift damageGift = new Gift(E_GiftCurrency.TotalDPS, storeItem.value);
                 SingletonResources<DataCenter>.Instance.StoreDamageModifier += storeItem.value;
                 SingletonResources<DataCenter>.Instance.RefreshData(E_EffectType.AllDamage);
-                InterfaceController.Instance.ShowGotGiftWindow(gift3);
+                InterfaceController.Instance.ShowGotGiftWindow(damageGift);
                 break;
             case 4:
                 SingletonMonoBehaviour<NetworkController>.Instance.ChangeCurrency(1, SingletonResources<DataCenter>.Instance.GetTimeTravelBonus(), () =>
                 {
-                    Gift gift4 = new Gift(E_GiftCurrency.Fragments, SingletonResources<DataCenter>.Instance.GetTimeTravelBonus());
-                    ChangeFragments((long)gift4.value);
-                    onBuyingFragments?.Invoke(gift4.value);
-                    InterfaceController.Instance.ShowGotGiftWindow(gift4);
+                    Gift fragmentsGift = new Gift(E_GiftCurrency.Fragments, SingletonResources<DataCenter>.Instance.GetTimeTravelBonus());
+                    ChangeFragments((long)fragmentsGift.value);
+                    onBuyingFragments?.Invoke(fragmentsGift.value);
+                    InterfaceController.Instance.ShowGotGiftWindow(fragmentsGift);
                 }, (code, message) =>
                 {
                 if (code == 476)
@@ -3187,10 +3187,10 @@ public class GameController : MonoBehaviour
                 });
                 break;
             case 6:
-                Gift gift5 = new Gift(E_GiftCurrency.RemoveEnemy, storeItem.value);
+                Gift removeEnemyGift = new Gift(E_GiftCurrency.RemoveEnemy, storeItem.value);
                 SingletonResources<DataCenter>.Instance.StoreEnemyCountModifier += (int)storeItem.value;
                 SingletonResources<DataCenter>.Instance.RefreshData(E_EffectType.StageMonster);
-                InterfaceController.Instance.ShowGotGiftWindow(gift5);
+                InterfaceController.Instance.ShowGotGiftWindow(removeEnemyGift);
                 break;
             case 7:
                 SingletonResources<DataCenter>.Instance.IsGuardianShield = true;
@@ -3215,10 +3215,10 @@ public class GameController : MonoBehaviour
                 ChangeCrystals(300);
                 ChangeFragments(1500);
                 SingletonResources<DataCenter>.Instance.StoreDamageModifier += 0.3f;
-                Gift gift7 = new Gift(E_GiftCurrency.GainPoint, 5);
+                Gift gainPointGift = new Gift(E_GiftCurrency.GainPoint, 5);
                 SingletonResources<DataCenter>.Instance.RefreshData(E_EffectType.AllDamage);
                 SingletonResources<DataCenter>.Instance.CachedGainPoint += 5;
-                InterfaceController.Instance.ShowGotGiftWindow(gift7);
+                InterfaceController.Instance.ShowGotGiftWindow(gainPointGift);
                 User.IsCollectStarterPack = true;
                 break;
             case 11:

@@ -93,32 +93,32 @@ public class Artifact : ScriptableObject
 		{
 			return 0;
 		}
-		int num = 0;
+		int high = 0;
 		// A levelMax of -1 marks no cap; the search then uses 105 as its upper bound.
 		if ((int)levelMax == -1)
 		{
-			num = 105;
+			high = 105;
 		}
 		else
 		{
-			num = (int)levelMax - Level;
+			high = (int)levelMax - Level;
 		}
-		int num2 = 1;
+		int low = 1;
 		// A binary search for the most levels whose combined price stays within currency. The
 		// result is at least 1, because the first level was already checked as affordable.
-		while (num - num2 > 1)
+		while (high - low > 1)
 		{
-			int num3 = (num + num2) / 2;
-			if (GetUpgradeXLevelPrice(num3) > currency)
+			int mid = (high + low) / 2;
+			if (GetUpgradeXLevelPrice(mid) > currency)
 			{
-				num = num3;
+				high = mid;
 			}
 			else
 			{
-				num2 = num3;
+				low = mid;
 			}
 		}
-		return num2;
+		return low;
 	}
 
 	public override string ToString()

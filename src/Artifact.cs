@@ -93,7 +93,7 @@ public class Artifact : ScriptableObject
 		{
 			return 0;
 		}
-		int high = 0;
+		int high;
 		// A levelMax of -1 marks no cap; the search then uses 105 as its upper bound.
 		if ((int)levelMax == -1)
 		{

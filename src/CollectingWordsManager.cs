@@ -10,7 +10,7 @@ public class CollectingWordsManager : SingletonMonoBehaviour<CollectingWordsMana
 {
     [SerializeField] private Word[] words;
 
-    private Dictionary<Letter, int> lettersAvailible;
+    private Dictionary<Letter, int> lettersNeeded;
     private bool[] lettersStatus;
 
     public Word[] Words => words;
@@ -34,29 +34,29 @@ public class CollectingWordsManager : SingletonMonoBehaviour<CollectingWordsMana
 
         wordCollected = true;
 
-        lettersAvailible = new Dictionary<Letter, int>();
+        lettersNeeded = new Dictionary<Letter, int>();
         lettersStatus = new bool[letters.Length];
 
         for (int i = 0; i < letters.Length; i++)
         {
-            if (!lettersAvailible.ContainsKey(letters[i]))
+            if (!lettersNeeded.ContainsKey(letters[i]))
             {
-                lettersAvailible.Add(letters[i], 1);
+                lettersNeeded.Add(letters[i], 1);
             }
             else
             {
                 // Raises the running count of this letter. A dictionary value can't be changed in
                 // place through TryGetValue, so the entry is removed and added again.
-                int information = 0;
+                int neededCount = 0;
 
-                lettersAvailible.TryGetValue(letters[i], out information);
-                information++;
-                lettersAvailible.Remove(letters[i]);
-                lettersAvailible.Add(letters[i], information);
+                lettersNeeded.TryGetValue(letters[i], out neededCount);
+                neededCount++;
+                lettersNeeded.Remove(letters[i]);
+                lettersNeeded.Add(letters[i], neededCount);
             }
 
             int count = 0;
-            lettersAvailible.TryGetValue(letters[i], out count);
+            lettersNeeded.TryGetValue(letters[i], out count);
 
             if (letters[i].Count >= count)
             {

@@ -701,7 +701,7 @@ public class InterfaceController : MonoBehaviour
         QuestsWindow questsWindow = WindowManager.Instance.GetWindow<QuestsWindow>();
         questsWindow.onClickCloseButton = () => { questsWindow.Hide(true);
             // The quest button is hidden for good only after every quest is complete.
-            if (DataCenter.Instance.QuestManager.AllQuestComplete)
+            if (DataCenter.Instance.QuestManager.AllQuestsRewarded)
                 uiQuestButton.gameObject.SetActive(false);
         };
         questsWindow.Show(true);

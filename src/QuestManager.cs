@@ -36,7 +36,7 @@ public class QuestManager : MonoBehaviour
             {
                 return false;
             }
-            if (this.AllQuestComplete)
+            if (this.AllQuestsRewarded)
             {
                 return false;
             }
@@ -71,10 +71,10 @@ public class QuestManager : MonoBehaviour
     public List<int> DroppableItems { get; set; } = new List<int>();
 
     /// <summary>
-    /// An empty or null list counts as all complete, so IsQuestsLoaded turns false until quests
+    /// An empty or null list counts as all rewarded, so IsQuestsLoaded turns false until quests
     /// arrive.
     /// </summary>
-    public bool AllQuestComplete
+    public bool AllQuestsRewarded
     {
         get
         {

@@ -141,7 +141,7 @@ public class QuestsWindow : Window
         // shown.
         questButtonPrefab.gameObject.SetActive(false);
         // Statuses are refreshed before deciding between the list and the empty text, so
-        // AllQuestComplete reflects current progress.
+        // AllQuestsRewarded reflects current progress.
         if (SingletonResources<DataCenter>.Instance.QuestManager.IsQuestsLoaded)
         {
             for (int i = 0; i < SingletonResources<DataCenter>.Instance.QuestManager.CurrentQuests.Count; i++)
@@ -149,7 +149,7 @@ public class QuestsWindow : Window
                 SingletonResources<DataCenter>.Instance.QuestManager.CheckQuestStatus(SingletonResources<DataCenter>.Instance.QuestManager.CurrentQuests[i]);
             }
         }
-        if (!SingletonResources<DataCenter>.Instance.QuestManager.AllQuestComplete)
+        if (!SingletonResources<DataCenter>.Instance.QuestManager.AllQuestsRewarded)
         {
             Init();
         }
@@ -200,7 +200,7 @@ public class QuestsWindow : Window
         rewardText.gameObject.SetActive(state);
         
         emptyText.gameObject.SetActive(!state);
-        if (!SingletonResources<DataCenter>.Instance.QuestManager.AllQuestComplete)
+        if (!SingletonResources<DataCenter>.Instance.QuestManager.AllQuestsRewarded)
         {
             for (int i = 0; i < SingletonResources<DataCenter>.Instance.QuestManager.CurrentQuests.Count; i++)
             {

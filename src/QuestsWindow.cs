@@ -302,7 +302,7 @@ public class QuestsWindow : Window
     /// </summary>
     private void UpdateCells()
     {
-        bool isSetStateIsTrue = false;
+        bool anyQuestShown = false;
         for (int i = 0; i < SingletonResources<DataCenter>.Instance.QuestManager.CurrentQuests.Count; i++)
         {
             var quest = SingletonResources<DataCenter>.Instance.QuestManager.CurrentQuests[i];
@@ -314,10 +314,10 @@ public class QuestsWindow : Window
 
             uiQuestCells[i].gameObject.SetActive(true);
             uiQuestCells[i].UpdateView();
-            isSetStateIsTrue = true;
+            anyQuestShown = true;
         }
         
-        if (isSetStateIsTrue)
+        if (anyQuestShown)
         {
             SetViewState(true);
         }

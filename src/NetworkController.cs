@@ -1890,7 +1890,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 	#endregion
 
 	#region Store
-	public UnityWebRequest SetTransaction( E_StoreType storeType, string transactionId, string productId, int price, string recipe, Action success, Action<int, string> fail )
+	public UnityWebRequest SetTransaction( E_StoreType storeType, string transactionId, string productId, int price, string receipt, Action success, Action<int, string> fail )
 	{
 		WWWForm form = new WWWForm();
 		form.AddField( "session_key", User.SessionKey );
@@ -1900,7 +1900,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 		form.AddField( "transaction_id", transactionId );
 		form.AddField( "product_id", productId );
 		form.AddField( "price", price );
-		form.AddField( "recipe", recipe );
+		form.AddField( "recipe", receipt );
 
 		UnityWebRequest request = UnityWebRequest.Post( SingletonScriptableObject<GameConfig>.Instance.apiUrl + "transactions/set?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey, form );
 

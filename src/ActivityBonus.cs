@@ -20,7 +20,7 @@ public class ActivityBonus
     public ActivityBonus(int id, int time, int rewardType, float rewardValue)
     {
         this.id = id;
-        this.condition = (float)time;
+        this.condition = time;
         this.gift = new Gift((E_GiftCurrency)rewardType, (double)rewardValue);
     }
 

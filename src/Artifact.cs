@@ -89,7 +89,7 @@ public class Artifact : ScriptableObject
 
 	public int GetArtifactUpgradableLevels(double currency)
 	{
-		if (currency < (double)SingletonScriptableObject<GameConfig>.Instance.GetArtifactUpgradePrice(Level, costCoX, costCoY))
+		if (currency < SingletonScriptableObject<GameConfig>.Instance.GetArtifactUpgradePrice(Level, costCoX, costCoY))
 		{
 			return 0;
 		}

@@ -22,7 +22,7 @@ public class CameraController : MonoBehaviour {
      /// Example: 16:9 gives height 1080 and orthographicSize 5.4.
      /// </summary>
      private void UpdateSize() {
-          screenAspect = (float)Screen.width / (float)Screen.height;
+          screenAspect = (float)Screen.width / Screen.height;
           screenWidth = 1920;
           screenHeight = Mathf.FloorToInt(1920 / screenAspect);
 

@@ -119,7 +119,7 @@ public class DungeonController : SingletonMonoBehaviour<DungeonController>
 		attackFactor += Time.deltaTime;
 		// Drag attacks are rate-limited to slashAttackMax per second; with slashAttackMax at 10, a
 		// drag hits at most once every 0.1 s.
-		if(attackFactor > (float)1 / SingletonScriptableObject<GameConfig>.Instance.slashAttackMax)
+		if(attackFactor > 1f / SingletonScriptableObject<GameConfig>.Instance.slashAttackMax)
 		{
 			attackFactor = 0;
 			if(inputController.IsDrag)

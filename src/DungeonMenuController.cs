@@ -317,7 +317,7 @@ public class DungeonMenuController : SingletonMonoBehaviour<DungeonMenuControlle
         {
             // The loading window stays up here; AddSocial shows its own and hides it when the
             // server replies.
-            AddSocial((E_SocialType)SocialHandler.Instance.AuthUser.SocialType, SocialHandler.Instance.AuthUser.Id);
+            AddSocial(SocialHandler.Instance.AuthUser.SocialType, SocialHandler.Instance.AuthUser.Id);
         }
         else
         {

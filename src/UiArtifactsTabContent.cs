@@ -71,13 +71,13 @@ public class UiArtifactsTabContent : UiTabContent
         {
             if (i < SingletonScriptableObject<GameConfig>.Instance.artifactCount)
             {
-                uiArtifactCells[i] = Instantiate(uiArtifactCellPrefab, uiArtifactCellPrefab.transform.parent) as UiArtifactCell;
+                uiArtifactCells[i] = Instantiate(uiArtifactCellPrefab, uiArtifactCellPrefab.transform.parent);
                 uiArtifactCells[i].Init(SingletonResources<DataCenter>.Instance.ArtifactManager.Artifacts[i], true);
             }
             else
             {
                 int specialArtifactId = i - SingletonScriptableObject<GameConfig>.Instance.artifactCount;
-                uiArtifactCells[i] = Instantiate(uiArtifactCellPrefab, uiArtifactCellPrefab.transform.parent) as UiArtifactCell;
+                uiArtifactCells[i] = Instantiate(uiArtifactCellPrefab, uiArtifactCellPrefab.transform.parent);
                 uiArtifactCells[i].Init(SingletonResources<DataCenter>.Instance.ArtifactManager.SpecialArtifacts[specialArtifactId], false);
             }
         }

@@ -54,8 +54,7 @@ public class UiInventoryTabContent : UiTabContent
 
         for (int i = 0; i < SingletonScriptableObject<GameConfig>.Instance.inventoryCellsCount; i++)
         {
-            UiInventoryCell uiInventoryCell = Instantiate(uiInventoryCellPrefab, uiInventoryCellPrefab.transform.parent)
-                as UiInventoryCell;
+            UiInventoryCell uiInventoryCell = Instantiate(uiInventoryCellPrefab, uiInventoryCellPrefab.transform.parent);
             uiInventoryCells.Add(uiInventoryCell);
         }
 
@@ -95,8 +94,7 @@ public class UiInventoryTabContent : UiTabContent
                 if (uiInventoryCellsIndex >= uiInventoryCells.Count)
                 {
 
-                    UiInventoryCell uiInventoryCell = Instantiate(uiInventoryCellPrefab, uiInventoryCellPrefab.transform.parent)
-                      as UiInventoryCell;
+                    UiInventoryCell uiInventoryCell = Instantiate(uiInventoryCellPrefab, uiInventoryCellPrefab.transform.parent);
                     uiInventoryCell.Init();
                     uiInventoryCell.gameObject.SetActive(true);
                     uiInventoryCells.Add(uiInventoryCell);
@@ -118,8 +116,7 @@ public class UiInventoryTabContent : UiTabContent
             // 16, which is not always a multiple of 6.
             for (int i = 0; i < (uiInventoryCells.Count % 6); i++)
             {
-                UiInventoryCell uiInventoryCell = Instantiate(uiInventoryCellPrefab, uiInventoryCellPrefab.transform.parent)
-                                                                as UiInventoryCell;
+                UiInventoryCell uiInventoryCell = Instantiate(uiInventoryCellPrefab, uiInventoryCellPrefab.transform.parent);
                 uiInventoryCell.gameObject.SetActive(true);
                 uiInventoryCell.onClickCell = null;
                 uiInventoryCell.Init();

@@ -52,7 +52,7 @@ public class UiNormalArtifactTabContent : UiTabContent
 
         for (int i = 0; i < uiArtifactCells.Length; i++)
         {
-            uiArtifactCells[i] = Instantiate(uiArtifactCellPrefab, uiArtifactCellPrefab.transform.parent) as UiArtifactCell;
+            uiArtifactCells[i] = Instantiate(uiArtifactCellPrefab, uiArtifactCellPrefab.transform.parent);
             uiArtifactCells[i].Init(SingletonResources<DataCenter>.Instance.ArtifactManager.Artifacts[i], true);
         }
 

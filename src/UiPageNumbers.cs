@@ -35,7 +35,7 @@ public class UiPageNumbers : MonoBehaviour {
 		this.itemCount = itemCount;
 		// Rounds up, for example 23 items at 10 per page gives 3 pages. itemPerPageCount must not
 		// be 0.
-		pageCount = Mathf.CeilToInt((float)itemCount / (float)itemPerPageCount);
+		pageCount = Mathf.CeilToInt((float)itemCount / itemPerPageCount);
 
 		for(int i = 0; i < uiPageNumbers.Length; i++) {
 			uiPageNumbers[i].gameObject.SetActive(i < pageCount);

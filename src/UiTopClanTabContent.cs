@@ -232,7 +232,7 @@ public class UiTopClanTabContent : UiTabContent
             {
                 // The start page is worked out from the clan's rating, taken as its 1-based rank:
                 // rating 23 with 10 per page gives page 3, offset 20.
-                this.pretenderPageNumber = Mathf.CeilToInt((float)ClanManager.Instance.ClanPretender.rating / (float)this.uiClanCellMax);
+                this.pretenderPageNumber = Mathf.CeilToInt((float)ClanManager.Instance.ClanPretender.rating / this.uiClanCellMax);
                 QueryClansGetList((this.pretenderPageNumber - 1) * this.uiClanCellMax, this.uiClanCellMax);
             }
             else

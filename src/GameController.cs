@@ -355,7 +355,6 @@ public class GameController : MonoBehaviour
     void Update()
     {
         supporterSoundFactor += Time.deltaTime;
-        Enemy currentEnemy = SingletonResources<DataCenter>.Instance.CurrentEnemy;
 
         if (inputController.IsPress)
         {

@@ -491,7 +491,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
     // Событие смерти врга
     void OnEnemyDead()
     {
-        Enemy enemy = DataCenter.Instance.CurrentEnemy;
         uiEnemyInfoView.Hide();
     }
 

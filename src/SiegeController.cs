@@ -293,7 +293,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                     messageWindow.Hide();
 
                     // Выйти
-                    if (code == 425 || code == 469)
+                    if (code == Constants.errorCodeInvalidAttackTime || code == Constants.errorCodeWrongAttackValue)
                     {
                         SceneController.Instance.LoadScene("Scenes/GameScene", true, false, false);
                     }
@@ -378,7 +378,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
                     messageWindow.Hide();
 
                     // Выйти
-                    if (code == 425 || code == 469)
+                    if (code == Constants.errorCodeInvalidAttackTime || code == Constants.errorCodeWrongAttackValue)
                     {
                         SceneController.Instance.LoadScene("Scenes/GameScene", true, false, false);
                     }

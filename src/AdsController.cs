@@ -116,9 +116,9 @@ public class AdsController : SingletonMonoBehaviour<AdsController> {
     public bool IsReady() {
         // Once 30 views are counted, ads stay unavailable until 3600 seconds have passed since the
         // last counted view. After that the counter resets and the time is restamped.
-        if(AdsLimitCount >= 30) {
+        if(AdsLimitCount >= Config.ADS_LIMIT_MAX) {
             var subtract = SingletonMonoBehaviour<TimeManager>.Instance.NetworkDateTime.Subtract(LastAdsLimit.ToDateTime());
-            if(subtract.TotalSeconds >= 3600) {
+            if(subtract.TotalSeconds >= Config.ADS_LIMIT_INTERVAL) {
                 AdsLimitCount = 0;
                 LastAdsLimit = SingletonMonoBehaviour<TimeManager>.Instance.NetworkDateTime.Ticks;
             } else {

@@ -188,7 +188,7 @@ public class AdsController : SingletonMonoBehaviour<AdsController> {
                 };
                 rewardBasedVideo.Show();
             } else if(Monetization.IsReady(rewardedVideoPlacementId)) {
-                ShowAdPlacementContent ad = Monetization.GetPlacementContent("rewardedVideo") as ShowAdPlacementContent;
+                ShowAdPlacementContent ad = Monetization.GetPlacementContent(rewardedVideoPlacementId) as ShowAdPlacementContent;
                 ad.Show((result) => {
                     if(result == ShowResult.Finished) {
                         onCompleteVideoAction = completeVideoEvent;

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // The main screen as the player plays it: the fight, the hero, supporters, artifacts and time travel; the basic
-// tutorial's play (its test: EngineJobsTests). Bosses, stages, revives and the chest's pick: GameplayRulesTests.
+// tutorial's play (its test: BackgroundRulesTests). Bosses, stages, revives and the chest's pick: GameplayRulesTests.
 public class MainScreenTests
 {
 	internal static DataCenter Dc => DataCenter.Instance;

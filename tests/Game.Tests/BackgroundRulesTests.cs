@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // Jobs the engine runs by itself: the sync loop and anti-cheat, notifications on pause, the tutorial.
-public class EngineJobsTests
+public class BackgroundRulesTests
 {
 	static DataCenter Dc => DataCenter.Instance;
 	static bool Live<T>() where T : UnityEngine.Object => Session.Find<T>() != null;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Steps;
 
-// Alliances, run by linked players on one server (the siege jobs are in SiegeTests.cs).
+// Alliances, run by linked players on one server (the siege tests are in SiegeTests.cs).
 public partial class AllianceSiegeTests
 {
 	// The player founds a clan for crystals and donates rubies to it.

@@ -4,7 +4,7 @@ using Assets.SimpleAndroidNotifications;
 using UnityEngine;
 using Xunit;
 
-// Jobs the engine runs by itself: the sync loop and anti-cheat, notifications on pause, the tutorial.
+// What the game runs by itself: the sync loop and anti-cheat, notifications on pause, the tutorial.
 public class BackgroundRulesTests
 {
 	static DataCenter Dc => DataCenter.Instance;

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules the main screen's jobs rest on: a boss that outlasts its timer fails the fight
+// The rules the main screen's play rests on: a boss that outlasts its timer fails the fight
 // and kills a supporter, the boss button, stages and locations, reviving, and the chest's weighted pick.
 public class GameplayRulesTests
 {

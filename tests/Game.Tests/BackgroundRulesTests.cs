@@ -79,9 +79,14 @@ public class BackgroundRulesTests
 			if (Dc.Gold >= Dc.SupporterManager.SupporterData[0].GetPrice(1)) HireSupporter(s);
 			s.Do("call UiActiveSkillView OnClickButton", "wait 0.1");
 		}
-		for (int i = 0; i < 5 && Dc.QuestManager.CurrentQuests.Exists(q => q.isTutorial); i++)
-			s.Do("call InterfaceController OnClickQuestButton", "wait 1", "call UiQuestSelectButton OnClickQuest", "wait 1",
-				"call GiftWindow OnClickGetButton", "wait 1", "call QuestsWindow OnClickCloseButton", "wait 1");
+		string[] reward = { "call InterfaceController OnClickQuestButton", "wait 1", "call UiQuestSelectButton OnClickQuest", "wait 1",
+			"call GiftWindow OnClickGetButton", "wait 1", "call QuestsWindow OnClickCloseButton", "wait 1" };
+		s.Do(reward);
+		// A rewarded one does not come back when the game scene starts again.
+		int left = Dc.QuestManager.CurrentQuests.FindAll(q => q.isTutorial).Count;
+		s.Do("call InterfaceController OnClickDungeonButton", "wait 5", "call DungeonMenuController OnClickHomeButton", "wait 8");
+		Assert.Equal(left, Dc.QuestManager.CurrentQuests.FindAll(q => q.isTutorial).Count);
+		for (int i = 0; i < 5 && Dc.QuestManager.CurrentQuests.Exists(q => q.isTutorial); i++) s.Do(reward);
 		Assert.True(TutorialController.IsCompleteTutorialQuests);
 		// The restarted NetworkProcess goes on to the daily quests.
 		Assert.True(s.Until(() => Dc.QuestManager.CurrentQuests.Count > 0 && !Dc.QuestManager.CurrentQuests.Exists(q => q.isTutorial), 20));

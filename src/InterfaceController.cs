@@ -174,9 +174,8 @@ public class InterfaceController : MonoBehaviour
         uiPremiumButton.gameObject.SetActive(false);
         uiPremiumChatButton.gameObject.SetActive(false);
         uiQuestButton.gameObject.SetActive(false);
-        // uiQuestButton.SetActive is the button's own method, separate from the GameObject call
-        // above it. Both are set so the highlight is cleared as well as the object hidden.
-        uiQuestButton.SetActive(false);
+        // Both are set so the highlight is cleared as well as the object hidden.
+        uiQuestButton.SetHighlighted(false);
 
         // The premium offer needs a signed-in social account. It also appears only once, and never
         // to a player who is already premium.
@@ -697,7 +696,7 @@ public class InterfaceController : MonoBehaviour
     public void OnClickQuestButton()
     {
         // Clears the quest button's highlight. OnQuestComplete turns it back on.
-        uiQuestButton.SetActive(false);
+        uiQuestButton.SetHighlighted(false);
         QuestsWindow questsWindow = WindowManager.Instance.GetWindow<QuestsWindow>();
         questsWindow.onClickCloseButton = () => { questsWindow.Hide(true);
             // The quest button is hidden for good only after every quest is complete.
@@ -709,7 +708,7 @@ public class InterfaceController : MonoBehaviour
 
     private void OnQuestComplete(Quest quest)
     {
-        uiQuestButton.SetActive(true);
+        uiQuestButton.SetHighlighted(true);
     }
 
     public void OnClickPremiumChatButton()
@@ -717,7 +716,7 @@ public class InterfaceController : MonoBehaviour
         PremiumChatWindow premiumChatWindow = WindowManager.Instance.GetWindow<PremiumChatWindow>();
         premiumChatWindow.onClickCloseButton = () => { premiumChatWindow.Hide(true); };
         // The unread highlight is cleared only once the window has finished its opening animation.
-        premiumChatWindow.onEndShowAnimation = () => { uiPremiumChatButton.SetActive(false); };
+        premiumChatWindow.onEndShowAnimation = () => { uiPremiumChatButton.SetHighlighted(false); };
         premiumChatWindow.Show(true);
     }
 
@@ -728,7 +727,7 @@ public class InterfaceController : MonoBehaviour
 
     public void OnPremiumMessagesReceived()
     {
-        uiPremiumChatButton.SetActive(true);
+        uiPremiumChatButton.SetHighlighted(true);
     }
 
     #endregion

@@ -508,7 +508,7 @@ public class QuestsWindow : Window
         }
         
         // This runs whether the request succeeded or failed, because the wait only checks isDone.
-        InterfaceController.Instance.QuestButton.SetActive(false);
+        InterfaceController.Instance.QuestButton.SetHighlighted(false);
         completingQuests = null;
     }
 

@@ -46,7 +46,7 @@ public class UiCollectingWordsButton : MonoBehaviour
             }
         }
 
-        SetActive(isActive);
+        SetHighlighted(isActive);
     }
 
     private void OnLetterCountChanged()
@@ -65,10 +65,10 @@ public class UiCollectingWordsButton : MonoBehaviour
             }
         }
 
-        SetActive(isActive);
+        SetHighlighted(isActive);
     }
 
-    private void SetActive(bool value)
+    private void SetHighlighted(bool value)
     {
         scale.SetEnabled(value);
         shineGO.SetActive(value);

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Visibility and the attention effects are controlled separately: Show/Hide only toggle the
-/// object, SetActive only toggles the effects.
+/// object, SetHighlighted only toggles the effects.
 /// </summary>
 public class UiPremiumChatButton : MonoBehaviour
 {
@@ -19,10 +19,7 @@ public class UiPremiumChatButton : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    /// <summary>
-    /// Does not change the object's own active state, despite the name.
-    /// </summary>
-    public void SetActive(bool value)
+    public void SetHighlighted(bool value)
     {
         scale.SetEnabled(value);
         shineGO.SetActive(value);

@@ -8,7 +8,7 @@ public class UiQuestButton : MonoBehaviour
     /// <summary>
     /// Pulsing and shine are switched together to mark a quest as ready.
     /// </summary>
-    public void SetActive(bool state)
+    public void SetHighlighted(bool state)
     {
         scale.SetEnabled(state);
         shineGO.SetActive(state);

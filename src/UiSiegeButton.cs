@@ -36,12 +36,12 @@ public class UiSiegeButton : MonoBehaviour
             {
                 timerText.gameObject.SetActive(true);
                 timerText.text = siege.AttackCooldown.Subtract(TimeManager.Instance.NetworkDateTime).TotalSeconds.ToTimeFormat();
-                SetActive(false);
+                SetHighlighted(false);
             }
             else
             {
                 timerText.gameObject.SetActive(false);
-                SetActive(true);
+                SetHighlighted(true);
             }
         }
     }
@@ -65,7 +65,7 @@ public class UiSiegeButton : MonoBehaviour
     {
         SetShowTimer(false);
         SetShowLoading(false);
-        SetActive(false);
+        SetHighlighted(false);
 
         switch (status)
         {
@@ -91,7 +91,7 @@ public class UiSiegeButton : MonoBehaviour
         button.interactable = !value;
     }
 
-    private void SetActive(bool value)
+    private void SetHighlighted(bool value)
     {
         scale.SetEnabled(value);
         shineGO.SetActive(value);

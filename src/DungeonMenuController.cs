@@ -409,13 +409,13 @@ public class DungeonMenuController : SingletonMonoBehaviour<DungeonMenuControlle
                     return;
                 }
 
-                MessageWindow messageWindow2 = WindowManager.Instance.GetWindow<MessageWindow>();
-                messageWindow2.onClickOkButton = () =>
+                MessageWindow errorWindow = WindowManager.Instance.GetWindow<MessageWindow>();
+                errorWindow.onClickOkButton = () =>
                 {
-                    messageWindow2.Hide(true);
+                    errorWindow.Hide(true);
                 };
 
-                messageWindow2.Show(Localization.Instance.Get("error_" + code), true);
+                errorWindow.Show(Localization.Instance.Get("error_" + code), true);
             });
     }
 

@@ -153,12 +153,12 @@ public class QuestManager : MonoBehaviour
     /// droppable, copies its progress into the inventory count, and starts the drop timer if none
     /// is running.
     /// </summary>
-    public void AddQuest(Quest quest, bool isCompleted = false)
+    public void AddQuest(Quest quest)
     {
         if (!this.CurrentQuests.Contains(quest))
         {
             this.CurrentQuests.Add(quest);
-            if (quest.IsCollectingItems && !isCompleted && quest.QuestStatus != E_QuestStatus.Rewarded)
+            if (quest.IsCollectingItems && quest.QuestStatus != E_QuestStatus.Rewarded)
             {
                 Debug.Log($"Add item from {quest.questType}");
                 DroppableItems.Add(this.GetItemByQuest(quest));

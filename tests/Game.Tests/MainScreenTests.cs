@@ -50,6 +50,17 @@ public class MainScreenTests
 
 	internal static void Tab(Session s, int index) => s.Do("call UiMenuTabs OnClickTabButton " + index, "wait 1.1");
 
+	// Buys the first skill and uses it; it is then in its cooldown.
+	internal static ActiveSkill SkillInCooldown(Session s)
+	{
+		Dc.Gold = 1e9;
+		for (int i = 0; i < 3; i++) s.Buy<UiHeroCell>();
+		s.Do("wait 0.5", "call UiActiveSkillCell OnClickUpgradeButton", "wait 0.5", "call UiActiveSkillView OnClickButton", "wait 40");
+		ActiveSkill skill = Dc.ActiveSkillManager.ActiveSkills[0];
+		Assert.Equal(E_ActiveSkillStatus.Rollback, skill.Status);
+		return skill;
+	}
+
 	[Fact]
 	public void TapsHurtTheEnemyAndItsDropsPayItsGold()
 	{
@@ -207,11 +218,7 @@ public class MainScreenTests
 	{
 		using var s = Veteran();
 		// A skill used before the travel is not ready after it, when it is no longer owned.
-		Dc.Gold = 1e9;
-		for (int i = 0; i < 3; i++) s.Buy<UiHeroCell>();
-		s.Do("wait 0.5", "call UiActiveSkillCell OnClickUpgradeButton", "wait 0.5", "call UiActiveSkillView OnClickButton", "wait 40");
-		ActiveSkill skill = Dc.ActiveSkillManager.ActiveSkills[0];
-		Assert.Equal(E_ActiveSkillStatus.Rollback, skill.Status);
+		ActiveSkill skill = SkillInCooldown(s);
 		GameplayRulesTests.MeetTheBoss(s);
 		for (int i = 0; i < 100 && Dc.StageManager.CurrentStage < 8; i++) Kill(s);
 		long bonus = Dc.GetTimeTravelBonus(true);

@@ -308,12 +308,7 @@ public class RewardsStoreTests
 	public void AdResetsSkillCooldownWithinTheHourlyLimit()
 	{
 		using var s = Veteran();
-		Dc.Gold = 1e9;
-		var hero = Find<UiHeroCell>().GetComponentsInChildren<UiMultiButton>()[0];
-		for (int i = 0; i < 3; i++) hero.OnClickFirstButton();
-		s.Do("wait 0.5", "call UiActiveSkillCell OnClickUpgradeButton", "wait 0.5", "call UiActiveSkillView OnClickButton", "wait 40");
-		var skill = Dc.ActiveSkillManager.ActiveSkills[0];
-		Assert.Equal(E_ActiveSkillStatus.Rollback, skill.Status);
+		var skill = MainScreenTests.SkillInCooldown(s);
 		s.Do("call UiActiveSkillView OnClickButton", "wait 0.5", "call MessageWindow OnClickOkButton", "wait 0.5");
 		Assert.Equal(E_ActiveSkillStatus.Available, skill.Status);
 		// Config.ADS_LIMIT_MAX ads an hour: the store's ad item is then refused until an hour has passed.

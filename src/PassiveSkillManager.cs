@@ -37,10 +37,8 @@ public class PassiveSkillManager : MonoBehaviour
         switch (passiveSkillId)
         {
             case 0:
-                // The helper damage entry is replaced, not added to, so only the last value per
-                // helper counts; supporterId must be below supporterCount. All other effects add
-                // up.
-                SupporterDamageModifiers[supporterId] = passiveSkillValue;
+                // Added to the helper's own damage entry; supporterId must be below supporterCount.
+                SupporterDamageModifiers[supporterId] += passiveSkillValue;
                 break;
             case 1:
                 AllDamageModifier += passiveSkillValue;

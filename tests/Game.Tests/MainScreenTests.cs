@@ -203,8 +203,10 @@ public class MainScreenTests
 		Assert.Equal(1000, sup.Level);
 		int unlocked = GameConfig.Instance.GetPassiveSkillUnlockedCount(sup.Level);
 		Assert.Equal(0, sup.OpenPassiveSkillCount);
+		sup.passiveSkillIds[1] = 0; // two own-damage passives: both count
 		for (int i = 0; i < 20 && sup.OpenPassiveSkillCount < unlocked; i++) { s.Buy<UiSupporterCell>(); s.Do("wait 1.1"); }
 		Assert.Equal(unlocked, sup.OpenPassiveSkillCount);
+		Assert.Equal(sup.passiveSkillValues[0] + sup.passiveSkillValues[1], Dc.PassiveSkillManager.SupporterDamageModifiers[0], 4);
 		s.Buy<UiSupporterCell>();
 		s.Do("wait 1.1");
 		Assert.Equal(1, sup.EvolveCount);

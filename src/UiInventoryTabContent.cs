@@ -112,8 +112,8 @@ public class UiInventoryTabContent : UiTabContent
         }
         if (uiInventoryCells.Count > SingletonScriptableObject<GameConfig>.Instance.inventoryCellsCount)
         {
-            // After growth, adds Count % 6 empty slots. Example: with 14 slots it adds 2, giving
-            // 16, which is not always a multiple of 6.
+            // After growth, empty slots are added until Count is a multiple of 6: the bound is read
+            // again after each one, so 14 slots become 18 and a later refresh adds none.
             for (int i = 0; i < (uiInventoryCells.Count % 6); i++)
             {
                 UiInventoryCell uiInventoryCell = Instantiate(uiInventoryCellPrefab, uiInventoryCellPrefab.transform.parent);
